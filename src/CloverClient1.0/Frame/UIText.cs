@@ -1,0 +1,225 @@
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using UnityEngine;
+
+namespace CalriVex
+{
+
+	public class UIText
+	{
+		private struct TagEvent
+		{
+			public int EventType;
+			public string Value1;
+			public string Value2;
+		}
+
+		private struct TagTextNode
+		{
+			public ushort Index;
+			public Vector2 locPos;
+			public string NodeText;
+			public UIText.TagEvent Event;
+		}
+
+		private GameObject m_PartentObj;
+		private GameObject m_PageObj;
+		private int FontSize;
+		public UILabel CurUILabel;
+		public bool bUpdate;
+		public string StrText;
+		private List<UIText.TagTextNode> TextNodeList = new List<UIText.TagTextNode> ();
+		private List<GameObject> NodeBtnObjList = new List<GameObject> ();
+		public void InitPage ()
+		{
+		}
+		
+		public void DestroyPage ()
+		{
+		}
+		
+		public void SetText (string strText)
+		{
+			this.StrText = strText;
+			strText = this.FormatText (strText);
+			this.CurUILabel.text = strText;
+			this.FormatEventBtn ();
+		}
+		
+		public void SetParentObj (GameObject Parent, GameObject PageObj = null)
+		{
+			this.m_PartentObj = Parent;
+			this.m_PageObj = PageObj;
+			this.CurUILabel = this.m_PartentObj.transform.FindChild ("Label").gameObject.GetComponent<UILabel> ();
+			if (this.CurUILabel == null) {
+				DebugUtil.GetInstance ().Log ("CurUILabel is Null!!!");
+			}
+		}
+		
+		private string FormatText (string strText)
+		{
+			this.TextNodeList.Clear ();
+			this.ReleaseNodeBtnList ();
+			this.FontSize = this.CurUILabel.fontSize;
+			bool flag = false;
+			bool flag2 = false;
+			bool flag3 = false;
+			UIText.TagTextNode item = default(UIText.TagTextNode);
+			ushort num = 0;
+			string text = "";
+			string text2 = "";
+			string text3 = "";
+			int num2 = 0;
+			int num3 = 0;
+			int i = 0;
+			int length = strText.Length;
+			while (i < length) {
+				bool flag4 = strText [i] != '{' && strText [i] != '}';
+				if (flag4) {
+					bool flag5 = !flag;
+					if (flag5) {
+						text += strText [i];
+						num3++;
+						bool flag6 = strText [i] == '\n';
+						if (flag6) {
+							num2++;
+							num3 = 0;
+						}
+					} else {
+						bool flag7 = flag2;
+						if (flag7) {
+							text2 += strText [i];
+							num3++;
+							text += "    ";
+						} else {
+							bool flag8 = !flag3;
+							if (flag8) {
+								text3 += strText [i];
+							}
+						}
+					}
+				} else {
+					bool flag9 = strText [i] == '{';
+					if (flag9) {
+						flag2 = false;
+						bool flag10 = !flag;
+						if (flag10) {
+							flag = true;
+							item = default(UIText.TagTextNode);
+							item.Index = num;
+							int num4 = num3 * this.FontSize;
+							int num5 = -num2 * this.FontSize;
+							item.locPos = new Vector2 ((float)num4, (float)num5);
+							text2 = "";
+							text3 = "";
+							num++;
+						}
+					} else {
+						bool flag11 = strText [i] == '}';
+						if (flag11) {
+							bool flag12 = flag && !flag3;
+							if (flag12) {
+								flag2 = true;
+								flag3 = true;
+							} else {
+								bool flag13 = flag && flag3;
+								if (flag13) {
+									flag = false;
+									flag3 = false;
+									item.NodeText = text2;
+									string[] array = Regex.Split (text3, "\\s+");
+									item.Event = new UIText.TagEvent {
+										EventType = int.Parse (array [1]),
+										Value1 = array [2],
+										Value2 = array [3]
+									};
+									this.TextNodeList.Add (item);
+								}
+							}
+						}
+					}
+				}
+				i++;
+			}
+			return text;
+		}
+		
+		private void FormatEventBtn ()
+		{
+			for (int i = 0; i < this.TextNodeList.Count; i++) {
+				GameObject gameObject = Resources.Load ("UI/GameAtlas/FormatTextItem") as GameObject;
+				bool flag = null != gameObject;
+				if (flag) {
+					GameObject gameObject2 = NGUITools.AddChild (this.m_PartentObj, gameObject);
+					bool flag2 = null != gameObject2;
+					if (flag2) {
+						this.NodeBtnObjList.Add (gameObject2);
+						Transform child = gameObject2.transform.FindChild ("Text");
+						Transform child2 = gameObject2.transform.FindChild ("Line");
+						UILabel component = child.GetComponent<UILabel> ();
+						UILabel component2 = child2.GetComponent<UILabel> ();
+						component.text = this.TextNodeList [i].NodeText;
+						int length = component.text.Length;
+						string text = "__";
+						for (int j = 0; j < length; j++) {
+							text += "__";
+						}
+						component2.text = text;
+						gameObject2.transform.localPosition = new Vector3 (this.TextNodeList [i].locPos.x, this.TextNodeList [i].locPos.y, 0f);
+						gameObject2.name = this.TextNodeList [i].Index.ToString ();
+						BoxCollider component3 = gameObject2.GetComponent<BoxCollider> ();
+						bool flag3 = null != component3;
+						if (flag3) {
+							int num = this.TextNodeList [i].NodeText.Length * this.FontSize;
+							component3.center = new Vector3 ((float)num / 2f, 0f, 0f);
+							component3.size = new Vector3 ((float)num, (float)this.FontSize, 1f);
+						}
+						UIEventListener.Get (gameObject2).onClick = new UIEventListener.VoidDelegate (this.OnItemClick);
+					}
+				}
+			}
+		}
+		
+		private void ReleaseNodeBtnList ()
+		{
+			foreach (GameObject current in this.NodeBtnObjList) {
+				UnityEngine.Object.Destroy (current);
+			}
+			this.NodeBtnObjList.Clear ();
+		}
+		
+		private UIText.TagTextNode FindEventNode (ushort Index)
+		{
+			UIText.TagTextNode result = default(UIText.TagTextNode);
+			foreach (UIText.TagTextNode current in this.TextNodeList) {
+				bool flag = current.Index == Index;
+				if (flag) {
+					result = current;
+				}
+			}
+			return result;
+		}
+		
+		private void OnItemClick (GameObject go)
+		{
+			bool flag = this.m_PageObj != null;
+			if (flag) {
+				UIText.TagTextNode tagTextNode = this.FindEventNode (ushort.Parse (go.name));
+				bool flag2 = Singleton<TextEventManeger>.GetInstance ().RunEvent ((EM_TEXT_EVENT)tagTextNode.Event.EventType, tagTextNode.Event.Value1, "");
+				if (flag2) {
+					bool flag3 = "GameAtlasPage" == this.m_PageObj.name;
+					if (flag3) {
+						GameAtlasPage component = this.m_PageObj.GetComponent<GameAtlasPage> ();
+						bool flag4 = component;
+						if (flag4) {
+							component.DestroyPage ();
+						}
+					} else {
+						UnityEngine.Object.Destroy (this.m_PageObj);
+					}
+				}
+			}
+		}
+	}
+}

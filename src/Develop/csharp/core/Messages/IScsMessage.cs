@@ -1,0 +1,10 @@
+namespace USocket.Messages
+{
+    public interface IScsMessage
+    {
+        uint MsgID { get; set; }
+
+        uint MsgLength { get; set; }
+    }
+
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+namespace CalriVex
+{
+    public class AnimEventData
+    {
+        
+    }
+}
