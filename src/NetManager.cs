@@ -4,7 +4,6 @@ using USocket.Messages;
 using USocket.Cmd;
 using System.Xml.Serialization;
 using System.Collections.Generic;
-using DataCommon;
 
 namespace CalriVex
 {

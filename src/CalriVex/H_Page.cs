@@ -174,7 +174,7 @@ namespace CalriVex
 			labelNowFlower.text = "X" + Game.GetInstance().mainShape.FindGoodsINResPkg(50004);
 			uint money = Game.GetInstance().mainShape.FindGoodsINResPkg(50003);
 			//大于万的处理
-			labelNowDiamond.text = LanlaTix.FormatShow(money);
+			labelNowDiamond.text = CloverUtils.FormatShow(money);
 		}
 
 		void RefreshAdjutant(GameObject line, tagAdjutant stAdj)
@@ -719,7 +719,7 @@ namespace CalriVex
 			}
 
 			//显示心情
-			if(LanlaTix.IsOpen("LingDi"))
+			if(CloverUtils.IsOpen("LingDi"))
 			{
 				mind.gameObject.SetActive(true);
 
@@ -860,11 +860,11 @@ namespace CalriVex
 
 						isUpdaeModel = false;
 
-						LanlaTix.PurchasDiamond(BaseDef.PurchaseWay.Ajustant_SendDia, 20, 1, "");
+						CloverUtils.PurchasDiamond(BaseDef.PurchaseWay.Ajustant_SendDia, 20, 1, "");
 					}				
 					else
 					{
-						LanlaTix.OpenMsgBox(StringUtil.GetInstance().GetString(11, 7), gameObject.name, LanlaTix.Go2Charge, null);
+						CloverUtils.OpenMsgBox(StringUtil.GetInstance().GetString(11, 7), gameObject.name, CloverUtils.Go2Charge, null);
 					}
 
 				}

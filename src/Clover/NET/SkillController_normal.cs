@@ -1,8 +1,6 @@
-using Client;
 using System;
 using System.Collections.Generic;
 using BaseDef;
-using Protocol;
 using UnityEngine;
 
 namespace CalriVex

@@ -1,4 +1,3 @@
-using BasicProto;
 using System;
 
 namespace CalriVex

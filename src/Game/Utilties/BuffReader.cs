@@ -1,4 +1,3 @@
-using CloverBase.Data;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 

@@ -1,4 +1,3 @@
-using ArmyClass;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using CloverBase.Data;
 
 namespace CalriVex
 {

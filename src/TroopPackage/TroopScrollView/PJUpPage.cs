@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using BaseDef;
 using USocket.Messages;
-using CloverDynamicArt;
 
 namespace CalriVex
 {

@@ -3,7 +3,6 @@ using System.Net.Sockets;
 using System.Runtime.InteropServices;
 
 using UnityEngine;
-using Facebook.MiniJSON;
 using USocket.Net;
 using USocket.Messages;
 

@@ -3,8 +3,6 @@ namespace CalriVex
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using FacebookSdk;
-using GEN_PCKT;
 
 public class TimeLimitActPage : UIPage
 {

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using USocket.Messages;
 using BaseDef;
-using Serialization;
-using GateProto;
 
 namespace CalriVex
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using USocket.Messages;
 using USocket.Net;
 using UnityEngine;
-using CloverEvent;
 using USocket.Cmd;
 
 namespace CalriVex

@@ -218,7 +218,7 @@ namespace CalriVex
 			}
 			
 			int charCount = 0;
-			MainShape mainShape = Game.GetInstance().mainShape;
+			MainPlayer mainShape = Game.GetInstance().mainShape;
 			if (data.uPlayerLevel != 0)
 			{
 				needs.GetChild(charCount++).GetComponent<UILabel>().text = StringUtil.GetInstance().GetString(14, 423) + data.uPlayerLevel;

@@ -2,13 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 using BaseDef;
 using System;
-using ProtodefEnum;
-using Protocol;
-using MissionInfo;
-using AchievementInfo;
 using System.Security.Cryptography;
 using System.Text;
-using MonthCardInfo;
 
 namespace CalriVex
 {

@@ -4,13 +4,10 @@ using System.Text;
 using System.Collections.Generic;
 using UnityEngine;
 
-using USocket.Events;
 using USocket.Messages;
-using USocket.Utils;
 using USocket.Net;
 using USocket.Cmd;
 
-using GameTable;
 
 namespace CalriVex
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Fm.Model;
-using Fm.Controller;
 
 namespace CalriVex
 {

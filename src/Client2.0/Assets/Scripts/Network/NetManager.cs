@@ -5,8 +5,6 @@ using USocket.Messages;
 using System.Collections.Generic;
 using BaseDef;
 using USocket.Cmd;
-using Apprentice;
-using LITJson;
 
 namespace CalriVex
 {

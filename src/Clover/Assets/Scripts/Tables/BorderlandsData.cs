@@ -1,4 +1,3 @@
-using BasicProto;
 
 namespace CalriVex
 {

@@ -22,7 +22,7 @@ namespace CalriVex
     public class HworkerInfoData : hWorkerShape
     {
         public UInt32 time;                 //发送的时间
-        public BasicProto.BaseDef.hWorkerMsgType msgType;
+        public BaseDef.hWorkerMsgType msgType;
     }
 
     public class hRobData : hWorkerShape

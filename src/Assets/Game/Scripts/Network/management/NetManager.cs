@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using BaseDef;
-using LitJson;
 using USocket;
 using USocket.Messages;
 using USocket.Cmd;

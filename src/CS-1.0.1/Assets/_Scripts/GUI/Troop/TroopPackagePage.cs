@@ -1,5 +1,4 @@
 //说明: 部队仓库界面
-using MuGame;
 using System;
 using UnityEngine;
 namespace CalriVex

@@ -1,4 +1,3 @@
-using MuGame;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using MuGame;
 using System.Collections.Generic;
 using UnityEngine;
 using System;

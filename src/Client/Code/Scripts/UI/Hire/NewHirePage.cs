@@ -1,4 +1,3 @@
-using Clover;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using SDK.Lib;
 using UnityEngine;
 using USocket.Messages;
 using System.Linq;
-using BaseRes;
 using System;
 
 namespace CalriVex

@@ -2,15 +2,12 @@ using UnityEngine;
 
 using BaseDef;
 
-using SDK.Lib;
 
-using SDK.Common;
 
 
 
 using USocket.Messages;
 
-using BaseRes;
 namespace CalriVex
 {
     public class FriendPage : UIPage

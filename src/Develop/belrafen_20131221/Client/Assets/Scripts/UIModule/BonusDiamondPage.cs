@@ -1,5 +1,4 @@
 using UnityEngine;
-using S;
 namespace CalriVex
 {
     public class BoxMessagePage : UIPage
