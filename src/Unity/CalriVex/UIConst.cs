@@ -87,6 +87,7 @@ namespace BaseDef
         BM_MYCARD,
         BM_RK,
         BM_RK_AN,
+        BM_NULL = BM_UNKNOWN,
 	}
 	public enum SKILL_EFFECT_TYPE
 	{
@@ -166,6 +167,7 @@ namespace BaseDef
 	{
 		SHAPE_TROOP=0,	
 		ALL_TROOP,		
+		MY_TROOPLIST = SHAPE_TROOP,
 	}
 	public enum TROOP_TYPE
 	{
@@ -201,6 +203,7 @@ namespace BaseDef
         FAT_HARM4INFANTRYD,
         FAT_HARM4MACHINED,
         FAT_HARM4TANKD,
+		TFT_NULL = FAT_UNKNOWN,
 	}
 	public enum EQUIP_TYPE
 	{
@@ -211,6 +214,7 @@ namespace BaseDef
 		ET_ATTACK,		
 		ET_DEFEND,		
 		ET_SUM,
+		MAX = ET_SUM,
 	}
 	public enum ATTRIBUTE_DATA_TYPE : byte
 	{
@@ -225,6 +229,7 @@ namespace BaseDef
 		GT_COMMANDER,	
 		GT_RELIEF,		
 		GT_SPECIAL,		
+		GUIDE_CAMPAIGN = GT_NORMAL,
 	}
 	public enum GOODS_TYPE
 	{
@@ -240,6 +245,8 @@ namespace BaseDef
 		GT_ARMY,			
 		GT_ATTR,
         GT_SUM,
+		GT_PLANE,
+		GT_TROOP = GT_ARMY,
 	}
 	public enum FRAG_TYPE
 	{
@@ -306,6 +313,7 @@ namespace BaseDef
         UNION_MARK,
         TLACTIVITY_MARK,
 		REMARK_ALL,
+		MAX_MARK = REMARK_ALL,
 	}
 	public enum OPERATE_GOODS
 	{
@@ -488,6 +496,7 @@ namespace CalriVex
         PT_TW = 0,
         PT_RK = 1,
         PT_RK_HW = 2,
+        PT_ROX = PT_TW,
     }
     public struct serverVipData
     {

@@ -6,6 +6,7 @@ using UnityEngine;
 
 public class TimeLimitActPage : UIPage
 {
+	public static class ack_type { public const byte ACTIVITY_FURYMARCH = 12; }
 	GameObject actNormal;
 	GameObject chargeReturnPage;
 

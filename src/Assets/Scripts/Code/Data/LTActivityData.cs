@@ -9,6 +9,7 @@ namespace CalriVex
 {
     public class ChargeDayReward
     {
+        public static class DayRewardState { public const ushort BEFORE = 0, NEXT = 1, NOT = 2, GOT = 3, MISS = 4; }
         public ushort day;
         public List<BaseDef.tagDropGoods> rewardList;
         public ushort state; //0 不可领取 1 已领取 2 可领取

@@ -262,6 +262,7 @@ namespace CalriVex
 
 	public class tagOnlineReward
 	{
+		public enum GotState { TAG_REWARD_CUONOT_GOT, TAG_REWARD_CAN_GET, TAG_REWARD_GOT }
 		public ushort olrID;
 		public byte gotState;
 		public ushort canGetTime;

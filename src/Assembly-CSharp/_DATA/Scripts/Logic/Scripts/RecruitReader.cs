@@ -188,7 +188,7 @@ namespace CalriVex
 
       if (stAdj.uBoxLvl > 0)
       {
-        tagVIPInfo vipInfo = Singleton<QuestManager>.GetInstance().FindVip((ushort)stAdj.uBoxLvl);
+        tagVIP vipInfo = Singleton<QuestManager>.GetInstance().FindVip((ushort)stAdj.uBoxLvl);
         if (vipInfo.bBuy < 2)
         {
           return false;

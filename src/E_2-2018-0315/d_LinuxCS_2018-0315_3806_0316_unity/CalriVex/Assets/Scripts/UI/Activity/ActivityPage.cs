@@ -2,6 +2,7 @@ namespace CalriVex
 {
     public class ActivityPage : UIPage
     {
+        public static class ack_type { public const byte ACTIVITY_PAGE_TREASURE = 6, ACTIVITY_PAGE_WORSHIP = 7; }
         private UnityEngine.GameObject rewardBtn;
         private UnityEngine.GameObject worshipPage;
         private UnityEngine.GameObject worshipHelp;
