@@ -50,6 +50,7 @@ namespace CalriVex
                                 MyCard_SDK_Plugin.GetInstance().ChangeRealm(realm_id.ToString(), "test server");
                                 if (num <= 1)//no role on list. Quest enter game directly
                                 {
+                                    Game.GetInstance().isOpening = (0 == num);
                                     getInstance().QuestEnterGame(realm_id, firstRoleId);
                                 }
                                 else//switch to RoleSelectPanel

@@ -545,6 +545,8 @@ namespace CalriVex
         CREATE,
         WAR3,
         HIRE,
+        NONE,
+        WIN,
     }
     [StructLayout(LayoutKind.Sequential, Pack = 4)]
     public struct tagPlayerProperty

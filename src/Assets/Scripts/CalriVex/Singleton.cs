@@ -16,3 +16,20 @@ public class MBSingleton<T> : MonoBehaviour where T : class, new()
         return instance;
     }
 }
+
+namespace CalriVex
+{
+    public class Singleton<T> where T : class, new()
+    {
+        static T instance = null;
+
+        public static T GetInstance()
+        {
+            if (instance == null)
+            {
+                instance = new T();
+            }
+            return instance;
+        }
+    }
+}

@@ -1132,7 +1132,7 @@ namespace CalriVex
         public AchieveData GetAchieveData(ref uint usedPoint)
         {
             AchieveData aData = null;
-            uint haveAchievePoint = global::Game.GetInstance().mainShape.dwAchievePoint;
+            uint haveAchievePoint = Game.GetInstance().mainShape.dwAchievePoint;
             byte aLevel = 0;
 
             foreach (var data in a_dicAch)
