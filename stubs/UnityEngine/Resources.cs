@@ -1,0 +1,277 @@
+// Stands in for Unity's asset loading: Resources, TextAsset, AssetBundle, WWW (no network) and Caching.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+    // Text assets come from <root>/<path>.txt; the art that is not here comes back as blank placeholders
+    public static class Resources
+    {
+        internal static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
+        private static string s_Root;
+        private static bool s_RootSet;
+
+        // CALRIVEX_RESOURCES if set, else the first Resources folder found walking up from the current
+        // directory, then from the program's directory
+        public static string root
+        {
+            get
+            {
+                if (!s_RootSet)
+                {
+                    s_Root = Environment.GetEnvironmentVariable("CALRIVEX_RESOURCES");
+                    if (string.IsNullOrEmpty(s_Root))
+                    {
+                        s_Root = FindUp(Directory.GetCurrentDirectory()) ?? FindUp(AppContext.BaseDirectory);
+                    }
+                    s_RootSet = true;
+                }
+                return s_Root;
+            }
+            set
+            {
+                s_Root = value;
+                s_RootSet = true;
+            }
+        }
+
+        private static string FindUp(string dir)
+        {
+            for (DirectoryInfo d = new DirectoryInfo(dir); d != null; d = d.Parent)
+            {
+                string candidate = Path.Combine(d.FullName, "Resources");
+                if (Directory.Exists(candidate))
+                {
+                    return candidate;
+                }
+            }
+            return null;
+        }
+
+        public static Object Load(string path)
+        {
+            return Load(path, null);
+        }
+
+        // A text file if there is one; else a placeholder whose kind is the type asked for, or without a type
+        // the game's Resources folders: Audio and Music hold clips, Texture textures, Data text (null when
+        // the file is missing, as Unity answers), the rest prefabs
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (systemTypeInstance == null || systemTypeInstance == typeof(TextAsset) || systemTypeInstance == typeof(Object))
+            {
+                string file = root == null ? null : Path.Combine(root, path + ".txt");
+                if (file != null && File.Exists(file))
+                {
+                    return new TextAsset(File.ReadAllBytes(file), NameOf(path));
+                }
+            }
+            Type type = systemTypeInstance ?? KindOf(path);
+            if (type == typeof(TextAsset))
+            {
+                return null;
+            }
+            string key = type.FullName + ":" + path;
+            Object asset;
+            if (!s_Cache.TryGetValue(key, out asset) || asset == null)
+            {
+                asset = Placeholder(NameOf(path), type);
+                s_Cache[key] = asset;
+            }
+            return asset;
+        }
+
+        private static Type KindOf(string path)
+        {
+            string top = path.Split('/')[0];
+            switch (top)
+            {
+                case "Audio":
+                case "Music":
+                    return typeof(AudioClip);
+                case "Texture":
+                    return typeof(Texture);
+                case "Data":
+                    return typeof(TextAsset);
+                default:
+                    return typeof(GameObject);
+            }
+        }
+
+        private static string NameOf(string path)
+        {
+            return path.Substring(path.LastIndexOf('/') + 1);
+        }
+
+        // A prefab (or a component of one) or a blank asset of that type
+        private static Object Placeholder(string name, Type type)
+        {
+            if (type == typeof(GameObject) || type == typeof(Object) || typeof(Component).IsAssignableFrom(type))
+            {
+                GameObject go = new GameObject(name);
+                go.m_Asset = true;
+                go.m_Placeholder = true;
+                return typeof(Component).IsAssignableFrom(type) ? (Object)go.GetComponent(type) : go;
+            }
+            Object blank = (Object)Activator.CreateInstance(type, true);
+            blank.name = name;
+            return blank;
+        }
+
+        public static void UnloadAsset(Object assetToUnload)
+        {
+            foreach (KeyValuePair<string, Object> kv in new List<KeyValuePair<string, Object>>(s_Cache))
+            {
+                if (ReferenceEquals(kv.Value, assetToUnload))
+                {
+                    s_Cache.Remove(kv.Key);
+                }
+            }
+        }
+    }
+
+    public class TextAsset : Object
+    {
+        private readonly byte[] m_Bytes;
+
+        internal TextAsset(byte[] bytes, string name)
+        {
+            m_Bytes = bytes;
+            this.name = name;
+        }
+
+        public string text
+        {
+            get { return Decode(m_Bytes); }
+        }
+
+        public byte[] bytes
+        {
+            get { return m_Bytes; }
+        }
+
+        // UTF-8, or what a byte order mark says
+        internal static string Decode(byte[] bytes)
+        {
+            using (StreamReader reader = new StreamReader(new MemoryStream(bytes), Encoding.UTF8, true))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+    }
+
+    // A downloaded bundle: its main asset is the file's text; what it holds is looked up in Resources
+    public class AssetBundle : Object
+    {
+        private readonly TextAsset m_MainAsset;
+
+        internal AssetBundle(TextAsset mainAsset)
+        {
+            m_MainAsset = mainAsset;
+        }
+
+        public Object mainAsset
+        {
+            get { return m_MainAsset; }
+        }
+
+        public Object Load(string name)
+        {
+            return Resources.Load(name);
+        }
+
+        public Object Load(string name, Type type)
+        {
+            return Resources.Load(name, type);
+        }
+    }
+
+    // Reads file:// URLs; there is no network, so any other URL ends with an error
+    public class WWW : IDisposable
+    {
+        private readonly byte[] m_Bytes;
+        private readonly string m_Error;
+        private readonly string m_Url;
+
+        public WWW(string url)
+        {
+            m_Url = url;
+            string path = url.Split('?')[0];
+            if (path.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+            {
+                path = path.Substring(7);
+                while (path.StartsWith("//"))
+                {
+                    path = path.Substring(1);
+                }
+                if (path.Length > 2 && path[0] == '/' && path[2] == ':')
+                {
+                    path = path.Substring(1);
+                }
+                if (File.Exists(path))
+                {
+                    m_Bytes = File.ReadAllBytes(path);
+                }
+                else
+                {
+                    m_Error = "Couldn't open file " + path;
+                }
+            }
+            else
+            {
+                m_Error = "Could not resolve host: " + (Uri.IsWellFormedUriString(path, UriKind.Absolute) ? new Uri(path).Host : path);
+            }
+        }
+
+        public static WWW LoadFromCacheOrDownload(string url, int version, uint crc = 0)
+        {
+            WWW www = new WWW(url);
+            if (www.m_Error == null)
+            {
+                Caching.s_Cached.Add(url + "#" + version);
+            }
+            return www;
+        }
+
+        public bool isDone
+        {
+            get { return true; }
+        }
+
+        public float progress
+        {
+            get { return 1f; }
+        }
+
+        public string error
+        {
+            get { return m_Error; }
+        }
+
+        public string text
+        {
+            get { return m_Bytes == null ? "" : TextAsset.Decode(m_Bytes); }
+        }
+
+        public AssetBundle assetBundle
+        {
+            get { return m_Bytes == null ? null : new AssetBundle(new TextAsset(m_Bytes, Path.GetFileNameWithoutExtension(m_Url.Split('?')[0]))); }
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public static class Caching
+    {
+        internal static readonly HashSet<string> s_Cached = new HashSet<string>();
+
+        public static bool IsVersionCached(string url, int version)
+        {
+            return s_Cached.Contains(url + "#" + version);
+        }
+    }
+}
