@@ -235,7 +235,7 @@ namespace CalriVex
 			if( deltaTime >= 2.0f )
 				deltaTime = 1.0f;
 
-			if( battle.ePauseType != Battlefield.PAUSE_TYPE.PAUSE_NONE )
+			if( battle.ePauseType != BattlePauseType.BPT_UNKOWN )
 				deltaTime = 0.0f;
 
             if (bFixTarget)

@@ -250,7 +250,7 @@ namespace CalriVex
 
             GT4.GetInstance().wCurrentSelect =  nStar;
             GT4.GetInstance().cLastResult = -1;
-            Battlefield rootBattle = Singleton<Battlefield>.GetInstance();
+            Battlefield rootBattle = Battlefield.GetInstance();
             rootBattle.SetSceneID(Singleton<SceneManager>.GetInstance().GetRandomBattleScene());
             rootBattle.SetDungeonID(-1);
             rootBattle.pktype = Battlefield.PK_TYPE.PK_GATE;
