@@ -765,6 +765,13 @@ namespace CalriVex
             message.Add(strName);
             socket.Send(message);
         }
+        //请求和玩家私聊，回复对方是否在线
+        public void SendAddChat(string strName)
+        {
+            UMessage message = new UMessage((uint)USocket.Cmd.Command.MSG_C2S_OTHER_ADD_CHAT);
+            message.Add(strName);
+            socket.Send(message);
+        }
 
         //查询今日购买体力信息
         public void QuestData4BuyStrength()

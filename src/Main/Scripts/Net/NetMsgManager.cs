@@ -855,5 +855,29 @@ namespace CalriVex
             msg.Add(benefitID);
             socket.Send(msg);
         }
+
+        //阵法激活
+        public void SendArmyformActivate(ushort wFormID)
+        {
+            UMessage msg = new UMessage((uint)USocket.Cmd.Command.MSG_C2S_ARMY_FORM_ACTIVATE);
+            msg.Add(wFormID);
+            socket.Send(msg);
+        }
+
+        //阵法提升
+        public void SendArmyformLevelUp(ushort wFormID)
+        {
+            UMessage msg = new UMessage((uint)USocket.Cmd.Command.MSG_C2S_ARMY_FORM_LEVEL_UP);
+            msg.Add(wFormID);
+            socket.Send(msg);
+        }
+
+        //阵法重置
+        public void SendArmyformReset(ushort wFormID)
+        {
+            UMessage msg = new UMessage((uint)USocket.Cmd.Command.MSG_C2S_ARMY_FORM_RESET);
+            msg.Add(wFormID);
+            socket.Send(msg);
+        }
     }
 }
