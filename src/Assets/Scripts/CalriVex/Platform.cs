@@ -103,7 +103,7 @@ namespace CalriVex
             }
         }
 
-        public void CallNativeAPI(string method, object[] args = null)
+        public void CallNativeAPI(string method, params object[] args)
         {
             try
             {
