@@ -130,17 +130,7 @@ namespace CalriVex
         {
             for (int i = 0; i < list.Count; i++)
             {
-                GameObject line = null;
-                if (i < chatGrid.transform.childCount)
-                {
-                    line = chatGrid.transform.GetChild(i).gameObject;
-                    line.SetActive(true);
-                }
-                else
-                {
-                    line = ResourcesManager.GetInstance().Load("UI/Chat/ChatLine") as GameObject;
-                    line = NGUITools.AddChild(chatGrid.gameObject, line);
-                }
+                GameObject line = GetLine(chatGrid, i, "UI/Chat/ChatLine");
                 line.name = i.ToString();
 
                 GameObject name = line.transform.Find("Name").gameObject;
@@ -161,17 +151,7 @@ namespace CalriVex
             int i = 0;
             foreach (string name in Game.GetInstance().privateChatMap.Keys)
             {
-                GameObject line = null;
-                if (i < pmGrid.transform.childCount)
-                {
-                    line = pmGrid.transform.GetChild(i).gameObject;
-                    line.SetActive(true);
-                }
-                else
-                {
-                    line = ResourcesManager.GetInstance().Load("UI/Chat/PMLine") as GameObject;
-                    line = NGUITools.AddChild(pmGrid.gameObject, line);
-                }
+                GameObject line = GetLine(pmGrid, i, "UI/Chat/PMLine");
                 line.name = name;
                 line.transform.Find("Name").GetComponent<UILabel>().text = name;
                 line.transform.Find("Selected").gameObject.SetActive(name == strPrivate);
@@ -183,6 +163,18 @@ namespace CalriVex
                 pmGrid.transform.GetChild(i).gameObject.SetActive(false);
             }
             pmGrid.repositionNow = true;
+        }
+
+        //第i行，没有则从预制体添加
+        private GameObject GetLine(UIGrid grid, int i, string path)
+        {
+            if (i < grid.transform.childCount)
+            {
+                GameObject line = grid.transform.GetChild(i).gameObject;
+                line.SetActive(true);
+                return line;
+            }
+            return NGUITools.AddChild(grid.gameObject, ResourcesManager.GetInstance().Load(path) as GameObject);
         }
 
         //点选的玩家信息到了才显示
