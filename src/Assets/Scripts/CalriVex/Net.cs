@@ -338,7 +338,7 @@ namespace CalriVex
                 {
                     tagSkillResult skillResult = Battlefield.GetInstance().detailList[i];
                     uMessage.Add(skillResult.atkID);
-                    uMessage.Add<ushort>(skillResult.skillID);
+                    uMessage.Add<ushort>((ushort)skillResult.skillID);
                     ushort subSkillCount = (ushort)skillResult.subSkillInfoList.Count;
                     uMessage.Add<ushort>(subSkillCount);
                     for (int j = 0; j < (int)subSkillCount; j++)
@@ -458,7 +458,7 @@ namespace CalriVex
                 for (ushort rank = 1; rank <= rankCount; rank += 1)
                 {
                     BaseDef.tagRankInfo tagRankInfo = new BaseDef.tagRankInfo();
-                    tagRankInfo.nRank = (int)rank;
+                    tagRankInfo.nRank = rank;
                     tagRankInfo.guid = msg.ReadGuid();
                     tagRankInfo.strPlayerName = msg.ReadString();
                     tagRankInfo.wMilitaryRank = msg.ReaduShort();

@@ -24,7 +24,7 @@ namespace CalriVex
                     ConscriptionData conscription = Singleton<RecruitReader>.GetInstance().conscription;
                     conscription.isQuestConscription = true;
 
-                    conscription.leftTime4B = (int)msg.ReadShort();
+                    conscription.leftTime4B = msg.ReadShort();
                     conscription.nextFreeTime4B = CloverUtils.CPlusTime2CSharp(msg.ReadUInt());          //下一次免费时间
                     conscription.nextFreeTime4C = CloverUtils.CPlusTime2CSharp(msg.ReadUInt());          //下一次免费时间
 

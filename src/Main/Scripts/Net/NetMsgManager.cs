@@ -242,7 +242,7 @@ namespace CalriVex
         // 移动形状(主角)
         public void SendMoveTo(float x, float z)
         {
-            UMessage msg = new UMessage((ushort)(USocket.Cmd.Command.MSG_C2S_SHAPE_MOVE));
+            UMessage msg = new UMessage((uint)(USocket.Cmd.Command.MSG_C2S_SHAPE_MOVE));
             msg.Add(x);
             msg.Add(z);
             socket.Send(msg);
@@ -250,13 +250,13 @@ namespace CalriVex
 
         public void SendActiveMilitary()
         {
-            UMessage msg = new UMessage((ushort)(USocket.Cmd.Command.MSG_C2S_SHAPE_CHANGEMILITARYRANK));
+            UMessage msg = new UMessage((uint)(USocket.Cmd.Command.MSG_C2S_SHAPE_CHANGEMILITARYRANK));
                 socket.Send(msg);
         }
 
         public void ChangeVipShowState()
         {
-            UMessage msg = new UMessage((ushort)(USocket.Cmd.Command.MSG_C2S_SHAPE_SHOWVIP));
+            UMessage msg = new UMessage((uint)(USocket.Cmd.Command.MSG_C2S_SHAPE_SHOWVIP));
             socket.Send(msg);
         }
 
@@ -801,7 +801,7 @@ namespace CalriVex
         //出战发送
         public void SendTroopFightMsg(Guid guid, bool bFight, Guid replaceID)
         {
-            UMessage msg = new UMessage((ushort)(USocket.Cmd.Command.MSG_C2S_ARMY_FIGHT_STATE));
+            UMessage msg = new UMessage((uint)(USocket.Cmd.Command.MSG_C2S_ARMY_FIGHT_STATE));
             msg.Add(guid);
             byte fight = bFight ? (byte)1 : (byte)0;
             msg.Add(fight);
@@ -812,7 +812,7 @@ namespace CalriVex
         //装备请求全强化
         public void SendTroopEquiptUpdateAllMsg(Guid troopID, Guid goodsID)
         {
-            UMessage msg = new UMessage((ushort)(USocket.Cmd.Command.MSG_C2S_ARMY_EQUIP_UPDATEALL));
+            UMessage msg = new UMessage((uint)(USocket.Cmd.Command.MSG_C2S_ARMY_EQUIP_UPDATEALL));
             msg.Add(troopID);
             msg.Add(goodsID);
             socket.Send(msg);
@@ -821,7 +821,7 @@ namespace CalriVex
         //装备强化
         public void SendTroopEquiptUpdateMsg(Guid troopID, Guid goodsID)
         {
-            UMessage msg = new UMessage((ushort)(USocket.Cmd.Command.MSG_C2S_ARMY_EQUIP_UPDATE));
+            UMessage msg = new UMessage((uint)(USocket.Cmd.Command.MSG_C2S_ARMY_EQUIP_UPDATE));
             msg.Add(troopID);
             msg.Add(goodsID);
             socket.Send(msg);
@@ -840,7 +840,7 @@ namespace CalriVex
                 byOption = (byte)BaseDef.ARMY_EQUIP_OPERATOR.AEO_UNMOUNT;
             }
 
-            UMessage msg = new UMessage((ushort)(USocket.Cmd.Command.MSG_C2S_ARMY_EQUIP_OPERATOR));
+            UMessage msg = new UMessage((uint)(USocket.Cmd.Command.MSG_C2S_ARMY_EQUIP_OPERATOR));
             msg.Add(troopID);
             msg.Add(goodsID);
             msg.Add(byOption);
@@ -850,7 +850,7 @@ namespace CalriVex
         // 从部队获取经验请求 
         public void QuestTroopInherit(Guid troopID, Guid benefitID)
         {
-            UMessage msg = new UMessage((ushort)(USocket.Cmd.Command.MSG_C2S_ARMY_QUEST_INHERIT));
+            UMessage msg = new UMessage((uint)(USocket.Cmd.Command.MSG_C2S_ARMY_QUEST_INHERIT));
             msg.Add(troopID);
             msg.Add(benefitID);
             socket.Send(msg);

@@ -17,7 +17,7 @@ namespace CalriVex
         private string strGSIP;
         private int nGSPort;
         private int nSingCode;
-        private UnitySocket socket;
+        private UnitySocket socket = new UnitySocket();
         private bool bConnect;
         public bool bNetState;
         private bool bMsgOpen;

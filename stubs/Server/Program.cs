@@ -1,0 +1,176 @@
+// Stand-in for the game's login/game server: answers each client message from a replies file.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using USocket.Cmd;
+using USocket.Messages;
+using USocket.Protocols;
+
+namespace CalriVex.Server
+{
+    // One message to send back: its command and its bytes on the wire.
+    class Reply
+    {
+        public Command cmd;
+        public byte[] bytes;
+    }
+
+    class Program
+    {
+        // usage: Server [port] [replies file]
+        static void Main(string[] args)
+        {
+            int port = args.Length > 0 ? int.Parse(args[0]) : 7100;
+            string path = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "replies.txt");
+            Dictionary<Command, List<Reply>> replies = LoadReplies(path);
+            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            Console.WriteLine("listening on 127.0.0.1:" + port + ", replies from " + path);
+            UMessageWireProtocolFactory factory = new UMessageWireProtocolFactory();
+            while (true)
+            {
+                Socket client = listener.AcceptSocket();
+                new Thread(() => Serve(client, factory.CreateWireProtocol(), replies)).Start();
+            }
+        }
+
+        // Answers one connection until the client closes it.
+        static void Serve(Socket client, IScsWireProtocol protocol, Dictionary<Command, List<Reply>> replies)
+        {
+            byte[] buffer = new byte[8192];
+            try
+            {
+                int count;
+                while ((count = client.Receive(buffer)) > 0)
+                {
+                    foreach (IScsMessage msg in protocol.CreateMessages(buffer[..count]))
+                    {
+                        Command cmd = (Command)msg.MsgID;
+                        Console.WriteLine("recv " + cmd + " (" + msg.MsgLength + " bytes)");
+                        if (!replies.TryGetValue(cmd, out List<Reply> list))
+                            continue;
+                        foreach (Reply reply in list)
+                        {
+                            client.Send(reply.bytes);
+                            Console.WriteLine("send " + reply.cmd + " (" + reply.bytes.Length + " bytes)");
+                        }
+                    }
+                }
+            }
+            catch (SocketException)
+            {
+            }
+            client.Close();
+        }
+
+        // Replies file: "[CLIENT_COMMAND]" starts the replies to that client message; a line starting with a
+        // command name starts a reply, followed by "type value" pairs; an indented line continues the reply.
+        // Types: u8 i8 u16 i16 u32 i32 f32 str guid. "#" starts a comment; a str value with spaces is quoted.
+        static Dictionary<Command, List<Reply>> LoadReplies(string path)
+        {
+            Dictionary<Command, List<Reply>> replies = new Dictionary<Command, List<Reply>>();
+            List<Reply> list = null;
+            List<string> tokens = null;
+            UMessageWireProtocol protocol = new UMessageWireProtocol();
+            int lineNo = 0;
+            foreach (string line in File.ReadLines(path))
+            {
+                lineNo++;
+                List<string> words = Split(line);
+                if (words.Count == 0)
+                    continue;
+                if (char.IsWhiteSpace(line[0]))
+                {
+                    if (tokens == null)
+                        throw new FormatException(path + ":" + lineNo + ": values outside a reply");
+                    tokens.AddRange(words);
+                    continue;
+                }
+                if (tokens != null)
+                    list.Add(Build(tokens, protocol));
+                tokens = null;
+                if (words[0].StartsWith("["))
+                {
+                    Command key = Enum.Parse<Command>(words[0].Trim('[', ']'));
+                    if (!replies.TryGetValue(key, out list))
+                        replies[key] = list = new List<Reply>();
+                }
+                else if (list == null)
+                {
+                    throw new FormatException(path + ":" + lineNo + ": reply before any [COMMAND]");
+                }
+                else
+                {
+                    tokens = words;
+                }
+            }
+            if (tokens != null)
+                list.Add(Build(tokens, protocol));
+            return replies;
+        }
+
+        static Reply Build(List<string> tokens, UMessageWireProtocol protocol)
+        {
+            Reply reply = new Reply();
+            reply.cmd = Enum.Parse<Command>(tokens[0]);
+            UMessage msg = new UMessage((uint)reply.cmd);
+            if (tokens.Count % 2 == 0)
+                throw new FormatException(reply.cmd + ": a type without its value");
+            for (int i = 1; i < tokens.Count; i += 2)
+            {
+                string value = tokens[i + 1];
+                switch (tokens[i])
+                {
+                    case "u8": msg.Add(byte.Parse(value)); break;
+                    case "i8": msg.Add(sbyte.Parse(value)); break;
+                    case "u16": msg.Add(ushort.Parse(value)); break;
+                    case "i16": msg.Add(short.Parse(value)); break;
+                    case "u32": msg.Add(uint.Parse(value)); break;
+                    case "i32": msg.Add(int.Parse(value)); break;
+                    case "f32": msg.Add(float.Parse(value, CultureInfo.InvariantCulture)); break;
+                    case "str": msg.Add(value); break;
+                    case "guid": msg.Add(Guid.Parse(value)); break;
+                    default: throw new FormatException(reply.cmd + ": unknown type " + tokens[i]);
+                }
+            }
+            reply.bytes = protocol.GetBytes(msg);
+            return reply;
+        }
+
+        // Words of a line up to a "#" comment; "..." keeps spaces in one word.
+        static List<string> Split(string line)
+        {
+            List<string> words = new List<string>();
+            int i = 0;
+            while (i < line.Length)
+            {
+                if (char.IsWhiteSpace(line[i]))
+                {
+                    i++;
+                }
+                else if (line[i] == '#')
+                {
+                    break;
+                }
+                else if (line[i] == '"')
+                {
+                    int end = line.IndexOf('"', i + 1);
+                    words.Add(line.Substring(i + 1, end - i - 1));
+                    i = end + 1;
+                }
+                else
+                {
+                    int start = i;
+                    while (i < line.Length && !char.IsWhiteSpace(line[i]))
+                        i++;
+                    words.Add(line.Substring(start, i - start));
+                }
+            }
+            return words;
+        }
+    }
+}
