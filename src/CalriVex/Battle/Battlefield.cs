@@ -118,13 +118,18 @@ namespace CalriVex
             OpenEmbattlePage();
         }
 
+        void CloseEmbattlePage()
+        {
+            GameObject card = CloverUtils.GetUIObjByName("BattleCardUI");
+            if (card)
+            {
+                card.GetComponent<DragCardsOn3D>().DestroyPage();
+            }
+        }
+
         void OpenEmbattlePage()
         {
-            GameObject old = CloverUtils.GetUIObjByName("BattleCardUI");
-            if (old)
-            {
-                old.GetComponent<DragCardsOn3D>().DestroyPage();
-            }
+            CloseEmbattlePage();
             DragCardsOn3D page = UIFactory.Creator<DragCardsOn3D>("UI/Embattle/", "BattleCardUI", true, true, false);
             GameObject from = null;
             switch (pktype)
@@ -228,6 +233,7 @@ namespace CalriVex
         {
             bReady = false;
             bInScene = true;
+            CloseEmbattlePage();
             isWin = false;
             nResultFlag = 0;
             fXp = GlobalConfig.GetInstance().dwXPInit;
@@ -240,10 +246,7 @@ namespace CalriVex
             EffectManager.GetInstance().isEnable = true;
 
             sceneCamera = Camera.main;
-            if (sceneCamera)
-            {
-                cameraController = sceneCamera.GetComponent<CameraController>();
-            }
+            cameraController = sceneCamera ? sceneCamera.GetComponent<CameraController>() : null;
 
             int nSkillID = Game.GetInstance().mainShape.beyonetta.GetSkill();
             skillData = nSkillID != 0 ? SkillReader.GetInstance().GetSkillData(nSkillID) : null;
@@ -526,6 +529,7 @@ namespace CalriVex
             init = false;
             bReady = false;
             fCNMDDelyTime = 0;
+            CloseEmbattlePage();
             foreach (Troop troop in AllTroops())
             {
                 if (bInScene && !troop.IsDied())
@@ -557,8 +561,9 @@ namespace CalriVex
                 resultPage = UIFactory.Creator<BattleResultPage>("UI/Battle/", "BattleResultPage", true, true, false);
                 resultPage.gameObject.SetActive(false);
             }
-            else if (isWin && pktype != PK_TYPE.PK_PVP && pktype != PK_TYPE.PK_GATE)
+            else if (isWin && pktype != PK_TYPE.PK_NULL && pktype != PK_TYPE.PK_PVP && pktype != PK_TYPE.PK_GATE)
             {
+                // 没有结算界面的战斗, 稍后回城
                 Invoke("Return2City", fEndDely);
             }
         }
