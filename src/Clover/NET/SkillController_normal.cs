@@ -111,7 +111,7 @@ namespace CalriVex
         {
             if (!commanderSkill)
             {
-                if (isPlaying||troop.GetFormation().transforming||battle.ePauseType!=BaseDef.BattlePauseType.BPT_NOPAUSE)
+                if (isPlaying||troop.GetFormation().transforming||battle.ePauseType!=BattlePauseType.BPT_UNKOWN)
                 {
                     return false;
                 }
