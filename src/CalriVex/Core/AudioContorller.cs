@@ -21,7 +21,9 @@ namespace CalriVex
         {
             if (clip != null)
             {
-                audio.PlayOneShot(clip, NGUITools.soundVolume);
+                audio.clip = clip;
+                audio.volume = NGUITools.soundVolume;
+                audio.Play();
             }
         }
     }

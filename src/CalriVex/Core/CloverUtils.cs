@@ -394,7 +394,7 @@ namespace CalriVex
         public static Vector3 ClampToTerrain(Vector3 pos)
         {
             RaycastHit hit;
-            if (Physics.Raycast(new Vector3(pos.x, pos.y + 100, pos.z), Vector3.down, out hit))
+            if (Physics.Raycast(new Ray(pos + Vector3.up * 100, -Vector3.up), out hit, 200, 1 << LayerMask.NameToLayer("Terrain")))
             {
                 pos.y = hit.point.y;
             }
