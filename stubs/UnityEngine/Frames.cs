@@ -27,21 +27,15 @@ namespace UnityEngine
             public float repeat;
         }
 
-        // One frame: FixedUpdate at 50 Hz, Start, Update, invokes, coroutines, LateUpdate, then the end-of-frame destroys
+        // One frame: Start, FixedUpdate at 50 Hz, Update, invokes, coroutines, LateUpdate, then the end-of-frame destroys
         public static void Step(float deltaTime)
         {
             s_Time += deltaTime;
             Time.time = (float)s_Time;
             Time.realtimeSinceStartup = (float)s_Time;
             Time.frameCount++;
-            MonoBehaviour[] list = s_Behaviours.ToArray();
-            Time.deltaTime = FixedDeltaTime;
-            while (s_FixedTime + FixedDeltaTime <= s_Time + 1e-6)
-            {
-                s_FixedTime += FixedDeltaTime;
-                RunLife(list, MonoBehaviour.FixedUpdateIndex);
-            }
             Time.deltaTime = deltaTime;
+            MonoBehaviour[] list = s_Behaviours.ToArray();
             foreach (MonoBehaviour mb in list)
             {
                 if (!mb.m_Started && Runs(mb))
@@ -50,6 +44,13 @@ namespace UnityEngine
                     mb.CallLife(MonoBehaviour.StartIndex);
                 }
             }
+            Time.deltaTime = FixedDeltaTime;
+            while (s_FixedTime + FixedDeltaTime <= s_Time + 1e-6)
+            {
+                s_FixedTime += FixedDeltaTime;
+                RunLife(list, MonoBehaviour.FixedUpdateIndex);
+            }
+            Time.deltaTime = deltaTime;
             RunLife(list, MonoBehaviour.UpdateIndex);
             RunInvokes();
             foreach (Coroutine c in s_Coroutines.ToArray())
@@ -177,7 +178,7 @@ namespace UnityEngine
                     s_Invokes.Remove(i);
                 }
                 MethodInfo m = FindMethod(i.owner.GetType(), i.method, false);
-                if (m == null || m.GetParameters().Length != 0)
+                if (m == null)
                 {
                     Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
                     continue;
@@ -186,8 +187,8 @@ namespace UnityEngine
             }
         }
 
-        // The named method of a MonoBehaviour type, private or public, declared by it or a base class
-        // (one taking an argument when hasArg and there is one)
+        // The named method of a MonoBehaviour type, private or public, declared by it or a base class:
+        // the one taking an argument when hasArg and there is one, else the one taking none
         internal static MethodInfo FindMethod(Type type, string name, bool hasArg)
         {
             MethodInfo[] found;

@@ -111,10 +111,10 @@ namespace UnityEngine
             get { return RuntimePlatform.WindowsPlayer; }
         }
 
-        // The folder that holds the Resources folder, as the editor's Assets folder does
+        // The folder that holds the Resources folder, as the editor's Assets folder does (else the current one)
         public static string dataPath
         {
-            get { return Path.GetDirectoryName(Path.GetFullPath(Resources.root ?? ".").TrimEnd('/', '\\')); }
+            get { return Resources.root == null ? Directory.GetCurrentDirectory() : Path.GetDirectoryName(Path.GetFullPath(Resources.root).TrimEnd('/', '\\')); }
         }
 
         public static string streamingAssetsPath

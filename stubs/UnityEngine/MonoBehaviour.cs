@@ -27,10 +27,6 @@ namespace UnityEngine
                     for (int i = 0; i < methods.Length; i++)
                     {
                         methods[i] = Frames.FindMethod(GetType(), s_LifeNames[i], false);
-                        if (methods[i] != null && methods[i].GetParameters().Length != 0)
-                        {
-                            methods[i] = null;
-                        }
                     }
                     s_LifeMethods[GetType()] = methods;
                 }

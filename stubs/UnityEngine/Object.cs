@@ -118,7 +118,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized || !IsSerializedType(f.FieldType))
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !IsSerializedType(f.FieldType))
                     {
                         continue;
                     }
@@ -144,7 +144,7 @@ namespace UnityEngine
             {
                 return true;
             }
-            return t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !t.IsGenericType && t.Namespace != null && !t.Namespace.StartsWith("System");
+            return t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !t.IsGenericType && (t.Namespace == null || !t.Namespace.StartsWith("System"));
         }
 
         private static object Remap(object value, Dictionary<Object, Object> map)
