@@ -554,6 +554,8 @@ namespace CalriVex
         CREATE,
         WAR3,
         HIRE,
+        NONE,
+        WIN,
     }
     [StructLayout(LayoutKind.Sequential, Pack = 4)]
     public struct tagPlayerProperty
