@@ -66,10 +66,10 @@ namespace BaseDef
         DSS_NOT_SIGN,
     }
 
-    // 战斗失败返回主城(同 ChangeRgn(2))
-    public static class ENUM_PUBLIC_TIP
+    // 战斗中途退出, 回主城
+    public enum ENUM_PUBLIC_TIP
     {
-        public const int PUBLIC_TIP_BATTLEFAILD = 2;
+        PUBLIC_TIP_BATTLEFAILD,
     }
 
     // 物品所在的背包: 1 普通背包 2 装备栏(MSG_S2C_GOODS_OPERATE 的 bType)
@@ -101,10 +101,10 @@ namespace BaseDef
         public const byte TYPE_ONLINE = 6;
     }
 
-    // 区域
-    public static class RGN_KIND
+    // 区域号(Data/Scene): 军团区域
+    public enum RGN_KIND
     {
-        public const int RGN_UNION = 3;
+        RGN_UNION = 3,
     }
 
     // 字符串表的分类(取字符串调用未占用的分类号)

@@ -9,7 +9,6 @@ namespace CalriVex
     // 主角: 登录时由 NetManager 的各解码消息填充, 各界面读取
     public class MainPlayer : Player
     {
-        private const float fPenniesHeight = 10.0f;         // 空投医疗箱的下落高度
         private const float fPenniesFallTime = 3.0f;        // 空投医疗箱的下落时间
 
         // 物品
@@ -801,18 +800,18 @@ namespace CalriVex
             return lastLoginTime.ToString("yyyy-MM-dd HH:mm");
         }
 
-        // 好友问安: 空投医疗箱落到主角身旁, 返回下落时间
+        // 好友问安: 空投医疗箱带着降落伞落到主角身旁, 返回下落时间(落地后由 NetManager.Penniesland 收起降落伞)
         public float Pennies(string strName, byte bType)
         {
             if (penniesObj == null)
             {
                 penniesObj = GameObject.Instantiate(ResourcesManager.GetInstance().Load("Model/C_jiangluoyiliaoxiang")) as GameObject;
             }
-            Vector3 pos = obj.transform.position - obj.transform.forward;
-            penniesObj.transform.position = pos + Vector3.up * fPenniesHeight;
-            penniesObj.transform.Find("C_jiangluoyiliaoxiang/C_jiangluyiliaoxiang").gameObject.SetActive(true);
+            penniesObj.transform.position = obj.transform.position - obj.transform.forward;
+            Transform box = penniesObj.transform.Find("C_jiangluoyiliaoxiang");
+            box.Find("C_jiangluyiliaoxiang").gameObject.SetActive(true);
+            box.animation.Play("fall");
             penniesObj.GetComponent<BoxCollider>().enabled = false;
-            TweenPosition.Begin(penniesObj, fPenniesFallTime, pos);
             return fPenniesFallTime;
         }
 
