@@ -144,7 +144,8 @@ namespace CalriVex
             return true;
         }
 
-        private static Transform FindChild(Transform tr, string strName)
+        // tr下面（任意层）名为strName的节点
+        public static Transform FindChild(Transform tr, string strName)
         {
             for (int i = 0; i < tr.childCount; ++i)
             {

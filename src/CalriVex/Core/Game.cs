@@ -51,6 +51,7 @@ namespace CalriVex
         private GameObject curScene;        // 当前区域的场景
         private GameObject subScene;        // 主城里打开的场景（通天塔、领地...）
         private bool bOpeningCG;
+        private LoadingPage loadingPage;
 
         private PMDBuffer pmdBuffer;
         private List<BaseDef.TipsData> tipsList;    // 等待显示的提示
@@ -281,12 +282,22 @@ namespace CalriVex
         public void ChangeRgn(int nRgnID, int nEnterPos = 0)
         {
             eState = GameState.LOADING;
+            if (loadingPage == null)
+            {
+                loadingPage = UIFactory.Creator<LoadingPage>("UI/", "LoadingPage");
+            }
             StartCoroutine(EnterRgn(nRgnID, nEnterPos));
         }
 
         private IEnumerator EnterRgn(int nRgnID, int nEnterPos)
         {
             yield return null;
+
+            if (loadingPage != null)
+            {
+                Destroy(loadingPage.gameObject);
+                loadingPage = null;
+            }
 
             SceneData sd = Singleton<SceneManager>.GetInstance().GetScene(nRgnID);
             Destroy(subScene);
@@ -361,10 +372,10 @@ namespace CalriVex
                 UIFactory.cActivityPage = 2;
                 strFlag = "HuoDong";
             }
-            GameObject btn = GameObject.Find(strFlag);
+            Transform btn = CloverUtils.FindChild(mainUI.transform, strFlag);
             if (btn != null)
             {
-                btn.SendMessage("OnClick");
+                btn.gameObject.SendMessage("OnClick");
             }
         }
 

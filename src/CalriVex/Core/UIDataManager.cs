@@ -37,7 +37,7 @@ namespace CalriVex
             {
                 return go;
             }
-            Transform tr = FindChild(root.transform, strName);
+            Transform tr = CloverUtils.FindChild(root.transform, strName);
             if (tr == null)
             {
                 tr = root.transform.Find(strName);
@@ -48,24 +48,6 @@ namespace CalriVex
             }
             dicUIObj[strName] = tr.gameObject;
             return tr.gameObject;
-        }
-
-        private Transform FindChild(Transform tr, string strName)
-        {
-            for (int i = 0; i < tr.childCount; ++i)
-            {
-                Transform child = tr.GetChild(i);
-                if (child.name == strName)
-                {
-                    return child;
-                }
-                Transform found = FindChild(child, strName);
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return null;
         }
 
         public T GetUIElem<T>(string strName) where T : Component
