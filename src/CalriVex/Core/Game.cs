@@ -91,6 +91,10 @@ namespace CalriVex
             Singleton<GlobalConfig>.GetInstance().LoadServerList();
             Singleton<DataReader>.GetInstance().Load();
             Singleton<GoodsReader>.GetInstance().Load();
+            Singleton<GoodsStrengthenDataReader>.GetInstance().Load();
+            Singleton<LevelupDataReader>.GetInstance().Load();
+            Singleton<DebrisDataReader>.GetInstance().Load();
+            Singleton<QNMLGB>.GetInstance().Load();
             Singleton<ArmyDataReader>.GetInstance().Load();
             Singleton<ArmyDataReader>.GetInstance().LoadArmyFormData();
             Singleton<TroopDataReader>.GetInstance().Load();
