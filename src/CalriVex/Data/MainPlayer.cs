@@ -93,9 +93,7 @@ namespace CalriVex
                 uint dwID = msg.ReadUInt();
                 dicRes[dwID] = msg.ReadUInt();
             }
-            m_mapPackage.Clear();
             Game.GetInstance().DecodeGoodsData(msg, m_mapPackage);
-            m_mapEquip.Clear();
             Game.GetInstance().DecodeGoodsData(msg, m_mapEquip);
         }
 
