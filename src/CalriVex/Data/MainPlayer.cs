@@ -588,6 +588,10 @@ namespace CalriVex
 
         public void DelQuest(int nQuestID)
         {
+            if (stMainQuest.nQuestID == nQuestID)
+            {
+                stMainQuest = new tagQuest();
+            }
             mapQuest.Remove(nQuestID);
         }
 
