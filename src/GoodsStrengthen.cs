@@ -68,6 +68,69 @@ namespace CalriVex
 			
 			UIEventListener.Get( goodsDetail.transform.Find("Collider4GoodsDetail").gameObject ).onClick = OnClick;
 		}
+		// 显示要强化的物品: 等级, 属性, 强化到下一级的消耗; bResult 为服务器返回强化结果时, 播放等级或属性提升的特效
+		public void UpdatePage( tagGoods goods, bool bEquip = false, System.Guid owner = default(System.Guid), bool bResult = false )
+		{
+			isEquip = bEquip;
+			ownerGuid = owner;
+			goodsGuid = goods.guid;
+			int grade = (int)goods.goods.GetAttrEx( BaseDef.GOODS_ADDON_PROPERTIES.GAP_QUALITY ).lValue1;
+			int et = (int)goods.goods.GetAttrEx( BaseDef.GOODS_ADDON_PROPERTIES.GAP_EQUIPTYPE ).lValue1;
+			int nLevel = (int)goods.goods.GetAttrEx( BaseDef.GOODS_ADDON_PROPERTIES.GAP_LEVEL ).lValue1;
+			if( bResult )
+			{
+				bool bLevelUp = nLevel > preLevel;
+				GameObject fx = bLevelUp ? fx001 : fx002;
+				UITexture effect = fx.GetComponent<UITexture>();
+				effect.mainTexture = bLevelUp ? tex01 : tex02;
+				effect.alphaTexture = bLevelUp ? tex01_a : tex02_a;
+				fx.SetActive( true );
+			}
+			preLevel = nLevel;
+
+			icon.spriteName = goods.goods.strImage;
+			level.text = GoodsReader.GetInstance().GetGoodsNameColor( grade ) + goods.goods.strName + " +" + nLevel;
+
+			// 属性: 当前值与强化后的值
+			int num = 0;
+			foreach( KeyValuePair<uint, Goods.tagGoodsAttriTExtro> item in goods.goods.mapExtroAttr )
+			{
+				if( !IsNeedShowAttri( item ) || num >= attri.childCount )
+					continue;
+				float fNow = item.Value.lValue1 + item.Value.lValue2 * nLevel;
+				float fNext = fNow + item.Value.lValue2;
+				bool bPercent = (int)fNow != fNow || (int)fNext != fNext;
+				attri.GetChild( num ).gameObject.SetActive( true );
+				attri.GetChild( num ).GetComponent<UILabel>().text = GoodsReader.GetInstance().FindAttrExtro( item.Key ) + " " + ( bPercent ? ( fNow * 100 ).ToString( "F1" ) + "%" : fNow.ToString() )
+					+ " [54ff00]-> " + ( bPercent ? ( fNext * 100 ).ToString( "F1" ) + "%" : fNext.ToString() );
+				num++;
+			}
+			for( ; num < attri.childCount; num++ )
+				attri.GetChild( num ).gameObject.SetActive( false );
+
+			// 消耗: 金币与两种材料, 已满级时没有下一级的消耗
+			gcd = GoodsStrengthenDataReader.GetInstance().GetCostData( grade, (BaseDef.EQUIP_TYPE)et, nLevel );
+			canStren = gcd != null;
+			items.gameObject.SetActive( canStren );
+			if( !canStren )
+				return;
+			money.transform.Find( "Icon" ).GetChild( 0 ).GetComponent<UILabel>().text = CloverUtils.FormatShow( gcd.money );
+			uint[] dwGoods = { gcd.dwGoods1, gcd.dwGoods2 };
+			uint[] dwCount = { gcd.dwCount1, gcd.dwCount2 };
+			for( int i = 0; i < 2; i++ )
+			{
+				Transform item = items.Find( "I" + ( i + 1 ) );
+				item.gameObject.SetActive( dwCount[i] > 0 );
+				if( dwCount[i] == 0 )
+					continue;
+				uint dwHave = Game.GetInstance().mainShape.FindGoodsINResPkg( dwGoods[i] );
+				item.Find( "Icon" ).GetComponent<UISprite>().spriteName = GoodsReader.GetInstance().FindGoods( dwGoods[i] ).strImage;
+				item.Find( "Icon" ).GetChild( 0 ).GetComponent<UILabel>().text = dwHave + "/" + dwCount[i];
+				canStren = canStren && dwHave >= dwCount[i];
+			}
+			UpdateMoneyColor();
+		}
+
 		// 可以強化時顏色顯示
 		public void UpdateMoneyColor()
 		{

@@ -1,5 +1,6 @@
 // Stand-in for the TalkingData game analytics SDK: each call logs its event and sends nothing.
 using System;
+using System.Collections.Generic;
 
 public static class TalkingDataGA
 {
@@ -11,6 +12,11 @@ public static class TalkingDataGA
     public static void OnEnd()
     {
         Console.WriteLine("TalkingData OnEnd");
+    }
+
+    public static void OnEvent(string actionId, Dictionary<string, object> parameters)
+    {
+        Console.WriteLine("TalkingData OnEvent " + actionId + " " + (parameters == null ? 0 : parameters.Count) + " values");
     }
 }
 
@@ -43,6 +49,11 @@ public static class TDGAItem
     {
         Console.WriteLine("TalkingData item OnUse " + item + " x" + itemNumber);
     }
+
+    public static void OnPurchase(string item, int itemNumber, double priceInVirtualCurrency)
+    {
+        Console.WriteLine("TalkingData item OnPurchase " + item + " x" + itemNumber + " for " + priceInVirtualCurrency);
+    }
 }
 
 public static class TDGAMission
@@ -58,6 +69,11 @@ public static class TDGAVirtualCurrency
     public static void OnChargeRequest(string orderId, string iapId, double currencyAmount, string currencyType, double virtualCurrencyAmount, string paymentType)
     {
         Console.WriteLine("TalkingData OnChargeRequest " + orderId + " " + iapId + " " + currencyAmount + " " + currencyType + " " + virtualCurrencyAmount + " " + paymentType);
+    }
+
+    public static void OnReward(double virtualCurrencyAmount, string reason)
+    {
+        Console.WriteLine("TalkingData OnReward " + virtualCurrencyAmount + " " + reason);
     }
 
     public static void OnChargeSuccess(string orderId)

@@ -44,7 +44,7 @@ namespace CalriVex
             }
         }
 
-        private GoodsCostData GetCostData(int grade, EQUIP_TYPE et, int level)
+        public GoodsCostData GetCostData(int grade, EQUIP_TYPE et, int level)
         {
             GoodsCostData data = null;
             dicCost.TryGetValue(grade + "_" + (int)et + "_" + level, out data);

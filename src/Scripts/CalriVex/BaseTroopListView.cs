@@ -209,7 +209,7 @@ namespace CalriVex
 					{
 						trans.Find("Notice").gameObject.SetActive(false);
 					}
-					trans.Find("TroopIcon").FillTroopUIDataEx(troopList[index]);
+					trans.Find("TroopIcon").FillTroopUIData(troopList[index]);
 
 					UIEventListener.Get(trans.gameObject).onClick = OnTroopClick;
 

@@ -53,7 +53,7 @@ namespace CalriVex
 				byte ic = (byte.Parse(name[name.Length - 1] + ""));
 				this.gameObject.SetActive(false);
 				CloverUtils.GetUIObjByName("BorderlandsPage").GetComponent<BorderlandsPage>().isClick = true;
-				if ((ulong)(Game.GetInstance().mainShape.FindGoodsINResPkg(trainingList[ic - 1].dwGoodsID)) >= trainingList[ic - 1].nNum) {
+				if ((long)(Game.GetInstance().mainShape.FindGoodsINResPkg(trainingList[ic - 1].dwGoodsID)) >= trainingList[ic - 1].nNum) {
 					NetManager.getInstance().SendTraining(troopGuid, cPos, ic);
 				} else {
 					if (trainingList[ic - 1].dwGoodsID == 50003) {

@@ -270,9 +270,9 @@ namespace CalriVex
                         start = autoWay[stepIndex - 1];
                     }
                     Vector3 end = autoWay[stepIndex];
-                    float distance = Vector3.Distance(start, end);
+                    float fDistance = Vector3.Distance(start, end);
                     float frontToBack = (float)UnionDataReader.GetInstance().totalTimeSpan.TotalSeconds / 10;
-                    float fSpeed = distance / frontToBack;
+                    float fSpeed = fDistance / frontToBack;
                     fMoveSpeed = fSpeed;
                 }
             }

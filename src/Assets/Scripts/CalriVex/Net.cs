@@ -597,7 +597,7 @@ namespace CalriVex
                     DBAPage dbaPage = dbaPageObj.GetComponent<DBAPage>();
                     dbaPage.UpdateView();
                     dbaPage.DelyUpdate();
-                    dbaPage.ShowShootResult((int)firstHits, (int)secondHits, (int)thirdHits);
+                    dbaPage.ShowShootResult((ushort)firstHits, (ushort)secondHits, (ushort)thirdHits);
                 }
             }
         }

@@ -799,7 +799,7 @@ namespace CalriVex
         }
 
         //出战发送
-        public void SendTroopFightMsg(Guid guid, bool bFight, Guid replaceID)
+        public void SendTroopFightMsg(Guid guid, bool bFight, Guid replaceID = default(Guid))
         {
             UMessage msg = new UMessage((uint)(USocket.Cmd.Command.MSG_C2S_ARMY_FIGHT_STATE));
             msg.Add(guid);

@@ -62,7 +62,7 @@ namespace CalriVex
 
             data.GetUIElem<UILabel>("Military").text = StringUtil.GetInstance().GetString(3, (uint)cmader.tagPPty.wMilitaryRank);
 
-            Militaryrank miliRank = Singleton<MilitaryrankReader>.GetInstance().GetMilitaryrank((int)cmader.tagPPty.wMilitaryRank);
+            Militaryrank miliRank = Singleton<MilitaryrankReader>.GetInstance().GetMilitaryrank((ushort)cmader.tagPPty.wMilitaryRank);
 
             if (miliRank != null)
             {

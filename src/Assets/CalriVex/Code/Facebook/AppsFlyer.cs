@@ -9,7 +9,7 @@ namespace CalriVex
 
         }
 
-        public void SendEvent(EVENT_TYPE type, string value)
+        public void SendEvent(EVENT_TYPE type, string value = "")
         {
             if (platform.pType == PlatformType.PT_RK_HW)
             {
