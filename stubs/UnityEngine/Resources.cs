@@ -62,8 +62,8 @@ namespace UnityEngine
         {
             if (systemTypeInstance == null || systemTypeInstance == typeof(TextAsset) || systemTypeInstance == typeof(Object))
             {
-                string file = root == null ? null : Path.Combine(root, path + ".txt");
-                if (file != null && File.Exists(file))
+                string file = root == null ? null : FindFile(path + ".txt");
+                if (file != null)
                 {
                     return new TextAsset(File.ReadAllBytes(file), NameOf(path));
                 }
@@ -81,6 +81,30 @@ namespace UnityEngine
                 s_Cache[key] = asset;
             }
             return asset;
+        }
+
+        // Unity's resource paths ignore case: "data/vip" is Data/vip.txt
+        private static string FindFile(string path)
+        {
+            string file = Path.Combine(root, path);
+            if (File.Exists(file))
+            {
+                return file;
+            }
+            file = root;
+            foreach (string part in path.Split('/'))
+            {
+                if (!Directory.Exists(file))
+                {
+                    return null;
+                }
+                file = Array.Find(Directory.GetFileSystemEntries(file), e => string.Equals(Path.GetFileName(e), part, StringComparison.OrdinalIgnoreCase));
+                if (file == null)
+                {
+                    return null;
+                }
+            }
+            return File.Exists(file) ? file : null;
         }
 
         private static Type KindOf(string path)
