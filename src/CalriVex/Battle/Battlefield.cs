@@ -63,6 +63,7 @@ namespace CalriVex
         float fCNMDDelyTime;
         List<byte> orderList = new List<byte>();   // 出手顺序
         CameraController cameraController;
+        GameObject fromPage;
 
         public void SetSceneID(int nID)
         {
@@ -131,37 +132,32 @@ namespace CalriVex
         {
             CloseEmbattlePage();
             DragCardsOn3D page = UIFactory.Creator<DragCardsOn3D>("UI/Embattle/", "BattleCardUI", true, true, false);
-            GameObject from = null;
             switch (pktype)
             {
                 case PK_TYPE.PK_NORMAL:
-                    from = page.dungeonPage = CloverUtils.GetUIObjByName("DungeonPage");
+                    page.dungeonPage = HideFromPage("DungeonPage");
                     break;
                 case PK_TYPE.PK_GATE:
-                    from = page.gatePage = CloverUtils.GetUIObjByName("GatePage");
+                    page.gatePage = HideFromPage("GatePage");
                     break;
                 case PK_TYPE.PK_BOSS:
-                    from = page.bossPage = CloverUtils.GetUIObjByName("BossPage");
+                    page.bossPage = HideFromPage("BossPage");
                     break;
                 case PK_TYPE.PK_PVP:
-                    from = page.pvpPage = CloverUtils.GetUIObjByName("PVPPage");
+                    page.pvpPage = HideFromPage("PVPPage");
                     break;
                 case PK_TYPE.PK_BORDER_PVE:
                 case PK_TYPE.PK_BORDER_PVP:
-                    from = page.borderPage = CloverUtils.GetUIObjByName("BorderlandsPage");
+                    page.borderPage = HideFromPage("BorderlandsPage");
                     break;
                 case PK_TYPE.PK_CAPTURE_CATCH:
                 case PK_TYPE.PK_CAPTURE_RESCUE:
-                    from = page.hWorkerPage = CloverUtils.GetUIObjByName("HWorkerPage");
+                    page.hWorkerPage = HideFromPage("HWorkerPage");
                     break;
                 case PK_TYPE.PK_UNION_ROB:
                 case PK_TYPE.PK_UNION_HARASS:
-                    from = page.unionPage = CloverUtils.GetUIObjByName("UnionPage");
+                    page.unionPage = HideFromPage("UnionPage");
                     break;
-            }
-            if (from)
-            {
-                from.SetActive(false);
             }
             uint dwEnemyFight = 0;
             foreach (Troop troop in friendTroops)
@@ -175,6 +171,20 @@ namespace CalriVex
             }
             page.InitCardEnemy();
             page.SetEnemyFight(dwEnemyFight);
+        }
+
+        /// <summary>
+        /// 发起战斗的界面: 布阵时隐藏, 返回时由布阵界面重新打开; 同一战斗再次准备时它已隐藏, 沿用上次找到的
+        /// </summary>
+        GameObject HideFromPage(string strName)
+        {
+            GameObject go = CloverUtils.GetUIObjByName(strName);
+            if (go)
+            {
+                fromPage = go;
+                go.SetActive(false);
+            }
+            return fromPage && fromPage.name == strName ? fromPage : null;
         }
 
         void Update()
