@@ -43,16 +43,17 @@ namespace CalriVex
 
             UISlider exp = data.GetUIElem<UISlider>("VipExp");
             UILabel expLabel = exp.transform.Find("Label").GetComponent<UILabel>();
-            tagVIP vip = Singleton<QuestManager>.GetInstance().FindVip(wVip);
-            if (vip == null || Singleton<QuestManager>.GetInstance().FindVip((ushort)(wVip + 1)) == null)
+            //表中的升级经验是到达该级要的VIP经验
+            tagVIP next = Singleton<QuestManager>.GetInstance().FindVip((ushort)(wVip + 1));
+            if (next == null)
             {
                 exp.value = 1.0f;
                 expLabel.text = StringUtil.GetInstance().GetString(14, 99);
             }
             else
             {
-                exp.value = player.tagPPty.dwVipExp / (float)vip.nUpExp;
-                expLabel.text = player.tagPPty.dwVipExp + "/" + vip.nUpExp;
+                exp.value = player.tagPPty.dwVipExp / (float)next.nUpExp;
+                expLabel.text = player.tagPPty.dwVipExp + "/" + next.nUpExp;
             }
 
             listProduct = Platform.GetInstance().GetProductList() ?? new List<BaseDef.ProductionInfo>();
