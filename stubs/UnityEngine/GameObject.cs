@@ -265,15 +265,28 @@ namespace UnityEngine
             }
         }
 
-        // An active object by name, or by path "a/b" (a leading "/" anchors the path at a root)
+        // An active object by name, or by path "a/b" (a leading "/" anchors the path at a root; a trailing "/"
+        // is ignored); under a placeholder root (a scene that is not here) the rest of the path is made
         public static GameObject Find(string name)
         {
-            string[] parts = name.TrimStart('/').Split('/');
+            string path = name.Trim('/');
+            string[] parts = path.Split('/');
             foreach (GameObject go in Frames.s_Objects)
             {
                 if (go.activeInHierarchy && go.name == parts[parts.Length - 1] && go.MatchesPath(parts, name.StartsWith("/")))
                 {
                     return go;
+                }
+            }
+            if (parts.Length > 1)
+            {
+                foreach (GameObject go in Frames.s_Objects)
+                {
+                    if (go.m_Placeholder && go.m_Transform.parent == null && go.activeInHierarchy && go.name == parts[0])
+                    {
+                        Transform t = go.m_Transform.Find(path.Substring(parts[0].Length + 1));
+                        return t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
+                    }
                 }
             }
             return null;

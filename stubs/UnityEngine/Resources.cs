@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace UnityEngine
@@ -12,6 +13,7 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
         private static string s_Root;
         private static bool s_RootSet;
+        private static readonly EnumerationOptions s_IgnoreCase = new EnumerationOptions { MatchCasing = MatchCasing.CaseInsensitive };
 
         // CALRIVEX_RESOURCES if set, else the first Resources folder found walking up from the current
         // directory, then from the program's directory
@@ -62,10 +64,10 @@ namespace UnityEngine
         {
             if (systemTypeInstance == null || systemTypeInstance == typeof(TextAsset) || systemTypeInstance == typeof(Object))
             {
-                string file = root == null ? null : Path.Combine(root, path + ".txt");
-                if (file != null && File.Exists(file))
+                string file = FindFile(path + ".txt");
+                if (file != null)
                 {
-                    return new TextAsset(File.ReadAllBytes(file), NameOf(path));
+                    return new TextAsset(File.ReadAllBytes(file), Path.GetFileNameWithoutExtension(file));
                 }
             }
             Type type = systemTypeInstance ?? KindOf(path);
@@ -73,7 +75,7 @@ namespace UnityEngine
             {
                 return null;
             }
-            string key = type.FullName + ":" + path;
+            string key = type.FullName + ":" + path.ToLowerInvariant();
             Object asset;
             if (!s_Cache.TryGetValue(key, out asset) || asset == null)
             {
@@ -83,17 +85,32 @@ namespace UnityEngine
             return asset;
         }
 
+        // Unity's Resources paths ignore case: the file under root whose path matches, or null
+        private static string FindFile(string path)
+        {
+            string found = root;
+            foreach (string part in path.Split('/'))
+            {
+                if (found == null || !Directory.Exists(found))
+                {
+                    return null;
+                }
+                found = Directory.EnumerateFileSystemEntries(found, part, s_IgnoreCase).FirstOrDefault();
+            }
+            return File.Exists(found) ? found : null;
+        }
+
         private static Type KindOf(string path)
         {
-            string top = path.Split('/')[0];
+            string top = path.Split('/')[0].ToLowerInvariant();
             switch (top)
             {
-                case "Audio":
-                case "Music":
+                case "audio":
+                case "music":
                     return typeof(AudioClip);
-                case "Texture":
+                case "texture":
                     return typeof(Texture);
-                case "Data":
+                case "data":
                     return typeof(TextAsset);
                 default:
                     return typeof(GameObject);

@@ -74,8 +74,13 @@ namespace UnityEngine
             get { return m_Children.Count; }
         }
 
+        // On a placeholder the missing children up to index are made (named by their index)
         public Transform GetChild(int index)
         {
+            while (gameObject.m_Placeholder && index >= m_Children.Count)
+            {
+                MakeChild(m_Children.Count.ToString());
+            }
             return m_Children[index];
         }
 
@@ -105,15 +110,21 @@ namespace UnityEngine
                     {
                         return null;
                     }
-                    GameObject go = new GameObject(part);
-                    go.m_Placeholder = true;
-                    go.layer = cur.gameObject.layer;
-                    go.transform.SetParent(cur, false);
-                    next = go.transform;
+                    next = cur.MakeChild(part);
                 }
                 cur = next;
             }
             return cur;
+        }
+
+        // A missing child of a placeholder
+        private Transform MakeChild(string name)
+        {
+            GameObject go = new GameObject(name);
+            go.m_Placeholder = true;
+            go.layer = gameObject.layer;
+            go.transform.SetParent(this, false);
+            return go.transform;
         }
 
         public Transform FindChild(string name)
