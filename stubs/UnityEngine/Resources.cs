@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text;
 
 namespace UnityEngine
@@ -13,7 +12,6 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
         private static string s_Root;
         private static bool s_RootSet;
-        private static readonly EnumerationOptions s_IgnoreCase = new EnumerationOptions { MatchCasing = MatchCasing.CaseInsensitive };
 
         // CALRIVEX_RESOURCES if set, else the first Resources folder found walking up from the current
         // directory, then from the program's directory
@@ -64,10 +62,10 @@ namespace UnityEngine
         {
             if (systemTypeInstance == null || systemTypeInstance == typeof(TextAsset) || systemTypeInstance == typeof(Object))
             {
-                string file = FindFile(path + ".txt");
+                string file = root == null ? null : FindFile(path + ".txt");
                 if (file != null)
                 {
-                    return new TextAsset(File.ReadAllBytes(file), Path.GetFileNameWithoutExtension(file));
+                    return new TextAsset(File.ReadAllBytes(file), NameOf(path));
                 }
             }
             Type type = systemTypeInstance ?? KindOf(path);
@@ -85,19 +83,28 @@ namespace UnityEngine
             return asset;
         }
 
-        // Unity's Resources paths ignore case: the file under root whose path matches, or null
+        // Unity's resource paths ignore case: "data/vip" is Data/vip.txt
         private static string FindFile(string path)
         {
-            string found = root;
+            string file = Path.Combine(root, path);
+            if (File.Exists(file))
+            {
+                return file;
+            }
+            file = root;
             foreach (string part in path.Split('/'))
             {
-                if (found == null || !Directory.Exists(found))
+                if (!Directory.Exists(file))
                 {
                     return null;
                 }
-                found = Directory.EnumerateFileSystemEntries(found, part, s_IgnoreCase).FirstOrDefault();
+                file = Array.Find(Directory.GetFileSystemEntries(file), e => string.Equals(Path.GetFileName(e), part, StringComparison.OrdinalIgnoreCase));
+                if (file == null)
+                {
+                    return null;
+                }
             }
-            return File.Exists(found) ? found : null;
+            return File.Exists(file) ? file : null;
         }
 
         private static Type KindOf(string path)
