@@ -73,7 +73,7 @@ namespace UnityEngine
             {
                 return null;
             }
-            string key = type.FullName + ":" + path;
+            string key = type.FullName + ":" + path.ToLowerInvariant();
             Object asset;
             if (!s_Cache.TryGetValue(key, out asset) || asset == null)
             {
@@ -109,15 +109,15 @@ namespace UnityEngine
 
         private static Type KindOf(string path)
         {
-            string top = path.Split('/')[0];
+            string top = path.Split('/')[0].ToLowerInvariant();
             switch (top)
             {
-                case "Audio":
-                case "Music":
+                case "audio":
+                case "music":
                     return typeof(AudioClip);
-                case "Texture":
+                case "texture":
                     return typeof(Texture);
-                case "Data":
+                case "data":
                     return typeof(TextAsset);
                 default:
                     return typeof(GameObject);
