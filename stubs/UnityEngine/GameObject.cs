@@ -13,6 +13,7 @@ namespace UnityEngine
         private bool m_ActiveSelf = true;
         // stands in for art that is not here: a missing child or component is made when looked up
         internal bool m_Placeholder;
+        internal bool m_Scene;              // a placeholder scene (from Resources "Scene/..."): the art that is not here
         // a loaded prefab: never active in the scene
         internal bool m_Asset;
 
@@ -289,7 +290,16 @@ namespace UnityEngine
                     }
                 }
             }
-            return null;
+            GameObject scene = null;
+            foreach (GameObject go in Frames.s_Objects)
+            {
+                if (go.m_Scene && go.m_Transform.parent == null && go.activeInHierarchy && !go.m_Asset)
+                {
+                    scene = go;
+                }
+            }
+            // a bare name missing from the loaded placeholder scene is one of its objects that is not here
+            return scene != null && parts.Length == 1 ? scene.m_Transform.Find(path).gameObject : null;
         }
 
         private bool MatchesPath(string[] parts, bool fromRoot)
@@ -380,6 +390,7 @@ namespace UnityEngine
             GameObject go = new GameObject(name);
             go.m_ActiveSelf = m_ActiveSelf;
             go.m_Placeholder = m_Placeholder;
+            go.m_Scene = m_Scene;
             go.layer = layer;
             go.tag = tag;
             map[this] = go;

@@ -78,6 +78,10 @@ namespace UnityEngine
             if (!s_Cache.TryGetValue(key, out asset) || asset == null)
             {
                 asset = Placeholder(NameOf(path), type);
+                if (asset is GameObject && top(path) == "scene")
+                {
+                    ((GameObject)asset).m_Scene = true;
+                }
                 s_Cache[key] = asset;
             }
             return asset;
@@ -107,10 +111,14 @@ namespace UnityEngine
             return File.Exists(file) ? file : null;
         }
 
+        private static string top(string path)
+        {
+            return path.Split('/')[0].ToLowerInvariant();
+        }
+
         private static Type KindOf(string path)
         {
-            string top = path.Split('/')[0].ToLowerInvariant();
-            switch (top)
+            switch (top(path))
             {
                 case "audio":
                 case "music":

@@ -20,10 +20,11 @@ namespace CalriVex
         private static GameObject waitingPage;
 
         #region 界面
-        // 场景里（激活的）名为strName的界面
+        // UI摄像机下面（激活的）名为strName的界面
         public static GameObject GetUIObjByName(string strName)
         {
-            return GameObject.Find(strName);
+            Transform tr = FindChild(Game.GetInstance().GetUICamera().transform, strName);
+            return tr != null && tr.gameObject.activeInHierarchy ? tr.gameObject : null;
         }
 
         // UI摄像机下面名为strName的界面（隐藏的也找）
