@@ -37,7 +37,7 @@ namespace CalriVex
         public DateTime nextDay;            // 服务器的下一天零点
 
         // 聊天：频道 -> 聊天记录；私聊对象 -> 聊天记录
-        public byte cChatChannel;
+        public byte cChatChannel = (byte)BaseDef.CHAT_DATA.CHAT_DATA_WORLD;
         public Dictionary<byte, List<BaseDef.tagChat>> chatMap;
         public Dictionary<string, List<BaseDef.tagChat>> privateChatMap;
 
@@ -207,6 +207,7 @@ namespace CalriVex
             uActivityConfig = 0;
             loginTime = DateTime.MinValue;
             dtToServer = TimeSpan.Zero;
+            cChatChannel = (byte)BaseDef.CHAT_DATA.CHAT_DATA_WORLD;
             chatMap.Clear();
             privateChatMap.Clear();
             shortInfoList.Clear();
