@@ -229,6 +229,9 @@ namespace CalriVex
             }
             RestData();
             eState = GameState.NONE;
+            // 提示也随界面关掉
+            tipsList.Clear();
+            curTips = null;
         }
 
         // 平台账号变了，回到登录界面
