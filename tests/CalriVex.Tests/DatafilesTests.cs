@@ -1,0 +1,308 @@
+using System;
+using System.Collections.Generic;
+using BaseDef;
+using CalriVex;
+using UnityEngine;
+using Xunit;
+
+// Each table under Resources/Data read through its reader at the start (Game loads them all), a row found as written
+public class DatafilesTests
+{
+    [Fact]
+    public void SettingsPointTheClientAtThisMachine()
+    {
+        TestWorld.Start();
+        GlobalConfig gc = Singleton<GlobalConfig>.GetInstance();
+        ServerData server = Assert.Single(gc.listServer);
+        Assert.Equal("127.0.0.1", server.strIP);
+        Assert.Equal(7100, server.nPort);
+        Assert.Equal(server, gc.GetServerDataByID(1));
+        Assert.Equal(100u, gc.maxStrength4Commander);
+        Assert.Equal(6.0, gc.timeOfEachRevert);
+        Assert.Equal(1102, gc.ID4LingDiOpen);
+        Assert.Equal(PlatformType.PT_OURS, Platform.GetInstance().pType);
+        Assert.Equal(3, Singleton<War3>.GetInstance().baUpper);
+        Assert.Equal(10, Singleton<PVPDataReader>.GetInstance().Price4EraseCD);
+        Assert.False(Singleton<PatcherConfig>.GetInstance().bCDN);
+        Assert.Equal("0", Singleton<PatcherConfig>.GetInstance().strChannel);
+        GoodsUse use = Assert.Single(Singleton<DataReader>.GetInstance().listGoodsUse);
+        Assert.Equal(30001u, use.dwMin);
+        Assert.Equal("GameRewardPage", use.strUIId);
+    }
+
+    [Fact]
+    public void ScenesAndStrings()
+    {
+        TestWorld.Start();
+        SceneManager scenes = Singleton<SceneManager>.GetInstance();
+        Assert.Equal(2, scenes.GetMainRgn());
+        Assert.Equal(RGNTYPE.RGN_BATTLE, scenes.GetScene(101).eType);
+        Assert.Equal("Scene/Battle01", scenes.GetScene(101).strPrefab);
+        Assert.Equal(101, scenes.GetRandomBattleScene());
+        Assert.Equal("第一章", StringUtil.GetInstance().GetString(28, 1));
+        Assert.Equal("", StringUtil.GetInstance().GetString(28, 3));
+    }
+
+    [Fact]
+    public void ArmiesAndFormations()
+    {
+        TestWorld.Start();
+        ArmyDataReader reader = Singleton<ArmyDataReader>.GetInstance();
+        ArmyData army = reader.GetArmyData(1012);
+        Assert.Equal("精锐步兵", army.strName);
+        Assert.Equal("Unit/inf01", army.strModelID);
+        Assert.Equal(2, army.PJ);
+        Assert.Equal(1200u, army.dwBaseHp);
+        Assert.Equal(1002, army.nXpSkillID);
+        Assert.Equal(new List<int> { 1003 }, army.listSkill);
+        Assert.Empty(reader.GetArmyData(10011).listSkill);
+        ArmyFormData form = reader.GetArmyformData(1);
+        Assert.Equal("锋矢阵", form.strName);
+        Assert.Equal(3, form.cInfantryNum);
+        Assert.Equal(9, form.GetCostStar(2));
+        Assert.Equal(11u, form.GetArmyFormUp(2).listBuff[0]);
+        Assert.Equal(50003u, form.GetArmyFormReset(1).listExtroGoods[0].Key);
+    }
+
+    [Fact]
+    public void TroopUpgradesCombinationsAndTechnology()
+    {
+        TestWorld.Start();
+        TroopDataReader reader = Singleton<TroopDataReader>.GetInstance();
+        TroopUpgrade upgrade = reader.FindUpgradeData(1011);
+        Assert.Equal(1012u, upgrade.nNextID);
+        Assert.Equal(1000u, upgrade.listNeedGoods[0].nCount);
+        TroopCombData comb = reader.GetTroopCombData(1);
+        Assert.Equal(1004, comb.listCombGroup[0].dwEffectID);
+        Assert.Equal(new List<byte> { 1 }, comb.listCombGroup[0].listOther);
+        TroopOtherData other = reader.GetTroopOtherData("Unit/inf01");
+        Assert.Null(other.strEffect);
+        Assert.Equal(1, other.cShadowType);
+        Assert.Equal(20, reader.dicPartnerPos[2]);
+        Assert.Equal(200u, reader.GetTecData(2).dwExp);
+        Assert.Equal(1u, reader.GetSegByID(2).dwBegin);
+        Assert.Equal(1, reader.GetSegIndexByID(3));
+        Assert.Equal(1, reader.GetTecExtro(3).dicPreBuff[0]);
+        TroopSelf troop = new TroopSelf(Guid.Empty);
+        troop.armyData = Singleton<ArmyDataReader>.GetInstance().GetArmyData(1012);
+        Assert.Equal(10, reader.GetTagTroopDecomCost(troop));
+    }
+
+    [Fact]
+    public void BuffsSkillsAndAtlas()
+    {
+        TestWorld.Start();
+        BuffData buff = Singleton<BuffReader>.GetInstance().GetBuff(2);
+        Assert.Equal((uint)TROOP_FIGHTATTR_TYPE.FAT_ATK, buff.effectType);
+        Assert.Equal(20f, buff.value);
+        Assert.Equal("攻击+20", buff.buffDesc);
+        SkillData skill = Singleton<SkillReader>.GetInstance().GetSkillData(1002);
+        Assert.Equal("冲锋", skill.name);
+        Assert.Equal(2, skill.type);
+        Assert.Equal(SKILL_EFFECT_TYPE.ET_HURT, skill.subSkillList[0].effectType);
+        Assert.Equal(50f, skill.subSkillList[0].fValue2);
+        GameAtlasManeger atlas = Singleton<GameAtlasManeger>.GetInstance();
+        Assert.Equal(21u, atlas.GetTroopBuff(1011));
+        Assert.Equal(new List<uint> { 1102 }, atlas.FindEquipChannel(10101).ChannelList);
+        Assert.Equal(1u, atlas.FindGoodsChannel(20001).Value1);
+    }
+
+    [Fact]
+    public void GoodsDebrisStrengthenAndLevelup()
+    {
+        TestWorld.Start();
+        DebrisData debris = Singleton<DebrisDataReader>.GetInstance().GetDebrisData(40101);
+        Assert.Equal(10101u, debris.outputGoodsID);
+        Assert.Equal(10u, debris.count);
+        GoodsStrengthenDataReader strengthen = Singleton<GoodsStrengthenDataReader>.GetInstance();
+        Assert.Equal(300u, strengthen.GetAllCostMoney(1, EQUIP_TYPE.ET_WEAPON, 2));
+        Assert.Equal(20, strengthen.GetTagEquipExpertDecomPrice(1, 1));
+        LevelupData levelup = Singleton<LevelupDataReader>.GetInstance().GetLevelupData(1);
+        Assert.Equal(5u, levelup.dwMilitary);
+        Assert.Equal(4, levelup.cSpartan1);
+        Assert.Contains(Singleton<RandomName>.GetInstance().GetRandomName(2), new[] { "王丽", "王娜", "李丽", "李娜" });
+    }
+
+    [Fact]
+    public void ChaptersAndDungeons()
+    {
+        TestWorld.Start();
+        Assert.Equal(50003u, Singleton<ChapterDataReader>.GetInstance().GetReward(1)[0].stGoods.nGoodsID);
+        DungeonDataReader reader = Singleton<DungeonDataReader>.GetInstance();
+        DungeonData dungeon = reader.GetDungeonData(1102);
+        Assert.Equal("1-2突破", dungeon.name);
+        Assert.Equal(1, dungeon.chapterID);
+        Assert.True(dungeon.normal);
+        Assert.False(reader.GetDungeonData(1201).normal);
+        Assert.Equal(101, dungeon.sceneID);
+        Assert.Equal(10011, dungeon.enemyIDdic[2]);
+        Assert.Equal(120u, dungeon.money);
+        Assert.Equal(1, dungeon.items[10101]);
+        Assert.Equal("icon1102", dungeon.icon);
+        Assert.Equal(2, reader.GetDungeonDataByChapterID(1, true).Count);
+        Assert.Equal(20, reader.GetResetCost(2));
+        Assert.Equal(40, reader.GetResetCost(9));
+        Assert.Equal("全歼敌军", reader.GetTagDungeonTarget(1101));
+        Assert.Equal("通关第一章的1-2突破后开放", reader.SetOpenCondition(1102));
+    }
+
+    [Fact]
+    public void FirstChargeReward()
+    {
+        TestWorld.Start();
+        RewardData reward = Assert.Single(Singleton<FCReader>.GetInstance().GetFirstChargeRewardList());
+        Assert.Equal(50003u, reward.goodsID);
+        Assert.Equal(100u, reward.count);
+    }
+
+    [Fact]
+    public void RecruitAdjutantsAndRobPositions()
+    {
+        TestWorld.Start();
+        RecruitReader reader = Singleton<RecruitReader>.GetInstance();
+        Assert.Equal(50011u, reader.FindRecuit(1011).listGoods[0].nGoodsID);
+        Assert.Equal(-1, reader.dicAdjutant[60001].uBoxLvl);
+        Assert.Equal(10, reader.dicRobOpenNeed[2].uPlayerLevel);
+        Assert.Equal(1, reader.dicRobOpenNeed[2].landsID);
+    }
+
+    [Fact]
+    public void UnionTables()
+    {
+        TestWorld.Start();
+        UnionDataReader reader = Singleton<UnionDataReader>.GetInstance();
+        Assert.Equal(2000u, reader.GetTagUnionLvlData(2).defence);
+        Assert.Equal(100, reader.GetTagShopItemData(1).cost);
+        Assert.Equal(50003u, reader.GetTagUnionDonateData(2).goodsID);
+        Assert.Equal("20:00", reader.GetTagTypeBossData(1)[3].start);
+        reader.myUnion.level = 1;
+        Assert.Equal(50009u, reader.GetMyUnionTdWelfare()[0].nGoodsID);
+        Assert.Equal(50u, reader.GetTagWBossRankReward(1)[0].rewardList[0].nCount);
+        Assert.Equal(20, reader.GetTagBuffData(31).cost);
+        Assert.Equal("平静", reader.GetTagHatredText(10));
+        Assert.Equal("愤怒", reader.GetTagHatredText(60));
+        Assert.Equal(100u, reader.GetTagBossIDAward(100)[0].nCount);
+        Assert.Equal(200u, reader.dicDefMend[2].cost);
+    }
+
+    [Fact]
+    public void BorderlandsTables()
+    {
+        TestWorld.Start();
+        BorderlandsReader reader = Singleton<BorderlandsReader>.GetInstance();
+        Assert.Equal(200, reader.GetOutput(1, 2)[50000]);
+        Assert.Equal(1000, reader.GetCost(1, 1)[50000]);
+        Assert.Equal(10, reader.GetTrainingList(1)[1].nNum);
+        Assert.Equal("前哨基地", reader.GetBorderData(1).strName);
+        Assert.Equal(1102, reader.GetBorderData(1).nDungeonID);
+        Assert.Equal(5, reader.nMaxRobTimes);
+        Assert.True(reader.CanRob(50000));
+        Assert.False(reader.CanRob(50003));
+        Assert.Equal(0.1f, reader.GetWishReturn(4));
+        Assert.Equal(0.1f, reader.GetWishAdd(5));
+        Assert.Equal(500u, reader.GetTagRowBorderShopData(1).cost.nCount);
+        Assert.Equal(50003u, reader.GetTagRowBorderShopData(101).cost.nGoodsID);
+        Assert.Equal(600u, reader.GetTagRowPotion(1).timeDecrease);
+        HRobDataReader hrob = Singleton<HRobDataReader>.GetInstance();
+        Assert.Equal(10, hrob.GetTagTimeCost().tcValue);
+        Assert.Equal(3600u, hrob.GetTagTimeEscape(5).cdTime);
+    }
+
+    [Fact]
+    public void ArenaGateAndRankTables()
+    {
+        TestWorld.Start();
+        PVPReward reward = Singleton<PVPDataReader>.GetInstance().GetPVPReward(1);
+        Assert.Equal(10, reward.dicGoods_Win[50005]);
+        Assert.Equal(5, reward.dicGoods_Lose[50005]);
+        Assert.Equal(100u, Singleton<PVPExchangeDataReader>.GetInstance().GetPVPExchangeData()[1].pointCost);
+        Assert.Equal("star3", Singleton<GateDataReader>.GetInstance().GetICon(1, 3));
+        Assert.Equal("Model/gate01", Singleton<GateDataReader>.GetInstance().GetModel(1));
+        Assert.Equal(10u, Singleton<GateRewardReader>.GetInstance().GetRewardData()[3][0].count);
+        GateReviveReader revive = Singleton<GateReviveReader>.GetInstance();
+        Assert.Equal(50003u, revive.GetReviveData(4)[0].nGoodsID);
+        Assert.Equal(2, revive.GetLeftTimes4JoinGate());
+        RankRewardDataReader rank = Singleton<RankRewardDataReader>.GetInstance();
+        Assert.Equal("排名", rank.GetTarRankTypeData("RT_GATE").row0Text);
+        Assert.True(rank.GetTarRankTypeData("RT_GATE").isRewardShow);
+        Assert.Equal("第1名", rank.GetRewardItemList(eRankType.RT_GATE, 0)[0].rankArea);
+        Assert.Equal(1000u, Singleton<BossRewardReader>.GetInstance().GetTargetRewardData(BOSSREWARD_TYPE.BR_HURT)[1][0].count);
+        Assert.Equal(20u, Singleton<DBACostReader>.GetInstance().GetCostAt_B(5));
+        Assert.Equal(10, Singleton<DBACostReader>.GetInstance().m_DicReward[2].goodsDic[50002]);
+        Assert.Equal(100, Singleton<ExchangeCostReader>.GetInstance().GetExchangCostList()[0].outResCount);
+    }
+
+    [Fact]
+    public void PagesTables()
+    {
+        TestWorld.Start();
+        Assert.Equal("rank2", Singleton<MilitaryrankReader>.GetInstance().GetMilitaryrank(2).strRankIcon);
+        Assert.Equal("8", Singleton<MilitaryrankReader>.GetInstance().GetPlayerHeadIconSquare(1, 2));
+        DialData dial = Singleton<DialDataReader>.GetInstance().GetDialData(1);
+        Assert.Equal(10, dial.itemList.Count);
+        Assert.Equal("再转一次", dial.itemList[9].desc);
+        Assert.Null(dial.itemList[9].effect);
+        GuideData guide = Singleton<GuideDataReader>.GetInstance().GetGuideData(1101, GUIDE_TYPE.GT_NORMAL);
+        Assert.Equal("FuBen", guide.listGuidData[0].strBtn);
+        Assert.Equal("点击这里进入副本", guide.listGuidData[0].strText);
+        HeHeData hehe = Singleton<HeHeReader>.GetInstance().GetHeHeData(1101);
+        Assert.True(hehe.bStart);
+        Assert.Equal(2u, hehe.listContent_e[0].dwStrID);
+        ScriptData script = Singleton<ScriptDataReader>.GetInstance().GetScriptData(1);
+        Assert.Equal(SCRIPT_EVENT_TYPE.SET_WAIT_TIME, script.listData[0].eType);
+        Assert.Equal(1011, script.listSelfTroop[0].wID);
+        Assert.Equal(10011, script.listEnemyTroop[0].wID);
+        Assert.Equal("FuBen", Singleton<AutoUIReader>.GetInstance().GetTagUIAutoWay("DungeonPage")[0].objName);
+        Assert.Equal("道具", Singleton<ShopDataReader>.GetInstance().dicClumn[1]);
+        Assert.Equal(new List<uint> { 50, 50 }, Singleton<ActivityRewardReader>.GetInstance().GetActRewardList(5));
+    }
+
+    [Fact]
+    public void ShortInfoTakesItsTextAndIconFromItsType()
+    {
+        Game game = TestWorld.Start();
+        game.AddNewShortInfo(4, DateTime.Now, "Bob");
+        BaseDef.tagShortInfo info = game.shortInfoList[game.shortInfoList.Count - 1];
+        Assert.Equal("Bob掠夺了你的领地", info.strText);
+        Assert.Equal("info4", info.icon);
+    }
+
+    // The effect's children come up at their times; a star's sound only where the page enabled it
+    [Fact]
+    public void UIEffectShowsEachPartAtItsTime()
+    {
+        TestWorld.Start();
+        GameObject effect = new GameObject("Effect");
+        GameObject fx1 = new GameObject("fx1");
+        fx1.transform.parent = effect.transform;
+        GameObject fx2 = new GameObject("fx2");
+        fx2.transform.parent = effect.transform;
+        List<GameObject> stars = new List<GameObject>();
+        Dictionary<string, bool> play = new Dictionary<string, bool>();
+        for (int i = 1; i <= 5; i++)
+        {
+            GameObject star = new GameObject("fx20" + i);
+            star.transform.parent = fx2.transform;
+            star.SetActive(false);
+            stars.Add(star);
+            play.Add("fx2/fx20" + i, i <= 2);
+        }
+        fx1.SetActive(false);
+
+        UIEffectController uiec = new UIEffectController();
+        uiec.Play("UIEffect/BattleResultPage", effect.transform, play);
+        for (int i = 0; i < 3; i++)
+        {
+            Frames.Step(0.1f);
+            uiec.UpdateTime();
+        }
+        Assert.True(fx1.activeSelf);
+        Assert.False(stars[0].activeSelf);
+        for (int i = 0; i < 20; i++)
+        {
+            Frames.Step(0.1f);
+            uiec.UpdateTime();
+        }
+        Assert.True(stars.TrueForAll(s => s.activeSelf));
+    }
+}
