@@ -13,6 +13,7 @@ namespace UnityEngine
         private bool m_ActiveSelf = true;
         // stands in for art that is not here: a missing child or component is made when looked up
         internal bool m_Placeholder;
+        internal bool m_Scene;              // a placeholder scene (from Resources "Scene/..."): the art that is not here
         // a loaded prefab: never active in the scene
         internal bool m_Asset;
 
@@ -265,10 +266,12 @@ namespace UnityEngine
             }
         }
 
-        // An active object by name, or by path "a/b" (a leading "/" anchors the path at a root)
+        // An active object by name, or by path "a/b" (a leading "/" anchors the path at a root; a trailing "/"
+        // is ignored); under a placeholder root (a scene that is not here) the rest of the path is made
         public static GameObject Find(string name)
         {
-            string[] parts = name.TrimStart('/').Split('/');
+            string path = name.Trim('/');
+            string[] parts = path.Split('/');
             foreach (GameObject go in Frames.s_Objects)
             {
                 if (go.activeInHierarchy && go.name == parts[parts.Length - 1] && go.MatchesPath(parts, name.StartsWith("/")))
@@ -276,7 +279,27 @@ namespace UnityEngine
                     return go;
                 }
             }
-            return null;
+            if (parts.Length > 1)
+            {
+                foreach (GameObject go in Frames.s_Objects)
+                {
+                    if (go.m_Placeholder && go.m_Transform.parent == null && go.activeInHierarchy && go.name == parts[0])
+                    {
+                        Transform t = go.m_Transform.Find(path.Substring(parts[0].Length + 1));
+                        return t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
+                    }
+                }
+            }
+            GameObject scene = null;
+            foreach (GameObject go in Frames.s_Objects)
+            {
+                if (go.m_Scene && go.m_Transform.parent == null && go.activeInHierarchy && !go.m_Asset)
+                {
+                    scene = go;
+                }
+            }
+            // a bare name missing from the loaded placeholder scene is one of its objects that is not here
+            return scene != null && parts.Length == 1 ? scene.m_Transform.Find(path).gameObject : null;
         }
 
         private bool MatchesPath(string[] parts, bool fromRoot)
@@ -367,6 +390,7 @@ namespace UnityEngine
             GameObject go = new GameObject(name);
             go.m_ActiveSelf = m_ActiveSelf;
             go.m_Placeholder = m_Placeholder;
+            go.m_Scene = m_Scene;
             go.layer = layer;
             go.tag = tag;
             map[this] = go;

@@ -73,11 +73,15 @@ namespace UnityEngine
             {
                 return null;
             }
-            string key = type.FullName + ":" + path;
+            string key = type.FullName + ":" + path.ToLowerInvariant();
             Object asset;
             if (!s_Cache.TryGetValue(key, out asset) || asset == null)
             {
                 asset = Placeholder(NameOf(path), type);
+                if (asset is GameObject && top(path) == "scene")
+                {
+                    ((GameObject)asset).m_Scene = true;
+                }
                 s_Cache[key] = asset;
             }
             return asset;
@@ -107,17 +111,21 @@ namespace UnityEngine
             return File.Exists(file) ? file : null;
         }
 
+        private static string top(string path)
+        {
+            return path.Split('/')[0].ToLowerInvariant();
+        }
+
         private static Type KindOf(string path)
         {
-            string top = path.Split('/')[0];
-            switch (top)
+            switch (top(path))
             {
-                case "Audio":
-                case "Music":
+                case "audio":
+                case "music":
                     return typeof(AudioClip);
-                case "Texture":
+                case "texture":
                     return typeof(Texture);
-                case "Data":
+                case "data":
                     return typeof(TextAsset);
                 default:
                     return typeof(GameObject);
