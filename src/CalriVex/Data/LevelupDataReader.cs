@@ -29,6 +29,12 @@ namespace CalriVex
                 }
                 dicLevelup.Add(ushort.Parse(values[0]), data);
             }
+            // 指挥官等级上限: 表里最高一级还能再升一级
+            GlobalConfig config = Singleton<GlobalConfig>.GetInstance();
+            foreach (ushort wLevel in dicLevelup.Keys)
+            {
+                config.maxLevel4Commander = (ushort)System.Math.Max(config.maxLevel4Commander, wLevel + 1);
+            }
         }
 
         public LevelupData GetLevelupData(ushort wLevel)
