@@ -8,6 +8,37 @@ using Xunit;
 public class DataTests
 {
     [Fact]
+    public void LoginPlayerDataAndGoodsAreDecodedIntoMainPlayer()
+    {
+        Game game = TestWorld.Start();
+        NetManager net = NetManager.getInstance();
+        Guid id = Guid.NewGuid();
+        UMessage msg = new UMessage((uint)Command.MSG_S2C_LOGIN_PLAYERDATA);
+        msg.Add(id); msg.Add("Hero"); msg.Add(2); msg.Add(10f); msg.Add(20f);                  // ID, name, map, x, y
+        msg.Add((byte)1); msg.Add((ushort)12); msg.Add(300u); msg.Add(1000u);                   // sex, level, exp, exp to next level
+        msg.Add((ushort)3); msg.Add(50u); msg.Add((ushort)2); msg.Add(70u); msg.Add(80u);       // VIP, VIP exp, rank, reputation, strength
+        msg.Add(1u); msg.Add(2u); msg.Add(3u); msg.Add(9u); msg.Add((ushort)5);                 // military, logistics, knowledge, achievement, troops
+        net.OnLoginMessage(msg);
+
+        msg = new UMessage((uint)Command.MSG_S2C_LOGIN_PLAYER_GOODS);
+        msg.Add((ushort)2); msg.Add(50000u); msg.Add(1500u); msg.Add(50003u); msg.Add(60u);     // money, diamonds
+        msg.Add((ushort)1); msg.Add(Guid.NewGuid()); msg.Add(20001u); msg.Add((ushort)4); msg.Add((ushort)0);   // package
+        msg.Add((ushort)0);                                                                     // equipment
+        net.OnLoginMessage(msg);
+
+        MainPlayer player = game.mainShape;
+        Assert.Equal(id, player.ID);
+        Assert.Equal("Hero", player.name);
+        Assert.Equal(12, player.tagPPty.wLevel);
+        Assert.Equal(300u, player.tagPPty.dwExp);
+        Assert.Equal(3, player.tagPPty.wVIP);
+        Assert.Equal(9u, player.dwAchievePoint);
+        Assert.Equal(1500u, player.FindGoodsINResPkg(50000));
+        Assert.Equal(60u, player.FindGoodsINResPkg(50003));
+        Assert.Equal(4u, player.GetGoodsTotalNum(20001));
+    }
+
+    [Fact]
     public void GoodsReaderReadsARowAsWritten()
     {
         TestWorld.Start();
