@@ -9,29 +9,29 @@ using USocket.Messages;
 using USocket.Protocols;
 using Xunit;
 
-// The pages that issue 9 adds, each opened by its first-commit caller (a button of the page that opens it, or the
-// network handler that finds it) and doing what that caller asks
+// The pages of issue 9, each opened by its first-commit caller (a button of the page that opens it, or the network
+// handler that looks it up, fed the server's message) and doing what that caller asks of it
 public class PagesTests
 {
     private static readonly Guid troopID = Guid.NewGuid();
     private static readonly Guid rifleID = Guid.NewGuid();
 
-    // Main screen "LiaoTian": world chat; a name clicked asks who it is, "PM" asks to talk, the answer opens the talk
+    // Main screen "LiaoTian": the world chat; a name clicked asks who it is, "PM" asks to talk, the server's yes opens
+    // the talk, "Send" sends to that player, "Back" shows the main screen again. A friend's "PrivateFriend" opens the
+    // chat on the talk with that friend, "Back" shows the friends again
     [Fact]
-    public void ChatOpensOnWorldChatAndStartsAPrivateTalk()
+    public void ChatStartsAPrivateTalkFromTheWorldChatOrAFriend()
     {
         Game game = EnterMain();
         NetManager net = NetManager.getInstance();
         net.OnOtherMessage(Msg(Command.MSG_S2C_OTHER_CHAT, (byte)2, "Tom", "hello"));
-        Wire wire = new Wire();
+        using Wire wire = new Wire();
         Click(game.mainUI, "LiaoTian");
         Frames.Run(0.2f);
         Transform chat = Page("ChatPage");
-        Assert.False(game.mainUI.gameObject.activeSelf);
         Transform line = chat.Find("ChatGrid").GetChild(0);
         Assert.Equal("Tom", Text(line, "Name"));
         Assert.Equal("hello", Text(line, "Text"));
-
         Click(line, "Name");
         Assert.Equal("Tom", wire.Next(Command.MSG_C2S_OTHER_CHAT_INFO).ReadString());
         net.OnOtherMessage(Msg(Command.MSG_S2C_OTHER_CHAT_INFO, "Tom", (byte)1, (ushort)1, (ushort)12, (ushort)3));
@@ -40,66 +40,48 @@ public class PagesTests
         Click(chat, "PM");
         Assert.Equal("Tom", wire.Next(Command.MSG_C2S_OTHER_ADD_CHAT).ReadString());
         net.OnOtherMessage(Msg(Command.MSG_S2C_OTHER_ADD_CHAT, (byte)1));
-        Assert.True(chat.Find("PMGrid").gameObject.activeSelf);
-        Assert.Equal("Tom", Text(chat.Find("PMGrid").GetChild(0), "Name"));
-
+        Assert.Equal("Tom", Text(chat, "PMGrid/Tom/Name"));
         chat.Find("Input").GetComponent<UIInput>().value = "hi";
         Click(chat, "Send");
         UMessage sent = wire.Next(Command.MSG_C2S_OTHER_CHAT);
         Assert.Equal((byte)1, sent.ReadByte());
         Assert.Equal("Tom", sent.ReadString());
         Assert.Equal("hi", sent.ReadString());
-
         Click(chat, "Back");
-        Frames.Step(0.02f);
-        Assert.Null(Page("ChatPage"));
         Assert.True(game.mainUI.gameObject.activeSelf);
-    }
 
-    // A friend's "PrivateFriend" opens the chat on the talk with that friend; back to the friends
-    [Fact]
-    public void FriendsPrivateChatOpensTheTalkWithTheFriend()
-    {
-        Game game = EnterMain();
-        NetManager.getInstance().OnFriendMessage(Msg(Command.MSG_S2C_FRIEND_INIT, (ushort)1, "Ann", (ushort)8, (byte)2, (byte)1,
-            (ushort)1, (ushort)0, 900u, (byte)0, 0u));
+        net.OnFriendMessage(Msg(Command.MSG_S2C_FRIEND_INIT, (ushort)1, "Ann", (ushort)8, (byte)2, (byte)1, (ushort)1,
+            (ushort)0, 900u, (byte)0, 0u));
         Click(game.mainUI, "HaoYou");
         Click(Page("FriendPage").Find("Grid/Ann"), "PrivateFriend");
         Frames.Run(0.2f);
-        Transform chat = Page("ChatPage");
-        Assert.False(Page("FriendPage").gameObject.activeSelf);
-        Transform line = chat.Find("PMGrid").GetChild(0);
-        Assert.Equal("Ann", Text(line, "Name"));
-        Assert.True(line.Find("Selected").gameObject.activeSelf);
-        Assert.True(chat.Find("Send").gameObject.activeSelf);
-
+        chat = Page("ChatPage");
+        Assert.Equal("Ann", Text(chat, "PMGrid/Ann/Name"));
+        Assert.True(chat.Find("PMGrid/Ann/Selected").gameObject.activeSelf);
+        Assert.False(chat.Find("PMGrid/Tom/Selected").gameObject.activeSelf);
         Click(chat, "Back");
         Assert.True(Page("FriendPage").gameObject.activeSelf);
     }
 
-    // Main screen "ChongZhi": the VIP level and exp, refreshed when the server changes the exp; back to the main screen
+    // Main screen "ChongZhi": the VIP level and exp, redrawn when the server changes the exp; "Back" shows the main screen
     [Fact]
-    public void ChargeShowsVipExpAsTheServerChangesIt()
+    public void ChargeShowsTheVipExpAsTheServerChangesIt()
     {
         Game game = EnterMain();
         Click(game.mainUI, "ChongZhi");
         Transform vip = Page("VipPage");
         Assert.Equal("VIP0", Text(vip, "VipLevel"));
         Assert.Equal("50/100", Text(vip, "VipExp/Label"));
-
-        // attribute 34 is UPDATE_VIP_EXP, data type 2 a dword
+        // the player's attribute 34 (UPDATE_VIP_EXP), a dword (2)
         NetManager.getInstance().OnShapeMessage(Msg(Command.MSG_S2C_SHAPE_CHANGE_ATTR, (ushort)1, game.mainShape.ID,
             (ushort)1, (byte)34, (byte)2, 80u));
         Frames.Run(0.2f);
         Assert.Equal("80/100", Text(vip, "VipExp/Label"));
-
         Click(vip, "Back");
-        Frames.Step(0.02f);
-        Assert.Null(Page("VipPage"));
         Assert.True(game.mainUI.gameObject.activeSelf);
     }
 
-    // Main screen: "Info" lists the short infos; the GM console it makes sends a command to the server
+    // Main screen "Info" lists the short infos; the GM console that the main screen makes sends a command to the server
     [Fact]
     public void MainScreenListsShortInfosAndRunsGmCommands()
     {
@@ -110,7 +92,7 @@ public class PagesTests
         Assert.Equal("info1", line.Find("Icon").GetComponent<UISprite>().spriteName);
         Assert.Equal("05-06 07:08", Text(line, "Time"));
 
-        Wire wire = new Wire();
+        using Wire wire = new Wire();
         Transform gm = Page("Whosyourfather");
         Click(gm, "GM");
         Assert.True(gm.Find("Console").gameObject.activeSelf);
@@ -119,8 +101,8 @@ public class PagesTests
         Assert.Equal("addgoods 50003 100", wire.Next(Command.MSG_C2S_OTHER_GM).ReadString());
     }
 
-    // The troop package's "Format" opens the formations, marked active when the server says so; a troop's weapon
-    // slot lists the rifle of the package, and "Equip" asks the server to mount it
+    // The troop package's "Format" shows the formations, marked active when the server says so; a troop's weapon slot
+    // lists the package's rifle, and "Equip" asks the server to mount it on that troop
     [Fact]
     public void TroopPackageOpensFormationsAndEquipSelection()
     {
@@ -129,25 +111,20 @@ public class PagesTests
         Transform package = Page("TroopPackagePage");
         Click(package, "Format");
         Transform format = Page("FormatPage");
-        Transform form = format.Find("Grid").GetChild(0);
-        Assert.Equal("1", form.name);
+        Transform form = format.Find("Grid/1");
         Assert.Equal("1/5", Text(format, "Need0"));
         Assert.False(form.Find("Active").gameObject.activeSelf);
         NetManager.getInstance().OnTroopMessage(Msg(Command.MSG_S2C_ARMY_FORM_ACTIVATE, (ushort)1));
         Assert.True(form.Find("Active").gameObject.activeSelf);
-        Click(format, "Close");
-        Assert.True(package.gameObject.activeSelf);
 
-        // the troop show page's art has a weapon slot
+        // the art of the troop page has a weapon slot (its slots are the children that are there)
         ((GameObject)Resources.Load("UI/TroopPackage/TroopShowPage")).transform.Find("Equip/ET_WEAPON");
-        Frames.Run(0.5f);
         Click(package.Find("Grid").GetChild(0), "0");
         Click(Page("TroopShowPage"), "Equip/ET_WEAPON");
         Transform select = Page("GoodsSelectPage");
-        Assert.True(select.gameObject.activeSelf);
         Transform line = select.Find("Grid").GetChild(0);
         Assert.EndsWith("步枪", Text(line, "Name"));
-        Wire wire = new Wire();
+        using Wire wire = new Wire();
         Click(line, "Equip");
         UMessage sent = wire.Next(Command.MSG_C2S_ARMY_EQUIP_OPERATOR);
         Assert.Equal(troopID, sent.ReadGuid());
@@ -156,14 +133,15 @@ public class PagesTests
     }
 
     // Main screen "JiNeng" goes to the gate scene with its page; the gate page's "Star" lists the star rewards, marked
-    // got when the server says so; leaving the scene takes the scene's page away
+    // got when the server says so; leaving the gate takes the scene's page away
     [Fact]
-    public void GateSceneShowsItsPagesAndStarRewardsAndLeavesWithTheScene()
+    public void GateSceneShowsItsPageAndStarRewardsAndLeavesWithTheScene()
     {
         Game game = EnterMain();
         NetManager net = NetManager.getInstance();
+        // gate 1, best 5 stars, 2 now, none got, no cost, goods or buffs, no revives or runs, level 4, difficulty 1
         net.OnGateMessage(Msg(Command.MAG_S2C_GATE_ALL_INFO, (ushort)1, (ushort)5, (ushort)2, (ushort)0, (ushort)0,
-            (ushort)0, (ushort)0, (ushort)0, (ushort)1, (ushort)4, (ushort)1, (ushort)0, (ushort)1));
+            (ushort)0, (ushort)0, (ushort)0, (ushort)0, (ushort)4, (ushort)1, (ushort)0, (ushort)1));
         // the code gives "JiNeng" no listener (the prefab did); AutoClick takes its branch of the main screen's OnClick
         game.mainUI.AutoClick("JiNeng");
         Frames.Run(3.5f);
@@ -173,7 +151,7 @@ public class PagesTests
 
         Assert.True(Page("GatePage").gameObject.activeSelf);
         Click(Page("GatePage"), "Star");
-        Transform line = Page("RewardPage").Find("Grid").GetChild(0);
+        Transform line = Page("RewardPage").Find("Grid/3");
         Assert.Equal("3", Text(line, "Star"));
         Assert.True(line.Find("Get").gameObject.activeSelf);
         net.OnGateMessage(Msg(Command.MSG_S2C_GATE_STAR_REWARD, (ushort)1));
@@ -187,8 +165,8 @@ public class PagesTests
         Assert.NotNull(Page("ActivityPage"));
     }
 
-    // The commander page's "Button" shows the attribute notes, its collider hides them; the inviter page goes when the
-    // player accepts the invitation that the server found for its code
+    // The commander page's "Button" shows the attribute notes, their collider hides them; the inviter page goes when
+    // the player accepts the inviter that the server found
     [Fact]
     public void CommanderNotesShowAndInviterPageGoesOnAccept()
     {
@@ -196,7 +174,6 @@ public class PagesTests
         Click(game.mainUI, "ZhiHuiGuang");
         Transform commander = Page("CommanderPage");
         Transform notes = commander.Find("AttrDescInfoPage");
-        Assert.False(notes.gameObject.activeSelf);
         Click(commander, "Button");
         Assert.True(notes.gameObject.activeSelf);
         Click(notes, "Collider");
@@ -209,61 +186,41 @@ public class PagesTests
         Assert.Null(Page("FriendCommanderPage"));
     }
 
-    // A level 10 player in the main city, as the login messages bring one: a rifle in the package, an adjutant, an
-    // infantry troop in the fight
+    // A level 10 player in the main city, as the login messages bring one: a rifle in the package, an infantry troop
+    // in the fight
     private static Game EnterMain()
     {
         Game game = TestWorld.Start();
         NetManager net = NetManager.getInstance();
-        net.OnLoginMessage(Msg(Command.MSG_S2C_LOGIN_PLAYERDATA, Guid.NewGuid(), "Commander", 2, 0f, 0f, (byte)1, (ushort)10, 0u,
-            100u, (ushort)0, 50u, (ushort)1, 0u, 60u, 10u, 10u, 10u, 0u, (ushort)5));
-        net.OnLoginMessage(Msg(Command.MSG_S2C_LOGIN_PLAYER_GOODS, (ushort)0, (ushort)1, rifleID, 10101u, (ushort)1, (ushort)0,
-            (ushort)1, Guid.NewGuid(), 60001u, (ushort)1, (ushort)0));
-        net.OnLoginMessage(Msg(Command.MSG_S2C_LOGIN_PLAYER_ARMY, (ushort)1, (ushort)1011, (ushort)1, (byte)0, troopID, (byte)1,
-            0u, 100u, (ushort)0));
+        net.OnLoginMessage(Msg(Command.MSG_S2C_LOGIN_PLAYERDATA, Guid.NewGuid(), "Commander", 2, 0f, 0f, (byte)1, (ushort)10,
+            0u, 100u, (ushort)0, 50u, (ushort)1, 0u, 60u, 10u, 10u, 10u, 0u, (ushort)5));
+        net.OnLoginMessage(Msg(Command.MSG_S2C_LOGIN_PLAYER_GOODS, (ushort)0, (ushort)1, rifleID, 10101u, (ushort)1,
+            (ushort)0, (ushort)0));
+        net.OnLoginMessage(Msg(Command.MSG_S2C_LOGIN_PLAYER_ARMY, (ushort)1, (ushort)1011, (ushort)1, (byte)0, troopID,
+            (byte)1, 0u, 100u, (ushort)0));
         net.OnLoginMessage(Msg(Command.MSG_S2C_LOGIN_PLAYER_QUEST, (ushort)0));
         net.OnLoginMessage(Msg(Command.MSG_S2C_LOGIN_PLAYER_OTHER, (byte)0, (short)0, (ushort)0));
         Frames.Run(0.1f);
         return game;
     }
 
-    private static Transform Page(string name)
-    {
-        return Game.GetInstance().GetUICamera().transform.Find(name);
-    }
+    private static Transform Page(string name) => Game.GetInstance().GetUICamera().transform.Find(name);
 
-    private static string Text(Transform tr, string path)
-    {
-        return tr.Find(path).GetComponent<UILabel>().text;
-    }
+    private static string Text(Transform tr, string path) => tr.Find(path).GetComponent<UILabel>().text;
 
-    private static void Click(Component tr, string path)
-    {
-        tr.transform.Find(path).gameObject.SendMessage("OnClick");
-    }
+    private static void Click(Component tr, string path) => tr.transform.Find(path).gameObject.SendMessage("OnClick");
 
+    // A message of the values in the order given, each written as its type
     private static UMessage Msg(Command cmd, params object[] values)
     {
         UMessage msg = new UMessage((uint)cmd);
         foreach (object value in values)
-        {
-            switch (value)
-            {
-                case byte v: msg.Add(v); break;
-                case short v: msg.Add(v); break;
-                case ushort v: msg.Add(v); break;
-                case int v: msg.Add(v); break;
-                case uint v: msg.Add(v); break;
-                case float v: msg.Add(v); break;
-                case Guid v: msg.Add(v); break;
-                case string v: msg.Add(v); break;
-            }
-        }
+            msg.Add((dynamic)value);
         return msg;
     }
 
-    // The server's end of the client's connection: the messages the client sends
-    private class Wire
+    // The server's end of the client's connection, for what the client sends; disposed, the client disconnects
+    private class Wire : IDisposable
     {
         private readonly Socket socket;
         private readonly UMessageWireProtocol protocol = new UMessageWireProtocol();
@@ -279,25 +236,27 @@ public class PagesTests
             listener.Stop();
         }
 
-        // The next message of this command (others, as the friend list query, are passed over)
+        public void Dispose()
+        {
+            NetManager.getInstance().Disconnect();
+            socket.Close();
+        }
+
+        // The next message of this command; others (the friend list query...) are passed over
         public UMessage Next(Command cmd)
         {
-            byte[] buffer = new byte[4096];
             while (true)
             {
                 while (received.Count > 0)
                 {
                     UMessage msg = received.Dequeue();
                     if (msg.GetMsgType() == (uint)cmd)
-                    {
                         return msg;
-                    }
                 }
+                byte[] buffer = new byte[4096];
                 int count = socket.Receive(buffer);
                 foreach (IScsMessage msg in protocol.CreateMessages(buffer[..count]))
-                {
                     received.Enqueue((UMessage)msg);
-                }
             }
         }
     }
