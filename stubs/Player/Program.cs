@@ -77,7 +77,10 @@ namespace CalriVex.Player
             {
                 return true;
             }
-            Console.WriteLine("> " + line.Trim());
+            if (Console.IsInputRedirected)
+            {
+                Console.WriteLine("> " + line.Trim());
+            }
             GameObject go = words.Length > 1 ? Find(words[1]) : GameObject.Find("UIRoot");
             switch (words[0])
             {

@@ -304,6 +304,16 @@ namespace CalriVex
             }
 
             SceneData sd = Singleton<SceneManager>.GetInstance().GetScene(nRgnID);
+            // 进了游戏，关掉登录、选角色、创建角色的界面
+            if (sd.eType != BaseDef.RGNTYPE.RGN_LOGIN)
+            {
+                Destroy(CloverUtils.GetUIObjUnderCameraByName("LoginPage"));
+                Destroy(CloverUtils.GetUIObjUnderCameraByName("RoleSelectPage"));
+            }
+            if (sd.eType != BaseDef.RGNTYPE.RGN_CREATE)
+            {
+                Destroy(CloverUtils.GetUIObjUnderCameraByName("CreateRolePage"));
+            }
             Destroy(subScene);
             RgnManager.GetInstance().Clear();
             switch (sd.eType)

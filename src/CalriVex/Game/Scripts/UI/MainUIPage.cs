@@ -176,6 +176,7 @@ namespace CalriVex
             questLabel = data.GetUIElem<UILabel>("QuestLabel");
             msg = data.GetUIElem<UILabel>("Msg");
             hWords = data.GetUIElem<UILabel>("Hwords");
+            HideHwords();
             dualShock4 = data.GetUIObject("DualShock4");
             ds4 = data.GetUIObject("DS4");
 
