@@ -78,9 +78,10 @@ namespace UnityEngine
     {
         public Mesh sharedMesh;
 
+        // Unity makes a mesh for a filter that has none
         public Mesh mesh
         {
-            get { return sharedMesh; }
+            get { return sharedMesh ?? (sharedMesh = new Mesh()); }
             set { sharedMesh = value; }
         }
     }
@@ -90,14 +91,21 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public int cullingMask = -1;
 
-        // The enabled camera of an active object tagged "MainCamera"
+        // The enabled camera of an active object tagged "MainCamera"; in a placeholder scene (art that is not
+        // here, tags included) the scene's camera
         public static Camera main
         {
             get
             {
                 foreach (GameObject go in Frames.s_Objects)
                 {
-                    Camera cam = go.activeInHierarchy && go.tag == "MainCamera" ? (Camera)go.Existing(typeof(Camera)) : null;
+                    Transform root = go.transform;
+                    while (root.parent != null)
+                    {
+                        root = root.parent;
+                    }
+                    bool bMain = go.tag == "MainCamera" || root.gameObject.m_Scene;
+                    Camera cam = go.activeInHierarchy && bMain ? (Camera)go.Existing(typeof(Camera)) : null;
                     if (cam != null && cam.enabled)
                     {
                         return cam;

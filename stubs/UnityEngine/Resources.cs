@@ -57,9 +57,13 @@ namespace UnityEngine
 
         // A text file if there is one; else a placeholder whose kind is the type asked for, or without a type
         // the game's Resources folders: Audio and Music hold clips, Texture textures, Data text (null when
-        // the file is missing, as Unity answers), the rest prefabs
+        // the file is missing, as Unity answers), the rest prefabs; no path names no asset: null
         public static Object Load(string path, Type systemTypeInstance)
         {
+            if (path == null)
+            {
+                return null;
+            }
             if (systemTypeInstance == null || systemTypeInstance == typeof(TextAsset) || systemTypeInstance == typeof(Object))
             {
                 string file = root == null ? null : FindFile(path + ".txt");

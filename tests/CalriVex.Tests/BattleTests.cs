@@ -1,58 +1,161 @@
 using System;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
 using CalriVex;
 using UnityEngine;
 using USocket.Cmd;
 using USocket.Messages;
+using USocket.Protocols;
 using Xunit;
 
 public class BattleTests
 {
-    [Fact]
-    public void DungeonBattleRunsToItsResultPage()
+    // A dungeon battle that the server readies: the player's troop (as the login decodes it) against the enemies
+    // of the ready message, fought frame by frame; a win is reported with status 3 and the server's battle-end
+    // message fills the result page, a loss is reported with status 0 and opens the fail page
+    [Theory]
+    [InlineData(1, true)]
+    [InlineData(3, false)]
+    public void DungeonBattleRunsToTheResultOfItsWinner(int nEnemies, bool bWin)
     {
         Game game = TestWorld.Start();
         game.mainShape = new MainPlayer();
-        NetManager net = NetManager.getInstance();
-        net.OnLoginMessage(Troops(1011, 1));
-
+        using Server server = new Server();
+        server.Send(Troops());
+        server.Send(Msg(Command.MSG_S2C_LOGIN_PARTER, (ushort)0));
         Battlefield battle = Battlefield.GetInstance();
         battle.SetSceneID(101);
         battle.SetDungeonID(1101);
         battle.SetFirstBlood(false);
         battle.pktype = Battlefield.PK_TYPE.PK_NORMAL;
-        net.OnBattleMessage(Ready(10011, 1));
+        server.Send(Ready(nEnemies));
+        Until(() => CloverUtils.GetUIObjByName("BattleCardUI") != null);
+        Assert.Equal(1000u, battle.friendTroops[0].tagTFPty.dwMaxHp);
+        Assert.Equal(nEnemies, battle.enemyTroops.Count);
 
-        GameObject card = CloverUtils.GetUIObjByName("BattleCardUI");
-        card.transform.Find("3DUI/Scale/button_On").gameObject.SendMessage("OnClick");
-        for (int i = 0; i < 3000 && (battle.init || game.GetGameState() != GameState.BATTLE || i < 10); i++)
+        CloverUtils.GetUIObjByName("BattleCardUI").transform.Find("3DUI/Scale/button_On").gameObject.SendMessage("OnClick");
+        Until(() => battle.init);
+        Assert.Equal(GameState.BATTLE, game.GetGameState());
+        Until(() => !battle.init);
+        Assert.Equal(bWin, battle.isWin);
+        // the status (2^0 cleared, 2^1 won) after the troops' positions, the fight's detail count above it
+        UMessage result = server.Receive(Command.MSG_C2S_BATTLE_TEST);
+        for (int i = result.ReaduShort(); i > 0; i--)
         {
-            Frames.Step(0.05f);
-            if (i % 50 == 0) Console.WriteLine(i + " " + game.GetGameState() + " init " + battle.init + " f " + battle.friendTroops[0].tagTPty.dwHp + "@" + battle.friendTroops[0].position + " e " + battle.enemyTroops[0].tagTPty.dwHp + "@" + battle.enemyTroops[0].position);
+            result.ReadGuid();
+            result.ReadByte();
         }
-        Console.WriteLine("win " + battle.isWin);
-        UMessage end = new UMessage((uint)Command.MSG_S2C_BATTLE_END);
-        end.Add((byte)3); end.Add((ushort)0); end.Add((ushort)0);
-        net.OnBattleMessage(end);
-        Frames.Run(1.5f);
-        Assert.NotNull(CloverUtils.GetUIObjByName("BattleResultPage"));
+        int nStatus = result.ReadInt();
+        Assert.Equal(bWin ? 3 : 0, nStatus & 7);
+        Assert.Equal(battle.detailList.Count, nStatus >> 3);
+        Assert.NotEmpty(battle.detailList);
+
+        if (!bWin)
+        {
+            Assert.NotNull(CloverUtils.GetUIObjByName("FailPage"));
+            Assert.Null(battle.resultPage);
+            return;
+        }
+        Assert.False(battle.resultPage.gameObject.activeSelf);
+        // 2 stars, a reward of 2 rifles, no dial
+        server.Send(Msg(Command.MSG_S2C_BATTLE_END, (byte)2, (ushort)1, 10101u, (ushort)2, (ushort)0));
+        Until(() => battle.resultPage.gameObject.activeSelf);
+        Assert.Equal(2, battle.cStar);
+        Transform page = battle.resultPage.transform;
+        Assert.Equal("100", page.Find("Reward/R0/Number").GetComponent<UILabel>().text);
+        Assert.Equal("10101", page.Find("Reward/R3/Icon").GetComponent<UISprite>().spriteName);
+        Assert.Equal("x2", page.Find("Reward/R3/Number").GetComponent<UILabel>().text);
+        Assert.Equal("1", page.Find("Items/I1/Icon").GetComponent<UISprite>().spriteName);
+        Assert.Equal("2", page.Find("Items/I2/Icon").GetComponent<UISprite>().spriteName);
     }
 
-    // MSG_S2C_LOGIN_PLAYER_ARMY: one troop on position 1, going to fight, no equipment
-    private static UMessage Troops(ushort wArmyID, ushort wLevel)
+    // Frames run until it is so
+    private static void Until(Func<bool> done)
     {
-        UMessage msg = new UMessage((uint)Command.MSG_S2C_LOGIN_PLAYER_ARMY);
-        msg.Add((ushort)1);
-        msg.Add(wArmyID); msg.Add(wLevel); msg.Add((byte)1); msg.Add(Guid.NewGuid()); msg.Add((byte)1);
-        msg.Add(0u); msg.Add(100u); msg.Add((ushort)0);
+        Stopwatch watch = Stopwatch.StartNew();
+        while (!done())
+        {
+            Assert.True(watch.ElapsedMilliseconds < 10000, "timed out");
+            Frames.Step(0.05f);
+        }
+    }
+
+    private static UMessage Msg(Command cmd, params object[] values)
+    {
+        UMessage msg = new UMessage((uint)cmd);
+        foreach (object v in values)
+        {
+            switch (v)
+            {
+                case byte b: msg.Add(b); break;
+                case ushort w: msg.Add(w); break;
+                case uint dw: msg.Add(dw); break;
+                case Guid g: msg.Add(g); break;
+            }
+        }
         return msg;
     }
 
-    // MSG_S2C_BATTLE_READY: one enemy troop on position 1
-    private static UMessage Ready(ushort wArmyID, ushort wLevel)
+    // MSG_S2C_LOGIN_PLAYER_ARMY: one troop (army 1011, level 1) on position 1, going to fight, no equipment
+    private static UMessage Troops()
     {
-        UMessage msg = new UMessage((uint)Command.MSG_S2C_BATTLE_READY);
-        msg.Add((ushort)1);
-        msg.Add(wArmyID); msg.Add(wLevel); msg.Add((byte)1);
+        return Msg(Command.MSG_S2C_LOGIN_PLAYER_ARMY, (ushort)1, (ushort)1011, (ushort)1, (byte)1, Guid.NewGuid(), (byte)1, 0u, 100u, (ushort)0);
+    }
+
+    // MSG_S2C_BATTLE_READY: enemies of army 10011, level 1, on positions 1..n
+    private static UMessage Ready(int nEnemies)
+    {
+        UMessage msg = Msg(Command.MSG_S2C_BATTLE_READY, (ushort)nEnemies);
+        for (int i = 1; i <= nEnemies; i++)
+        {
+            msg.Add((ushort)10011); msg.Add((ushort)1); msg.Add((byte)i);
+        }
         return msg;
+    }
+
+    // The server's end of NetManager's connection
+    private sealed class Server : IDisposable
+    {
+        private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        private readonly Socket socket;
+        private readonly UMessageWireProtocol wire = new UMessageWireProtocol();
+
+        public Server()
+        {
+            listener.Start();
+            Assert.True(NetManager.getInstance().ResetServer(IPAddress.Loopback.ToString(), ((IPEndPoint)listener.LocalEndpoint).Port));
+            socket = listener.AcceptSocket();
+            socket.ReceiveTimeout = 10000;
+        }
+
+        public void Send(UMessage msg)
+        {
+            socket.Send(wire.GetBytes(msg));
+        }
+
+        // The next message of that command that the game sends
+        public UMessage Receive(Command cmd)
+        {
+            byte[] buffer = new byte[8192];
+            while (true)
+            {
+                int nCount = socket.Receive(buffer);
+                foreach (IScsMessage msg in wire.CreateMessages(buffer[..nCount]))
+                {
+                    if (((UMessage)msg).GetMsgType() == (uint)cmd)
+                    {
+                        return (UMessage)msg;
+                    }
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            NetManager.getInstance().Disconnect();
+            socket.Close();
+            listener.Stop();
+        }
     }
 }

@@ -392,13 +392,17 @@ namespace CalriVex
             return ui;
         }
 
-        // 贴到地面上
+        // 贴到地面上（下面没有地形时地面为y=0）
         public static Vector3 ClampToTerrain(Vector3 pos)
         {
             RaycastHit hit;
             if (Physics.Raycast(new Ray(pos + Vector3.up * 100, -Vector3.up), out hit, 200, 1 << LayerMask.NameToLayer("Terrain")))
             {
                 pos.y = hit.point.y;
+            }
+            else
+            {
+                pos.y = 0;
             }
             return pos;
         }
