@@ -24,6 +24,7 @@ public class BattleTests
         using Server server = new Server();
         server.Send(Troops());
         server.Send(Msg(Command.MSG_S2C_LOGIN_PARTER, (ushort)0));
+        // as DungeonPage's Fight button sets the battle up (dungeon 1101, in scene 101, passed before)
         Battlefield battle = Battlefield.GetInstance();
         battle.SetSceneID(101);
         battle.SetDungeonID(1101);
@@ -39,7 +40,8 @@ public class BattleTests
         Assert.Equal(GameState.BATTLE, game.GetGameState());
         Until(() => !battle.init);
         Assert.Equal(bWin, battle.isWin);
-        // the status (2^0 cleared, 2^1 won) after the troops' positions, the fight's detail count above it
+        // SendBattleResult's message (262412): the troops' positions, then the status (2^0 cleared, 2^1 won) with
+        // the fight's detail count above it
         UMessage result = server.Receive(Command.MSG_C2S_BATTLE_TEST);
         for (int i = result.ReaduShort(); i > 0; i--)
         {
@@ -141,6 +143,7 @@ public class BattleTests
             while (true)
             {
                 int nCount = socket.Receive(buffer);
+                Assert.True(nCount > 0, "the game closed the connection");
                 foreach (IScsMessage msg in wire.CreateMessages(buffer[..nCount]))
                 {
                     if (((UMessage)msg).GetMsgType() == (uint)cmd)
