@@ -123,10 +123,6 @@ namespace UnityEngine
             GameObject go = new GameObject(name);
             go.m_Placeholder = true;
             go.layer = gameObject.layer;
-            if (gameObject.m_Scene && name == "Camera")
-            {
-                go.tag = "MainCamera";      // a scene's camera is its main camera
-            }
             go.transform.SetParent(this, false);
             return go.transform;
         }
