@@ -11,18 +11,18 @@ using Xunit;
 
 public class BattleTests
 {
-    // A dungeon battle that the server readies: the player's troop (as the login decodes it) against the enemies
+    // A dungeon battle that the server readies: the player's troops (as the login decodes them) against the enemies
     // of the ready message, fought frame by frame; a win is reported with status 3 and the server's battle-end
     // message fills the result page, a loss is reported with status 0 and opens the fail page
     [Theory]
-    [InlineData(1, true)]
-    [InlineData(3, false)]
-    public void DungeonBattleRunsToTheResultOfItsWinner(int nEnemies, bool bWin)
+    [InlineData(2, 1, true)]
+    [InlineData(1, 3, false)]
+    public void DungeonBattleRunsToTheResultOfItsWinner(int nFriends, int nEnemies, bool bWin)
     {
         Game game = TestWorld.Start();
         game.mainShape = new MainPlayer();
         using Server server = new Server();
-        server.Send(Troops());
+        server.Send(Troops(nFriends));
         server.Send(Msg(Command.MSG_S2C_LOGIN_PARTER, (ushort)0));
         // as DungeonPage's Fight button sets the battle up (dungeon 1101, in scene 101, passed before)
         Battlefield battle = Battlefield.GetInstance();
@@ -99,10 +99,15 @@ public class BattleTests
         return msg;
     }
 
-    // MSG_S2C_LOGIN_PLAYER_ARMY: one troop (army 1011, level 1) on position 1, going to fight, no equipment
-    private static UMessage Troops()
+    // MSG_S2C_LOGIN_PLAYER_ARMY: troops of army 1011, level 1, on positions 1..n, going to fight, no equipment
+    private static UMessage Troops(int nFriends)
     {
-        return Msg(Command.MSG_S2C_LOGIN_PLAYER_ARMY, (ushort)1, (ushort)1011, (ushort)1, (byte)1, Guid.NewGuid(), (byte)1, 0u, 100u, (ushort)0);
+        UMessage msg = Msg(Command.MSG_S2C_LOGIN_PLAYER_ARMY, (ushort)nFriends);
+        for (int i = 1; i <= nFriends; i++)
+        {
+            msg.Add((ushort)1011); msg.Add((ushort)1); msg.Add((byte)i); msg.Add(Guid.NewGuid()); msg.Add((byte)1); msg.Add(0u); msg.Add(100u); msg.Add((ushort)0);
+        }
+        return msg;
     }
 
     // MSG_S2C_BATTLE_READY: enemies of army 10011, level 1, on positions 1..n
