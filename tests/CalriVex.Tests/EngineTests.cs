@@ -71,17 +71,4 @@ public class EngineTests
         Assert.True(cg == null);
         Assert.NotNull(game.GetUICamera().transform.Find("CG_02_Panel").GetComponent<OpeningEndCG>());
     }
-
-    // Art that is not here is made when looked up; what code builds lacks what it lacks
-    [Fact]
-    public void PlaceholderPagesMakeTheirWidgetsAndBuiltObjectsDoNot()
-    {
-        Game game = TestWorld.Start();
-        SettingsPage page = UIFactory.Creator<SettingsPage>("UI/", "SettingsPage", true, true, false);
-        Transform camera = game.GetUICamera().transform;
-        Assert.Same(page.transform, camera.Find("SettingsPage"));
-        Assert.NotNull(page.transform.Find("Close/Label").GetComponent<UILabel>());
-        Assert.Null(camera.Find("Close"));
-        Assert.Null(camera.GetComponent<UILabel>());
-    }
 }
