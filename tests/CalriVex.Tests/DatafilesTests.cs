@@ -25,6 +25,9 @@ public class DatafilesTests
         Assert.Equal(10, Singleton<PVPDataReader>.GetInstance().Price4EraseCD);
         Assert.False(Singleton<PatcherConfig>.GetInstance().bCDN);
         Assert.Equal("0", Singleton<PatcherConfig>.GetInstance().strChannel);
+        Assert.NotEmpty(Singleton<PatcherConfig>.GetInstance().listTextRes[17]);
+        Assert.Equal(10u, gc.dwXPV1);
+        Assert.Equal(50f, gc.dwXPInit);
         GoodsUse use = Assert.Single(Singleton<DataReader>.GetInstance().listGoodsUse);
         Assert.Equal(30001u, use.dwMin);
         Assert.Equal("GameRewardPage", use.strUIId);
@@ -54,7 +57,8 @@ public class DatafilesTests
         Assert.Equal(2, army.PJ);
         Assert.Equal(1200u, army.dwBaseHp);
         Assert.Equal(1002, army.nXpSkillID);
-        Assert.Equal(new List<int> { 1003 }, army.listSkill);
+        Assert.Equal(new List<int> { 1003, 1004 }, army.listSkill);
+        Assert.Equal("上手难度：简单", StringUtil.GetInstance().GetString(13, uint.Parse(army.strDesc)));
         Assert.Empty(reader.GetArmyData(10011).listSkill);
         ArmyFormData form = reader.GetArmyformData(1);
         Assert.Equal("锋矢阵", form.strName);
@@ -79,6 +83,8 @@ public class DatafilesTests
         Assert.Null(other.strEffect);
         Assert.Equal(1, other.cShadowType);
         Assert.Equal(20, reader.dicPartnerPos[2]);
+        Assert.Equal(0, reader.dicPartnerPos.Count % 4);
+        Assert.Equal(new List<int> { 1003, 1004 }, reader.GetMaxPJSkillList(1012));
         Assert.Equal(200u, reader.GetTecData(2).dwExp);
         Assert.Equal(1u, reader.GetSegByID(2).dwBegin);
         Assert.Equal(1, reader.GetSegIndexByID(3));
@@ -101,6 +107,9 @@ public class DatafilesTests
         Assert.Equal(2, skill.type);
         Assert.Equal(SKILL_EFFECT_TYPE.ET_HURT, skill.subSkillList[0].effectType);
         Assert.Equal(50f, skill.subSkillList[0].fValue2);
+        Goods adjutant = Singleton<GoodsReader>.GetInstance().FindGoods(60001);
+        int nCommanderSkill = (int)adjutant.GetAttrEx(GOODS_ADDON_PROPERTIES.GAP_SKILLID).lValue1;
+        Assert.Equal((int)SKILL_TYPE.ST_ACTIVE, Singleton<SkillReader>.GetInstance().GetSkillData(nCommanderSkill).type);
         GameAtlasManeger atlas = Singleton<GameAtlasManeger>.GetInstance();
         Assert.Equal(21u, atlas.GetTroopBuff(1011));
         Assert.Equal(new List<uint> { 1102 }, atlas.FindEquipChannel(10101).ChannelList);
@@ -120,6 +129,8 @@ public class DatafilesTests
         LevelupData levelup = Singleton<LevelupDataReader>.GetInstance().GetLevelupData(1);
         Assert.Equal(5u, levelup.dwMilitary);
         Assert.Equal(4, levelup.cSpartan1);
+        Assert.Equal(30, Singleton<GlobalConfig>.GetInstance().maxLevel4Commander);
+        Assert.NotNull(Singleton<LevelupDataReader>.GetInstance().GetLevelupData(29));
         Assert.Contains(Singleton<RandomName>.GetInstance().GetRandomName(2), new[] { "王丽", "王娜", "李丽", "李娜" });
     }
 
@@ -127,7 +138,7 @@ public class DatafilesTests
     public void ChaptersAndDungeons()
     {
         TestWorld.Start();
-        Assert.Equal(50003u, Singleton<ChapterDataReader>.GetInstance().GetReward(1)[0].stGoods.nGoodsID);
+        Assert.Equal(50003u, Singleton<ChapterDataReader>.GetInstance().GetReward(1 * 10 + 2)[0].stGoods.nGoodsID);
         DungeonDataReader reader = Singleton<DungeonDataReader>.GetInstance();
         DungeonData dungeon = reader.GetDungeonData(1102);
         Assert.Equal("1-2突破", dungeon.name);
@@ -193,6 +204,7 @@ public class DatafilesTests
         Assert.Equal(200, reader.GetOutput(1, 2)[50000]);
         Assert.Equal(1000, reader.GetCost(1, 1)[50000]);
         Assert.Equal(10, reader.GetTrainingList(1)[1].nNum);
+        Assert.Equal(2, reader.GetTrainingList(3).Count);
         Assert.Equal("前哨基地", reader.GetBorderData(1).strName);
         Assert.Equal(1102, reader.GetBorderData(1).nDungeonID);
         Assert.Equal(5, reader.nMaxRobTimes);
@@ -216,7 +228,7 @@ public class DatafilesTests
         Assert.Equal(10, reward.dicGoods_Win[50005]);
         Assert.Equal(5, reward.dicGoods_Lose[50005]);
         Assert.Equal(100u, Singleton<PVPExchangeDataReader>.GetInstance().GetPVPExchangeData()[1].pointCost);
-        Assert.Equal("star3", Singleton<GateDataReader>.GetInstance().GetICon(1, 3));
+        Assert.Equal("star3", Singleton<GateDataReader>.GetInstance().GetICon(3, 3));
         Assert.Equal("Model/gate01", Singleton<GateDataReader>.GetInstance().GetModel(1));
         Assert.Equal(10u, Singleton<GateRewardReader>.GetInstance().GetRewardData()[3][0].count);
         GateReviveReader revive = Singleton<GateReviveReader>.GetInstance();
@@ -225,11 +237,18 @@ public class DatafilesTests
         RankRewardDataReader rank = Singleton<RankRewardDataReader>.GetInstance();
         Assert.Equal("排名", rank.GetTarRankTypeData("RT_GATE").row0Text);
         Assert.True(rank.GetTarRankTypeData("RT_GATE").isRewardShow);
+        foreach (eRankType type in new[] { eRankType.RT_SHOOT, eRankType.RT_FIGHT, eRankType.RT_LEVEL, eRankType.RT_ADJUTANT,
+            eRankType.RT_ASYNPK, eRankType.RT_BOSS, eRankType.RT_BOARDLAND, eRankType.RT_ACHIVEMENT, eRankType.RT_UNION, eRankType.RT_CHARGE })
+        {
+            Assert.Equal(type.ToString(), rank.GetTarRankTypeData(type.ToString()).type);
+        }
         Assert.Equal("第1名", rank.GetRewardItemList(eRankType.RT_GATE, 0)[0].rankArea);
         Assert.Equal(1000u, Singleton<BossRewardReader>.GetInstance().GetTargetRewardData(BOSSREWARD_TYPE.BR_HURT)[1][0].count);
         Assert.Equal(20u, Singleton<DBACostReader>.GetInstance().GetCostAt_B(5));
         Assert.Equal(10, Singleton<DBACostReader>.GetInstance().m_DicReward[2].goodsDic[50002]);
-        Assert.Equal(100, Singleton<ExchangeCostReader>.GetInstance().GetExchangCostList()[0].outResCount);
+        List<ExchangeCostData> exchanges = Singleton<ExchangeCostReader>.GetInstance().GetExchangCostList();
+        Assert.Equal(50001u, exchanges[0].inResID);
+        Assert.Equal(50001u, exchanges[1].outResID);
     }
 
     [Fact]
@@ -245,6 +264,7 @@ public class DatafilesTests
         GuideData guide = Singleton<GuideDataReader>.GetInstance().GetGuideData(1101, GUIDE_TYPE.GT_NORMAL);
         Assert.Equal("FuBen", guide.listGuidData[0].strBtn);
         Assert.Equal("点击这里进入副本", guide.listGuidData[0].strText);
+        Assert.Equal("button_On", guide.listGuidData[guide.listGuidData.Count - 1].strBtn);
         HeHeData hehe = Singleton<HeHeReader>.GetInstance().GetHeHeData(1101);
         Assert.True(hehe.bStart);
         Assert.Equal(2u, hehe.listContent_e[0].dwStrID);
@@ -255,6 +275,28 @@ public class DatafilesTests
         Assert.Equal("FuBen", Singleton<AutoUIReader>.GetInstance().GetTagUIAutoWay("DungeonPage")[0].objName);
         Assert.Equal("道具", Singleton<ShopDataReader>.GetInstance().dicClumn[1]);
         Assert.Equal(new List<uint> { 50, 50 }, Singleton<ActivityRewardReader>.GetInstance().GetActRewardList(5));
+    }
+
+    // quest_other, AchievementData and Activity as their pages read them: a daily quest above the player's level
+    // shows with no way to it, a player with no points is at achievement level 0, the gate tab has its title
+    [Fact]
+    public void QuestsActivitiesAndAchievements()
+    {
+        Game game = TestWorld.Start();
+        game.mainShape = new MainPlayer();
+        game.mainShape.AddQuest(2002, false);
+        QuestPage quests = UIFactory.Creator<QuestPage>("UI/Quest/", "QuestPage", true, true, false);
+        quests.transform.Find("Daily").gameObject.SendMessage("OnClick");
+        Transform line = CloverUtils.FindChild(quests.transform, "2002");
+        Assert.Equal("精英副本", line.Find("Name").GetComponent<UILabel>().text);
+        Assert.False(line.Find("GO").gameObject.activeSelf);
+
+        AchievementsPage achievements = UIFactory.Creator<AchievementsPage>("UI/Achievements", "AchievementsPage", true, true, false);
+        Assert.Equal("无", achievements.transform.Find("Appe/AppLabel").GetComponent<UILabel>().text);
+
+        UIFactory.cActivityPage = 1;
+        ActivityPage activities = UIFactory.Creator<ActivityPage>("UI/Activity/", "ActivityPage", true, true, false);
+        Assert.Equal("关卡挑战", CloverUtils.FindChild(activities.transform, "Name").GetComponent<UILabel>().text);
     }
 
     [Fact]
