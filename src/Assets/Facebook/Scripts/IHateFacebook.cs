@@ -19,7 +19,8 @@ namespace CalriVex
 
         void OnInitComplete()
         {
-            onInitComplete();
+            if (onInitComplete != null)
+                onInitComplete();
         }
 
         void OnHideUnity(bool isGameShown)
