@@ -583,6 +583,18 @@ namespace CalriVex
                 {
                     Game.GetInstance().mainUI.UpdateQuest();
                 }
+                // 主线任务完成: 打开奖励 (战斗中则等战斗结束)
+                if (quest == stMainQuest)
+                {
+                    if (Game.GetInstance().GetGameState() == GameState.BATTLE)
+                    {
+                        Game.GetInstance().wait4OpenQuestReward = true;
+                    }
+                    else
+                    {
+                        Game.GetInstance().OpenQuestReward01();
+                    }
+                }
             }
         }
 
