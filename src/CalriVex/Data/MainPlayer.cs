@@ -723,6 +723,12 @@ namespace CalriVex
                 }
             }
             RefreshMail();
+            // 一键领取: 领下一封
+            GameObject page = CloverUtils.GetUIObjByName("Mail");
+            if (page)
+            {
+                page.GetComponent<MailPage>().SendReadMail();
+            }
         }
 
         public int GetUnReadMail()
