@@ -611,6 +611,13 @@ namespace CalriVex
             chat.strText = strText;
             chat.infoTime = GetServerTime();
             list.Add(chat);
+            // 聊天界面开着就刷新
+            GameObject page = CloverUtils.GetUIObjByName("ChatPage");
+            if (page)
+            {
+                ChatPage chatPage = page.GetComponent<ChatPage>();
+                chatPage.RefreshList(chatPage.cChannel, false);
+            }
         }
         #endregion
 
