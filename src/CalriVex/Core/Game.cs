@@ -269,6 +269,12 @@ namespace CalriVex
         public void OnNextDay()
         {
             nextDay = GetServerTime().Date.AddDays(1);
+            Singleton<QuestManager>.GetInstance().TweentyFourReset();
+            Singleton<ShopDataReader>.GetInstance().TweentyFourReset();
+            Singleton<PVPExchangeDataReader>.GetInstance().TweentyFourReset();
+            Singleton<DBA>.GetInstance().TweentyFourReset();
+            Singleton<LTActivityData>.GetInstance().TweentyFourReset();
+            Singleton<GT4>.GetInstance().TweentyFourReset();
         }
         #endregion
 
