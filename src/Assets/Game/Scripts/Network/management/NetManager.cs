@@ -549,6 +549,11 @@ namespace CalriVex
                             pageObj.GetComponent<GoodsPackagePage>().DelyUpdate();
                             pageObj.GetComponent<GoodsPackagePage>().disintegratePage.SetActive(false);
                         }
+                        pageObj = CloverUtils.GetUIObjByName("DisintegrateMechinePage");
+                        if (null != pageObj)
+                        {
+                            pageObj.GetComponent<DisintegrateMechinePage>().SelfRefresh();
+                        }
                     }
                     break;
 
