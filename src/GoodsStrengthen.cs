@@ -123,7 +123,7 @@ namespace CalriVex
 				item.gameObject.SetActive( dwCount[i] > 0 );
 				if( dwCount[i] == 0 )
 					continue;
-				uint dwHave = Game.GetInstance().mainShape.FindGoodsINResPkg( dwGoods[i] );
+				uint dwHave = Game.GetInstance().mainShape.GetGoodsTotalNum( dwGoods[i] );
 				item.Find( "Icon" ).GetComponent<UISprite>().spriteName = GoodsReader.GetInstance().FindGoods( dwGoods[i] ).strImage;
 				item.Find( "Icon" ).GetChild( 0 ).GetComponent<UILabel>().text = dwHave + "/" + dwCount[i];
 				canStren = canStren && dwHave >= dwCount[i];
