@@ -126,7 +126,7 @@ namespace CalriVex
 					NetManager.getInstance().StartExchangGold();
 					Goods therDia = Singleton<GoodsReader>.GetInstance().FindGoods(50000u);
 					if (therDia != null) {
-						CloverUtils.PurchasDiamond(BaseDef.PurchaseWay.BuyGoods, data.diaCost, ushort.Parse(baseGet.text), therDia.strName);
+						CloverUtils.PurchasDiamond(BaseDef.PurchaseWay.BuyGoods, data.diaCost, ushort.Parse(baseGet.text.Substring(1)), therDia.strName);
 					}
 				}
 			} else if ("MapPatch" == go.name) {
