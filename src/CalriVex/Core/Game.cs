@@ -396,6 +396,12 @@ namespace CalriVex
                 UIFactory.cActivityPage = 2;
                 strFlag = "HuoDong";
             }
+            else if (Array.IndexOf(new string[] { "Lady", "Military", "PjUp", "Hire", "Strength" }, strFlag) >= 0)
+            {
+                // 失败界面的变强按钮: 打开变强界面, 点它的同名按钮
+                UIFactory.Creator<ToBeStrengethPage>("UI/", "ToBeStrengethPage").transform.Find(strFlag).gameObject.SendMessage("OnClick");
+                return;
+            }
             Transform btn = CloverUtils.FindChild(mainUI.transform, strFlag);
             if (btn != null)
             {
