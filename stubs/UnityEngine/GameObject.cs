@@ -158,9 +158,22 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             Component c = Existing(type);
-            if (c == null && m_Placeholder && !m_Destroyed && !type.IsAbstract)
+            if (c == null && m_Placeholder && !m_Destroyed && !type.IsAbstract && type.Assembly == typeof(GameObject).Assembly)
             {
-                c = AddComponent(type);
+                c = Make(type);
+            }
+            return c;
+        }
+
+        // A component of the art that is not here (an engine or NGUI one unless a layout names it); a renderer
+        // has a blank material
+        internal Component Make(Type type)
+        {
+            Component c = AddComponent(type);
+            Renderer r = c as Renderer;
+            if (r != null)
+            {
+                r.sharedMaterial = new Material();
             }
             return c;
         }

@@ -81,7 +81,7 @@ namespace UnityEngine
             Object asset;
             if (!s_Cache.TryGetValue(key, out asset) || asset == null)
             {
-                asset = Placeholder(NameOf(path), type);
+                asset = Placeholder(path, type);
                 if (asset is GameObject && top(path) == "scene")
                 {
                     ((GameObject)asset).m_Scene = true;
@@ -141,14 +141,20 @@ namespace UnityEngine
             return path.Substring(path.LastIndexOf('/') + 1);
         }
 
-        // A prefab (or a component of one) or a blank asset of that type
-        private static Object Placeholder(string name, Type type)
+        // A prefab (or a component of one), built from its layout if it has one, or a blank asset of that type
+        private static Object Placeholder(string path, Type type)
         {
+            string name = NameOf(path);
             if (type == typeof(GameObject) || type == typeof(Object) || typeof(Component).IsAssignableFrom(type))
             {
                 GameObject go = new GameObject(name);
                 go.m_Asset = true;
                 go.m_Placeholder = true;
+                string layout = root == null ? null : FindFile(path + ".layout");
+                if (layout != null)
+                {
+                    Layout.Build(go, layout);
+                }
                 return typeof(Component).IsAssignableFrom(type) ? (Object)go.GetComponent(type) : go;
             }
             Object blank = (Object)Activator.CreateInstance(type, true);
