@@ -7,7 +7,8 @@ using System.Reflection;
 namespace UnityEngine
 {
     // One line per object: its path under the prefab's root, then its components ("Grid/0 UISprite BoxCollider"),
-    // engine and NGUI types by name, game scripts by their name in CalriVex; "#" starts a comment
+    // engine and NGUI types by name, game scripts by their name in CalriVex, each followed by the fields the prefab
+    // sets on it ("UIToggle group=1 startsActive=True"); "#" starts a comment
     internal static class Layout
     {
         internal static void Build(GameObject root, string file)
@@ -20,15 +21,26 @@ namespace UnityEngine
                     continue;
                 }
                 GameObject go = root.transform.Find(words[0]).gameObject;
+                Component c = null;
                 for (int i = 1; i < words.Length; i++)
                 {
-                    Type type = TypeOf(words[i]);
-                    if (go.Existing(type) == null)
+                    string[] kv = words[i].Split('=');
+                    if (kv.Length == 2)
                     {
-                        go.Make(type);
+                        Set(c, kv[0], kv[1]);
+                        continue;
                     }
+                    Type type = TypeOf(words[i]);
+                    c = go.Existing(type) ?? go.Make(type);
                 }
             }
+        }
+
+        // A field of the component before it, as the prefab saved it ("UIToggle group=1")
+        private static void Set(Component c, string name, string value)
+        {
+            FieldInfo f = c.GetType().GetField(name);
+            f.SetValue(c, Convert.ChangeType(value, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
         }
 
         private static Type TypeOf(string name)
