@@ -54,7 +54,7 @@ namespace CalriVex
             }
         }
 
-        void FindLines()
+        public void FindLines()
         {
             for (int i = 0; i < lines.Length; i++)
             {
@@ -68,7 +68,7 @@ namespace CalriVex
         Vector3 LineEnd(int nLine)
         {
             Transform line = lines[nLine].transform;
-            return line.GetChild(line.childCount - 1).position;
+            return line.childCount > 0 ? line.GetChild(line.childCount - 1).position : line.position;
         }
 
         public void AddDeleteKey(int key)

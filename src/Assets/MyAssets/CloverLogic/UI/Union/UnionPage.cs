@@ -399,6 +399,7 @@ namespace CalriVex
             {
                 return war3.selfBossPos;
             }
+           war3.FindLines();
            return war3.lines[3].transform.GetChild(index).position;
            
         }
@@ -957,6 +958,7 @@ namespace CalriVex
         /// </summary>
         public void UpdateBossResultTable()
         {
+            canOprate = true;   // 军团Boss战斗结束
             List<BaseDef.tagDropGoods> gl = Singleton<UnionDataReader>.GetInstance().bossResult.rewardList;
             if (gl.Count > 0)
             {
