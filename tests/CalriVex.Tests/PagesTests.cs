@@ -11,14 +11,14 @@ using Xunit;
 
 // The pages of issue 9, each opened by its first-commit caller (a button of the page that opens it, or the network
 // handler that looks it up, fed the server's message) and doing what that caller asks of it
-public class PagesTests
+public partial class PagesTests
 {
     private static readonly Guid troopID = Guid.NewGuid();
     private static readonly Guid rifleID = Guid.NewGuid();
 
-    // Main screen "LiaoTian": the world chat; a name clicked asks who it is, "PM" asks to talk, the server's yes opens
-    // the talk, "Send" sends to that player, "Back" shows the main screen again. A friend's "PrivateFriend" opens the
-    // chat on the talk with that friend, "Back" shows the friends again
+    // Main screen "LiaoTian": the world chat, a line that comes while it is open shown at once; a name clicked asks who
+    // it is, "PM" asks to talk, the server's yes opens the talk, "Send" sends to that player, "Back" shows the main
+    // screen again. A friend's "PrivateFriend" opens the chat on the talk with that friend, "Back" shows the friends again
     [Fact]
     public void ChatStartsAPrivateTalkFromTheWorldChatOrAFriend()
     {
@@ -32,6 +32,8 @@ public class PagesTests
         Transform line = chat.Find("ChatGrid").GetChild(0);
         Assert.Equal("Tom", Text(line, "Name"));
         Assert.Equal("hello", Text(line, "Text"));
+        net.OnOtherMessage(Msg(Command.MSG_S2C_OTHER_CHAT, (byte)2, "Ann", "hi all"));
+        Assert.Equal("hi all", Text(chat.Find("ChatGrid").GetChild(1), "Text"));
         Click(line, "Name");
         Assert.Equal("Tom", wire.Next(Command.MSG_C2S_OTHER_CHAT_INFO).ReadString());
         net.OnOtherMessage(Msg(Command.MSG_S2C_OTHER_CHAT_INFO, "Tom", (byte)1, (ushort)1, (ushort)12, (ushort)3));
