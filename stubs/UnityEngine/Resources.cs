@@ -1,7 +1,9 @@
-// Stands in for Unity's asset loading: Resources, TextAsset, AssetBundle, WWW (no network) and Caching.
+// Stands in for Unity's asset loading: Resources, TextAsset, AssetBundle, WWW (file:// and http://) and Caching.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
+using System.Net.Http;
 using System.Text;
 
 namespace UnityEngine
@@ -198,42 +200,60 @@ namespace UnityEngine
         }
     }
 
-    // A downloaded bundle: its main asset is the file's text; what it holds is looked up in Resources
+    // A downloaded bundle: a zip archive whose first entry is the main asset; Load(name) is the entry
+    // "<name>.txt" (in any case) as a text asset, the same object each time; null when the bundle does not hold it
     public class AssetBundle : Object
     {
-        private readonly TextAsset m_MainAsset;
+        private readonly ZipArchive m_Zip;
+        private readonly Dictionary<string, TextAsset> m_Loaded = new Dictionary<string, TextAsset>();
 
-        internal AssetBundle(TextAsset mainAsset)
+        internal AssetBundle(byte[] bytes)
         {
-            m_MainAsset = mainAsset;
+            m_Zip = new ZipArchive(new MemoryStream(bytes));
         }
 
         public Object mainAsset
         {
-            get { return m_MainAsset; }
+            get { return Load(m_Zip.Entries[0]); }
         }
 
         public Object Load(string name)
         {
-            return Resources.Load(name);
+            return Load(name, typeof(Object));
         }
 
         public Object Load(string name, Type type)
         {
-            return Resources.Load(name, type);
+            ZipArchiveEntry entry = new List<ZipArchiveEntry>(m_Zip.Entries).Find(e => string.Equals(e.FullName, name + ".txt", StringComparison.OrdinalIgnoreCase));
+            return entry == null || !type.IsAssignableFrom(typeof(TextAsset)) ? null : Load(entry);
+        }
+
+        private TextAsset Load(ZipArchiveEntry entry)
+        {
+            TextAsset asset;
+            if (!m_Loaded.TryGetValue(entry.FullName, out asset))
+            {
+                MemoryStream bytes = new MemoryStream();
+                using (Stream stream = entry.Open())
+                {
+                    stream.CopyTo(bytes);
+                }
+                asset = new TextAsset(bytes.ToArray(), Path.GetFileNameWithoutExtension(entry.Name));
+                m_Loaded[entry.FullName] = asset;
+            }
+            return asset;
         }
     }
 
-    // Reads file:// URLs; there is no network, so any other URL ends with an error
+    // Reads file:// URLs and fetches http:// ones (the whole download before the constructor returns)
     public class WWW : IDisposable
     {
+        private static readonly HttpClient s_Http = new HttpClient();
         private readonly byte[] m_Bytes;
         private readonly string m_Error;
-        private readonly string m_Url;
 
         public WWW(string url)
         {
-            m_Url = url;
             string path = url.Split('?')[0];
             if (path.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
             {
@@ -257,7 +277,24 @@ namespace UnityEngine
             }
             else
             {
-                m_Error = "Could not resolve host: " + (Uri.IsWellFormedUriString(path, UriKind.Absolute) ? new Uri(path).Host : path);
+                try
+                {
+                    using (HttpResponseMessage response = s_Http.GetAsync(url).Result)
+                    {
+                        if (response.IsSuccessStatusCode)
+                        {
+                            m_Bytes = response.Content.ReadAsByteArrayAsync().Result;
+                        }
+                        else
+                        {
+                            m_Error = (int)response.StatusCode + " " + response.ReasonPhrase;
+                        }
+                    }
+                }
+                catch (Exception e)
+                {
+                    m_Error = e.GetBaseException().Message;
+                }
             }
         }
 
@@ -293,7 +330,7 @@ namespace UnityEngine
 
         public AssetBundle assetBundle
         {
-            get { return m_Bytes == null ? null : new AssetBundle(new TextAsset(m_Bytes, Path.GetFileNameWithoutExtension(m_Url.Split('?')[0]))); }
+            get { return m_Bytes == null ? null : new AssetBundle(m_Bytes); }
         }
 
         public void Dispose()
