@@ -1,4 +1,5 @@
-// Stand-in for the game's login/game server: answers each client message from a replies file.
+// Stand-in for the game's login/game server: answers each client message from a replies file, and serves the files
+// that the game fetches over HTTP (the login notice) from a folder.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,12 +22,21 @@ namespace CalriVex.Server
 
     class Program
     {
-        // usage: Server [port] [replies file]
+        // usage: Server [port] [replies file] [HTTP port [folder]] (the folder defaults to www beside the program)
         static void Main(string[] args)
         {
             int port = args.Length > 0 ? int.Parse(args[0]) : 7100;
             string path = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "replies.txt");
             Dictionary<Command, List<Reply>> replies = LoadReplies(path);
+            if (args.Length > 2)
+            {
+                string folder = args.Length > 3 ? args[3] : Path.Combine(AppContext.BaseDirectory, "www");
+                HttpListener http = new HttpListener();
+                http.Prefixes.Add("http://127.0.0.1:" + args[2] + "/");
+                http.Start();
+                Console.WriteLine("serving " + folder + " on http://127.0.0.1:" + args[2] + "/");
+                new Thread(() => ServeFiles(http, folder)).Start();
+            }
             TcpListener listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             Console.WriteLine("listening on 127.0.0.1:" + port + ", replies from " + path);
@@ -65,6 +75,24 @@ namespace CalriVex.Server
             {
             }
             client.Close();
+        }
+
+        // GET /<file>: the file from the folder, else 404
+        static void ServeFiles(HttpListener http, string folder)
+        {
+            while (true)
+            {
+                HttpListenerContext context = http.GetContext();
+                string file = Path.Combine(folder, context.Request.Url.AbsolutePath.TrimStart('/'));
+                context.Response.StatusCode = File.Exists(file) ? 200 : 404;
+                Console.WriteLine("http GET " + context.Request.Url.AbsolutePath + " " + context.Response.StatusCode);
+                if (File.Exists(file))
+                {
+                    byte[] bytes = File.ReadAllBytes(file);
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                }
+                context.Response.Close();
+            }
         }
 
         // Replies file: "[CLIENT_COMMAND]" starts the replies to that client message; a line starting with a
