@@ -46,11 +46,11 @@ namespace CalriVex.Player
             }
         }
 
-        // What the first scene does: the Resources folder, then the start object
+        // What the first scene does: the Resources folder, then the start object (the patcher, which makes Game)
         public static void Start(string resources)
         {
             Resources.root = Path.GetFullPath(resources);
-            Game.GetInstance();
+            new GameObject("Patcher").AddComponent<Patcher>();
         }
 
         // One frame of game time, paced in real time so that the socket's replies arrive as they would
@@ -103,7 +103,7 @@ namespace CalriVex.Player
             }
             if (go == null)
             {
-                Console.WriteLine("no active object " + words[1]);
+                Console.WriteLine("no active object " + (words.Length > 1 ? words[1] : "UIRoot"));
             }
             else if (words[0] == "click")
             {
@@ -124,10 +124,12 @@ namespace CalriVex.Player
             return true;
         }
 
-        // The first active object under the UI root whose path ends with the given path ("Login/UserName" or "UserName")
+        // The first active object under the UI root whose path ends with the given path ("Login/UserName" or "UserName");
+        // none before Game has made the root
         public static GameObject Find(string path)
         {
-            return Find(GameObject.Find("UIRoot").transform, "/" + path.Trim('/'));
+            GameObject root = GameObject.Find("UIRoot");
+            return root == null ? null : Find(root.transform, "/" + path.Trim('/'));
         }
 
         private static GameObject Find(Transform t, string path)
