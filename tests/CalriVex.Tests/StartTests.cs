@@ -114,3 +114,60 @@ public class StartTests : IDisposable
         }
     }
 }
+
+// The first scene's start object as the player makes it: ResourcesUtil's patch from <dataPath>/patch, or its error
+public class PatchStartTests : IDisposable
+{
+    private readonly List<ServerData> listed;
+    private readonly string root = Resources.root;
+    private readonly GameObject patcher;
+
+    public PatchStartTests()
+    {
+        TestWorld.Start();
+        listed = new List<ServerData>(GlobalConfig.GetInstance().listServer);
+        GlobalConfig.GetInstance().listServer.Clear();
+        patcher = new GameObject("Patcher");
+    }
+
+    public void Dispose()
+    {
+        UnityEngine.Object.Destroy(GameObject.Find("ResourcesUtil"));
+        UnityEngine.Object.Destroy(patcher);
+        Resources.root = root;
+        GlobalConfig.GetInstance().listServer.Clear();
+        GlobalConfig.GetInstance().listServer.AddRange(listed);
+    }
+
+    [Fact]
+    public void PatchedStartLoadsTheBundleAndServerListThenGameTakesOver()
+    {
+        patcher.AddComponent<Patcher>();
+        Frames.Run(0.5f);
+        ResourcesUtil util = ResourcesUtil.GetInstance();
+        Assert.True(util.isDone);
+        Assert.Equal("", util.strError);
+        Assert.True(patcher == null);
+        Assert.Equal(PatcherConfig.GetInstance().listTextRes[9] + "patch0.unity3d: 1", util.GetProcess());
+        ServerData sd = Assert.Single(GlobalConfig.GetInstance().listServer);
+        Assert.Equal("127.0.0.1", sd.strIP);
+        Assert.Same(util.GetAssetBundle(0).Load("Data/QNMLGB"), ResourcesManager.GetInstance().Load("data/qnmlgb"));
+        Assert.Null(util.GetAssetBundle(0).Load("Data/ServerList"));
+        Assert.NotNull(ResourcesManager.GetInstance().Load("Data/ServerList"));
+    }
+
+    [Fact]
+    public void WithoutThePatchFolderTheStartShowsTheErrorAndStops()
+    {
+        string dir = Directory.CreateTempSubdirectory("CalriVex").FullName;
+        Directory.CreateSymbolicLink(Path.Combine(dir, "Resources"), root);
+        Resources.root = Path.Combine(dir, "Resources");
+        patcher.AddComponent<Patcher>();
+        Frames.Run(0.5f);
+        ResourcesUtil util = ResourcesUtil.GetInstance();
+        Assert.Equal(PatcherConfig.GetInstance().listTextRes[4], util.strError);
+        Assert.False(util.isDone);
+        Assert.True(patcher != null);
+        Assert.Empty(GlobalConfig.GetInstance().listServer);
+    }
+}
