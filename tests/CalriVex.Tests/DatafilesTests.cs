@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
 using BaseDef;
 using CalriVex;
 using UnityEngine;
@@ -41,6 +43,33 @@ public class DatafilesTests
         Assert.Equal(101, scenes.GetRandomBattleScene());
         Assert.Equal("第一章", StringUtil.GetInstance().GetString(28, 1));
         Assert.Equal("", StringUtil.GetInstance().GetString(28, 3));
+    }
+
+    // Every (file, id) that a GetString call in src names as numbers (decimal or hex, over lines) has a text
+    [Fact]
+    public void EveryStringTheCodeNamesHasAText()
+    {
+        TestWorld.Start();
+        string src = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(Resources.root).TrimEnd('/', '\\')), "src");
+        Regex call = new Regex(@"GetString\s*\(\s*(0x[0-9a-fA-F]+|\d+)[uU]?\s*,\s*(0x[0-9a-fA-F]+|\d+)[uU]?\s*\)");
+        Func<string, uint> number = s => s.StartsWith("0x") ? Convert.ToUInt32(s.Substring(2), 16) : uint.Parse(s);
+        List<string> missing = new List<string>();
+        int nCalls = 0;
+        foreach (string file in Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories))
+        {
+            foreach (Match m in call.Matches(File.ReadAllText(file)))
+            {
+                uint nFile = number(m.Groups[1].Value);
+                uint nID = number(m.Groups[2].Value);
+                nCalls++;
+                if (StringUtil.GetInstance().GetString(nFile, nID) == "")
+                {
+                    missing.Add(nFile + "/" + nID + " " + Path.GetFileName(file));
+                }
+            }
+        }
+        Assert.True(nCalls > 500);
+        Assert.Empty(missing);
     }
 
     [Fact]
