@@ -16,7 +16,8 @@ namespace CalriVex.Player
         private static readonly Stopwatch clock = Stopwatch.StartNew();
         private static double nextFrame;
 
-        // usage: Player [Resources folder]; commands: click <path>, type <path> <text>, wait <seconds>, show [path], quit
+        // usage: Player [Resources folder]; commands: click <path>, type <path> <text>, tap <scene object path>,
+        // wait <seconds>, show [path], quit
         static void Main(string[] args)
         {
             Start(args.Length > 0 ? args[0] : "Resources");
@@ -93,12 +94,15 @@ namespace CalriVex.Player
                         Frame();
                     }
                     return true;
+                case "tap":
+                    go = GameObject.Find(words[1]);
+                    break;
                 case "click":
                 case "type":
                 case "show":
                     break;
                 default:
-                    Console.WriteLine("commands: click <path>, type <path> <text>, wait <seconds>, show [path], quit");
+                    Console.WriteLine("commands: click <path>, type <path> <text>, tap <scene object path>, wait <seconds>, show [path], quit");
                     return true;
             }
             if (go == null)
@@ -108,6 +112,11 @@ namespace CalriVex.Player
             else if (words[0] == "click")
             {
                 go.SendMessage("OnClick");
+            }
+            else if (words[0] == "tap")
+            {
+                Input.Tap(go);
+                Frame();
             }
             else if (words[0] == "show")
             {

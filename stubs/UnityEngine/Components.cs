@@ -146,7 +146,9 @@ namespace UnityEngine
         public Ray ScreenPointToRay(Vector3 position)
         {
             position.z = 1f;
-            return new Ray(transform.position, ScreenToWorldPoint(position) - transform.position);
+            Ray ray = new Ray(transform.position, ScreenToWorldPoint(position) - transform.position);
+            ray.m_Screen = true;
+            return ray;
         }
     }
 
@@ -368,6 +370,7 @@ namespace UnityEngine
     {
         public Vector3 origin;
         public Vector3 direction;
+        internal bool m_Screen;         // from a camera through a screen point
 
         public Ray(Vector3 origin, Vector3 direction)
         {
@@ -382,13 +385,28 @@ namespace UnityEngine
         public Transform transform;
     }
 
-    // Nothing is ever hit
+    // A ray from a camera through the mouse while the player stand-in's tap holds it down hits the tapped object,
+    // if its layer is in the mask (art that is not here has no layer: a placeholder on Default takes any mask);
+    // nothing else is ever hit
     public static class Physics
     {
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
+        {
+            return Raycast(ray, out hitInfo, float.PositiveInfinity, ~(1 << 2));
+        }
+
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
         {
             hitInfo = new RaycastHit();
-            return false;
+            GameObject go = Input.s_Tapped;
+            if (!ray.m_Screen || !Input.GetMouseButtonDown(0) || go == null || !go.activeInHierarchy
+                || ((1 << go.layer) & layerMask) == 0 && !(go.m_Placeholder && go.layer == 0))
+            {
+                return false;
+            }
+            hitInfo.transform = go.transform;
+            hitInfo.point = go.transform.position;
+            return true;
         }
     }
 }

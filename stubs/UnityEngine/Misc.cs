@@ -57,9 +57,19 @@ namespace UnityEngine
         public Vector2 deltaPosition;
     }
 
-    // A desktop without touches whose mouse is never pressed
+    // A desktop without touches whose mouse is pressed only by the player stand-in's tap
     public static class Input
     {
+        internal static GameObject s_Tapped;        // the object under the tap
+        private static int s_TapFrame = -2;         // the frame the mouse is down in
+
+        // The mouse goes down on the object in the next frame and up in the one after
+        public static void Tap(GameObject go)
+        {
+            s_Tapped = go;
+            s_TapFrame = Time.frameCount + 1;
+        }
+
         public static int touchCount
         {
             get { return 0; }
@@ -77,17 +87,17 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button)
         {
-            return false;
+            return GetMouseButtonDown(button);
         }
 
         public static bool GetMouseButtonDown(int button)
         {
-            return false;
+            return button == 0 && s_TapFrame == Time.frameCount;
         }
 
         public static bool GetMouseButtonUp(int button)
         {
-            return false;
+            return button == 0 && s_TapFrame + 1 == Time.frameCount;
         }
     }
 

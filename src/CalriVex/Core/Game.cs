@@ -154,6 +154,18 @@ namespace CalriVex
             {
                 Singleton<GT4>.GetInstance().Update();
             }
+            // 主城里主角听点击, 每帧走动; 靶场里点中靶子就射击
+            if (eState == GameState.NORMAL && mainShape != null && mainShape.init)
+            {
+                mainShape.KeyListener();
+                mainShape.UpdateMove();
+            }
+            RaycastHit hit;
+            if (eState == GameState.DBA && Input.GetMouseButtonDown(0) && Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit)
+                && hit.transform.parent != null && hit.transform.parent.name == "DBATargets")
+            {
+                Singleton<DBA>.GetInstance().Shoot(hit);
+            }
             // 进入游戏后请求好友列表，服务器通知好友有变化时重新请求
             if (eState == GameState.NORMAL && !bSendQueryFriend)
             {
@@ -354,6 +366,7 @@ namespace CalriVex
             }
             mainUI.gameObject.SetActive(true);
             mainShape.isMainShape = true;
+            mainShape.bKeyListen = true;
             mainShape.InitModel();
             mainShape.beyonetta.InitModel(true);
             if (nEnterPos > 0)
@@ -498,6 +511,7 @@ namespace CalriVex
                 return;
             }
             Worship worship = Singleton<Worship>.GetInstance();
+            worship.wayPoint.Clear();
             for (int i = 0; i < worship.worshipList.Count; ++i)
             {
                 worship.Colossus(worship.worshipList[i]);

@@ -964,6 +964,35 @@ namespace CalriVex
 
         #endregion
 
+        // 主城里的点击: 点NPC打开它的界面(界面关掉后再听), 点别处走过去
+        public void KeyListener()
+        {
+            RaycastHit hit;
+            if (!bKeyListen || !Input.GetMouseButtonDown(0) || !Physics.Raycast(Game.GetInstance().sceneCamera.ScreenPointToRay(Input.mousePosition), out hit))
+            {
+                return;
+            }
+            bKeyListen = false;
+            switch (hit.transform.name)
+            {
+                case "C_NPC_meinvpinmin_01":
+                    Game.GetInstance().mainUI.gameObject.SetActive(false);
+                    UIFactory.Creator<FriendInvitPage>("UI/Friend/", "FriendInvitePage");
+                    break;
+                case "C_NPC_jiaoguan_01":
+                    UIFactory.Creator<ToBeStrengethPage>("UI/", "ToBeStrengethPage");
+                    break;
+                case "C_NPC_chuanlingbing_01":
+                    UIFactory.Creator<GameNoticePage>("UI/", "GameNoticePage");
+                    break;
+                default:
+                    bKeyListen = true;
+                    AutoMoveTo(hit.point, null);
+                    NetManager.getInstance().SendMoveTo(hit.point.x, hit.point.z);
+                    break;
+            }
+        }
+
         // 走到 vec 后执行 arrive
         public void AutoMoveTo(Vector3 vec, Action arrive)
         {

@@ -34,6 +34,7 @@ namespace CalriVex
             GameObject model = GameObject.Instantiate(ResourcesManager.GetInstance().Load(modelName + "_H")) as GameObject;
             model.transform.position = point;
             model.transform.eulerAngles = euler[0];
+            wayPoint.Add(point + model.transform.forward * 2.0f);   // 膜拜时站在雕像前
             model.animation.Play("Idle02");
 
             GameObject wp = ResourcesManager.GetInstance().Load(modelName + "_wp") as GameObject;

@@ -39,6 +39,7 @@ namespace CalriVex
             UIEventListener.Get(data.GetUIObject("Close")).onClick = OnClick;
             UIEventListener.Get(data.GetUIObject("Info")).onClick = OnClick;
             UIEventListener.Get(data.GetUIObject("Collider4InviteDetail")).onClick = OnClick;
+            UIEventListener.Get(data.GetUIObject("FriendCommander")).onClick = OnClick;
             Refresh();
             OnClick(invite);
         }
@@ -344,6 +345,10 @@ namespace CalriVex
             else if ("Collider4InviteDetail" == go.name)
             {
                 inviteDetail.SetActive(false);
+            }
+            else if ("FriendCommander" == go.name)
+            {
+                UIFactory.Creator<FriendCommanderPage>("UI/Friend/", "FriendCommanderPage");
             }
             else if ("Invite" == go.name)
             {
