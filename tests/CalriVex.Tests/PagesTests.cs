@@ -11,7 +11,7 @@ using Xunit;
 
 // The pages of issue 9, each opened by its first-commit caller (a button of the page that opens it, or the network
 // handler that looks it up, fed the server's message) and doing what that caller asks of it
-public class PagesTests
+public partial class PagesTests
 {
     private static readonly Guid troopID = Guid.NewGuid();
     private static readonly Guid rifleID = Guid.NewGuid();

@@ -964,11 +964,12 @@ namespace CalriVex
 
         #endregion
 
-        // 主城里的点击: 点NPC打开它的界面(界面关掉后再听), 点别处走过去
+        // 主城里(主界面显示时)的点击: 点NPC打开它的界面(界面关掉后再听), 点别处走过去
         public void KeyListener()
         {
             RaycastHit hit;
-            if (!bKeyListen || !Input.GetMouseButtonDown(0) || !Physics.Raycast(Game.GetInstance().sceneCamera.ScreenPointToRay(Input.mousePosition), out hit))
+            if (!bKeyListen || !Game.GetInstance().mainUI.gameObject.activeSelf || !Input.GetMouseButtonDown(0)
+                || !Physics.Raycast(Game.GetInstance().sceneCamera.ScreenPointToRay(Input.mousePosition), out hit))
             {
                 return;
             }
