@@ -63,7 +63,8 @@ namespace UnityEngine
         internal static GameObject s_Tapped;        // the object under the tap
         private static int s_TapFrame = -2;         // the frame the mouse is down in
 
-        // The mouse goes down on the object in the next frame and up in the one after
+        // Stand-in addition (not in Unity), the player stand-in's tap: the mouse goes down on the object in the next
+        // frame and up in the one after
         public static void Tap(GameObject go)
         {
             s_Tapped = go;
