@@ -139,6 +139,8 @@ public class DatafilesTests
         Goods adjutant = Singleton<GoodsReader>.GetInstance().FindGoods(60001);
         int nCommanderSkill = (int)adjutant.GetAttrEx(GOODS_ADDON_PROPERTIES.GAP_SKILLID).lValue1;
         Assert.Equal((int)SKILL_TYPE.ST_ACTIVE, Singleton<SkillReader>.GetInstance().GetSkillData(nCommanderSkill).type);
+        Goods troopCard = Singleton<GoodsReader>.GetInstance().FindGoods(91011);
+        Assert.Equal("步兵", Singleton<ArmyDataReader>.GetInstance().GetArmyData((ushort)troopCard.GetAttrEx(GOODS_ADDON_PROPERTIES.GAP_SKILLID).lValue1).strName);
         GameAtlasManeger atlas = Singleton<GameAtlasManeger>.GetInstance();
         Assert.Equal(21u, atlas.GetTroopBuff(1011));
         Assert.Equal(new List<uint> { 1102 }, atlas.FindEquipChannel(10101).ChannelList);
