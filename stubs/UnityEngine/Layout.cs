@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     // One line per object: its path under the prefab's root, then its components ("Grid/0 UISprite BoxCollider"),
     // engine and NGUI types by name, game scripts by their name in CalriVex, each followed by the fields the prefab
-    // sets on it ("UIToggle group=1 startsActive=True"); "#" starts a comment
+    // sets on it ("UIToggle group=1 startsActive=True", "TweenRotation enabled=False"); "#" starts a comment
     internal static class Layout
     {
         internal static void Build(GameObject root, string file)
@@ -36,11 +36,21 @@ namespace UnityEngine
             }
         }
 
-        // A field of the component before it, as the prefab saved it ("UIToggle group=1")
+        // A field or property of the component before it, as the prefab saved it ("UIToggle group=1")
         private static void Set(Component c, string name, string value)
         {
             FieldInfo f = c.GetType().GetField(name);
-            f.SetValue(c, Convert.ChangeType(value, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+            PropertyInfo p = f == null ? c.GetType().GetProperty(name) : null;
+            Type type = f != null ? f.FieldType : p.PropertyType;
+            object v = Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+            if (f != null)
+            {
+                f.SetValue(c, v);
+            }
+            else
+            {
+                p.SetValue(c, v);
+            }
         }
 
         private static Type TypeOf(string name)
