@@ -117,8 +117,6 @@ public class PagesTests
         NetManager.getInstance().OnTroopMessage(Msg(Command.MSG_S2C_ARMY_FORM_ACTIVATE, (ushort)1));
         Assert.True(form.Find("Active").gameObject.activeSelf);
 
-        // the art of the troop page has a weapon slot (its slots are the children that are there)
-        ((GameObject)Resources.Load("UI/TroopPackage/TroopShowPage")).transform.Find("Equip/ET_WEAPON");
         Click(package.Find("Grid").GetChild(0), "0");
         Click(Page("TroopShowPage"), "Equip/ET_WEAPON");
         Transform select = Page("GoodsSelectPage");
@@ -184,6 +182,21 @@ public class PagesTests
         Click(Page("MessageBox"), "Confirm");
         Frames.Step(0.02f);
         Assert.Null(Page("FriendCommanderPage"));
+    }
+
+    // Main screen "PaiHangBang": the rank page asks for the rank it shows; a tab of Grid1 (from the page's layout) asks
+    // for its own rank and shows itself selected
+    [Fact]
+    public void RankTabAsksForItsRank()
+    {
+        Game game = EnterMain();
+        using Wire wire = new Wire();
+        Click(game.mainUI, "PaiHangBang");
+        Transform rank = Page("GameRankPage");
+        Assert.Equal((byte)BaseDef.eRankType.RT_SHOOT, wire.Next(Command.MSG_C2S_RANK_REQUEST).ReadByte());
+        Click(rank, "Grid1/RT_GATE");
+        Assert.Equal((byte)BaseDef.eRankType.RT_GATE, wire.Next(Command.MSG_C2S_RANK_REQUEST).ReadByte());
+        Assert.Equal("02", rank.Find("Grid1/RT_GATE/Background").GetComponent<UISprite>().spriteName);
     }
 
     // A level 10 player in the main city, as the login messages bring one: a rifle in the package, an infantry troop
