@@ -16,7 +16,8 @@ namespace CalriVex.Player
         private static readonly Stopwatch clock = Stopwatch.StartNew();
         private static double nextFrame;
 
-        // usage: Player [Resources folder]; commands: click <path>, type <path> <text>, wait <seconds>, show [path], quit
+        // usage: Player [Resources folder]; commands: click <path>, type <path> <text>, tap <scene object path>,
+        // wait <seconds>, show [path], quit
         static void Main(string[] args)
         {
             Start(args.Length > 0 ? args[0] : "Resources");
@@ -46,11 +47,11 @@ namespace CalriVex.Player
             }
         }
 
-        // What the first scene does: the Resources folder, then the start object
+        // What the first scene does: the Resources folder, then the start object (the patcher, which makes Game)
         public static void Start(string resources)
         {
             Resources.root = Path.GetFullPath(resources);
-            Game.GetInstance();
+            new GameObject("Patcher").AddComponent<Patcher>();
         }
 
         // One frame of game time, paced in real time so that the socket's replies arrive as they would
@@ -93,21 +94,29 @@ namespace CalriVex.Player
                         Frame();
                     }
                     return true;
+                case "tap":
+                    go = GameObject.Find(words[1]);
+                    break;
                 case "click":
                 case "type":
                 case "show":
                     break;
                 default:
-                    Console.WriteLine("commands: click <path>, type <path> <text>, wait <seconds>, show [path], quit");
+                    Console.WriteLine("commands: click <path>, type <path> <text>, tap <scene object path>, wait <seconds>, show [path], quit");
                     return true;
             }
             if (go == null)
             {
-                Console.WriteLine("no active object " + words[1]);
+                Console.WriteLine("no active object " + (words.Length > 1 ? words[1] : "UIRoot"));
             }
             else if (words[0] == "click")
             {
                 go.SendMessage("OnClick");
+            }
+            else if (words[0] == "tap")
+            {
+                Input.Tap(go);
+                Frame();
             }
             else if (words[0] == "show")
             {
@@ -124,10 +133,12 @@ namespace CalriVex.Player
             return true;
         }
 
-        // The first active object under the UI root whose path ends with the given path ("Login/UserName" or "UserName")
+        // The first active object under the UI root whose path ends with the given path ("Login/UserName" or "UserName");
+        // none before Game has made the root
         public static GameObject Find(string path)
         {
-            return Find(GameObject.Find("UIRoot").transform, "/" + path.Trim('/'));
+            GameObject root = GameObject.Find("UIRoot");
+            return root == null ? null : Find(root.transform, "/" + path.Trim('/'));
         }
 
         private static GameObject Find(Transform t, string path)

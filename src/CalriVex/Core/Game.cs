@@ -154,6 +154,18 @@ namespace CalriVex
             {
                 Singleton<GT4>.GetInstance().Update();
             }
+            // 主城里主角听点击, 每帧走动; 靶场里点中靶子就射击
+            if (eState == GameState.NORMAL && mainShape != null && mainShape.init)
+            {
+                mainShape.KeyListener();
+                mainShape.UpdateMove();
+            }
+            RaycastHit hit;
+            if (eState == GameState.DBA && Input.GetMouseButtonDown(0) && Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit)
+                && hit.transform.parent != null && hit.transform.parent.name == "DBATargets")
+            {
+                Singleton<DBA>.GetInstance().Shoot(hit);
+            }
             // 进入游戏后请求好友列表，服务器通知好友有变化时重新请求
             if (eState == GameState.NORMAL && !bSendQueryFriend)
             {
@@ -269,6 +281,12 @@ namespace CalriVex
         public void OnNextDay()
         {
             nextDay = GetServerTime().Date.AddDays(1);
+            Singleton<QuestManager>.GetInstance().TweentyFourReset();
+            Singleton<ShopDataReader>.GetInstance().TweentyFourReset();
+            Singleton<PVPExchangeDataReader>.GetInstance().TweentyFourReset();
+            Singleton<DBA>.GetInstance().TweentyFourReset();
+            Singleton<LTActivityData>.GetInstance().TweentyFourReset();
+            Singleton<GT4>.GetInstance().TweentyFourReset();
         }
         #endregion
 
@@ -354,6 +372,7 @@ namespace CalriVex
             }
             mainUI.gameObject.SetActive(true);
             mainShape.isMainShape = true;
+            mainShape.bKeyListen = true;
             mainShape.InitModel();
             mainShape.beyonetta.InitModel(true);
             if (nEnterPos > 0)
@@ -389,6 +408,12 @@ namespace CalriVex
             {
                 UIFactory.cActivityPage = 2;
                 strFlag = "HuoDong";
+            }
+            else if (Array.IndexOf(new string[] { "Lady", "Military", "PjUp", "Hire", "Strength" }, strFlag) >= 0)
+            {
+                // 失败界面的变强按钮: 打开变强界面, 点它的同名按钮
+                UIFactory.Creator<ToBeStrengethPage>("UI/", "ToBeStrengethPage").transform.Find(strFlag).gameObject.SendMessage("OnClick");
+                return;
             }
             Transform btn = CloverUtils.FindChild(mainUI.transform, strFlag);
             if (btn != null)
@@ -498,6 +523,7 @@ namespace CalriVex
                 return;
             }
             Worship worship = Singleton<Worship>.GetInstance();
+            worship.wayPoint.Clear();
             for (int i = 0; i < worship.worshipList.Count; ++i)
             {
                 worship.Colossus(worship.worshipList[i]);
@@ -611,6 +637,13 @@ namespace CalriVex
             chat.strText = strText;
             chat.infoTime = GetServerTime();
             list.Add(chat);
+            // 聊天界面开着就刷新
+            GameObject page = CloverUtils.GetUIObjByName("ChatPage");
+            if (page)
+            {
+                ChatPage chatPage = page.GetComponent<ChatPage>();
+                chatPage.RefreshList(chatPage.cChannel, false);
+            }
         }
         #endregion
 

@@ -583,6 +583,18 @@ namespace CalriVex
                 {
                     Game.GetInstance().mainUI.UpdateQuest();
                 }
+                // 主线任务完成: 打开奖励 (战斗中则等战斗结束)
+                if (quest == stMainQuest)
+                {
+                    if (Game.GetInstance().GetGameState() == GameState.BATTLE)
+                    {
+                        Game.GetInstance().wait4OpenQuestReward = true;
+                    }
+                    else
+                    {
+                        Game.GetInstance().OpenQuestReward01();
+                    }
+                }
             }
         }
 
@@ -711,6 +723,12 @@ namespace CalriVex
                 }
             }
             RefreshMail();
+            // 一键领取: 领下一封
+            GameObject page = CloverUtils.GetUIObjByName("Mail");
+            if (page)
+            {
+                page.GetComponent<MailPage>().SendReadMail();
+            }
         }
 
         public int GetUnReadMail()
@@ -963,6 +981,36 @@ namespace CalriVex
         }
 
         #endregion
+
+        // 主城里(主界面显示时)的点击: 点NPC打开它的界面(界面关掉后再听), 点别处走过去
+        public void KeyListener()
+        {
+            RaycastHit hit;
+            if (!bKeyListen || !Game.GetInstance().mainUI.gameObject.activeSelf || !Input.GetMouseButtonDown(0)
+                || !Physics.Raycast(Game.GetInstance().sceneCamera.ScreenPointToRay(Input.mousePosition), out hit))
+            {
+                return;
+            }
+            bKeyListen = false;
+            switch (hit.transform.name)
+            {
+                case "C_NPC_meinvpinmin_01":
+                    Game.GetInstance().mainUI.gameObject.SetActive(false);
+                    UIFactory.Creator<FriendInvitPage>("UI/Friend/", "FriendInvitePage");
+                    break;
+                case "C_NPC_jiaoguan_01":
+                    UIFactory.Creator<ToBeStrengethPage>("UI/", "ToBeStrengethPage");
+                    break;
+                case "C_NPC_chuanlingbing_01":
+                    UIFactory.Creator<GameNoticePage>("UI/", "GameNoticePage");
+                    break;
+                default:
+                    bKeyListen = true;
+                    AutoMoveTo(hit.point, null);
+                    NetManager.getInstance().SendMoveTo(hit.point.x, hit.point.z);
+                    break;
+            }
+        }
 
         // 走到 vec 后执行 arrive
         public void AutoMoveTo(Vector3 vec, Action arrive)
