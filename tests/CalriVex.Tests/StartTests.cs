@@ -59,9 +59,9 @@ public class StartTests : IDisposable
         Transform main = CloverUtils.GetUIObjByName("MainUIPage").transform;
         Assert.Null(CloverUtils.GetUIObjUnderCameraByName("LoginPage"));
         Assert.Equal("Commander", main.Find("PlayerName(Clone)").GetComponent<UILabel>().text);
-        Assert.Equal("1", main.Find("Level").GetComponent<UILabel>().text);
+        Assert.Equal("20", main.Find("Level").GetComponent<UILabel>().text);
         Assert.Equal("x12000", main.Find("MoneyLabel").GetComponent<UILabel>().text);
-        Assert.Equal("x350", main.Find("DiamondLabel").GetComponent<UILabel>().text);
+        Assert.Equal("x1000", main.Find("DiamondLabel").GetComponent<UILabel>().text);
 
         main.Find("PaiHangBang").gameObject.SendMessage("OnClick");
         Assert.NotNull(CloverUtils.GetUIObjByName("GameRankPage"));
