@@ -58,7 +58,7 @@ public class StartTests : IDisposable
         Until(() => CloverUtils.GetUIObjByName("MainUIPage") != null);
         Transform main = CloverUtils.GetUIObjByName("MainUIPage").transform;
         Assert.Null(CloverUtils.GetUIObjUnderCameraByName("LoginPage"));
-        Assert.Equal("Commander", main.Find("PlayerName(Clone)").GetComponent<UILabel>().text);
+        Assert.Equal("Alice", main.Find("PlayerName(Clone)").GetComponent<UILabel>().text);
         Assert.Equal("20", main.Find("Level").GetComponent<UILabel>().text);
         Assert.Equal("x12000", main.Find("MoneyLabel").GetComponent<UILabel>().text);
         Assert.Equal("x1000", main.Find("DiamondLabel").GetComponent<UILabel>().text);
