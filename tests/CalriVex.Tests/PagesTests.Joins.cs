@@ -201,4 +201,21 @@ public partial class PagesTests
         Frames.Step(0.02f);
         Assert.Null(Page("UnionPage"));
     }
+
+    // In the first tenth of the boss's time the boss starts its way from its first point (index -1): the lines are
+    // found then too
+    [Fact]
+    public void UnionBossNewsAtTheStartOfItsTimePlacesIt()
+    {
+        Game game = EnterMain();
+        NetManager net = NetManager.getInstance();
+        DateTime start = DateTime.Today.AddHours(12.05);
+        net.OnShapeMessage(Msg(Command.MSG_S2C_SHAPE_SERVER_TIME, (uint)new DateTimeOffset(start).ToUnixTimeSeconds()));
+        using Wire wire = new Wire();
+        Click(game.mainUI, "Union");
+        Frames.Step(0.02f);
+        net.OnUnionMessage(Msg(Command.MSG_S2C_UNION_BOSS_INFO, (byte)1, (ushort)10011, 5000u, 0u));
+        Frames.Run(0.2f);
+        Assert.NotNull(Page("UnionPage").Find("SelfBoss/FightSB"));
+    }
 }

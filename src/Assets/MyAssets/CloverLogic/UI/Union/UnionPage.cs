@@ -395,11 +395,11 @@ namespace CalriVex
             int s = (int)span.TotalMinutes;
             float sec = (float)(s) / 10;
             index = (int)(h / sec) - 1;
+            war3.FindLines();
             if (index < 0)
             {
                 return war3.selfBossPos;
             }
-           war3.FindLines();
            return war3.lines[3].transform.GetChild(index).position;
            
         }
