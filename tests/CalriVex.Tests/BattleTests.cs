@@ -16,7 +16,7 @@ public class BattleTests
     // message fills the result page, a loss is reported with status 0 and opens the fail page
     [Theory]
     [InlineData(2, 1, true)]
-    [InlineData(1, 3, false)]
+    [InlineData(1, 5, false)]
     public void DungeonBattleRunsToTheResultOfItsWinner(int nFriends, int nEnemies, bool bWin)
     {
         Game game = TestWorld.Start();

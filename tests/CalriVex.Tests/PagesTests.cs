@@ -192,6 +192,9 @@ public partial class PagesTests
     public void RankTabAsksForItsRank()
     {
         Game game = EnterMain();
+        // as a new game starts: the rank page opens on the range's rank, and no rank was asked for yet
+        UIFactory.cRankPage = BaseDef.eRankType.RT_SHOOT;
+        Singleton<DBACostReader>.GetInstance().m_dicRankFlag.Clear();
         using Wire wire = new Wire();
         Click(game.mainUI, "PaiHangBang");
         Transform rank = Page("GameRankPage");
