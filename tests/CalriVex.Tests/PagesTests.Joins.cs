@@ -178,23 +178,15 @@ public partial class PagesTests
     [Fact]
     public void UnionBossFightEndsAndThePageGoesBack()
     {
-        Game game = EnterMain();
-        NetManager net = NetManager.getInstance();
-        DateTime noon = DateTime.Today.AddHours(12.5);
-        net.OnShapeMessage(Msg(Command.MSG_S2C_SHAPE_SERVER_TIME, (uint)new DateTimeOffset(noon).ToUnixTimeSeconds()));
+        EnterMain();
         using Wire wire = new Wire();
-        Click(game.mainUI, "Union");
-        Frames.Step(0.02f);
-        Transform page = Page("UnionPage");
-        // union boss 10011 fighting, hp 5000, no revive wait
-        net.OnUnionMessage(Msg(Command.MSG_S2C_UNION_BOSS_INFO, (byte)1, (ushort)10011, 5000u, 0u));
-        Frames.Run(0.2f);
+        Transform page = UnionWithBossAt(12.5);
         Click(page, "SelfBoss/FightSB");
         wire.Next(Command.MSG_C2S_UNION_BOSS_BATTLE_BEGIN);
         Frames.Run(20f);
         wire.Next(Command.MSG_C2S_UNION_BOSS_BATTLE_END);
         // rewards: union funds 100; hurt 800
-        net.OnUnionMessage(Msg(Command.MSG_S2C_UNION_BOSS_BATTLE_END, (ushort)1, 50009u, 100u, 800u));
+        NetManager.getInstance().OnUnionMessage(Msg(Command.MSG_S2C_UNION_BOSS_BATTLE_END, (ushort)1, 50009u, 100u, 800u));
         Assert.Equal("800", Text(page, "BossResultTable/Hurt"));
         Click(page, "Collider4BossResult");
         Click(page, "Back");
@@ -207,15 +199,23 @@ public partial class PagesTests
     [Fact]
     public void UnionBossNewsAtTheStartOfItsTimePlacesIt()
     {
-        Game game = EnterMain();
-        NetManager net = NetManager.getInstance();
-        DateTime start = DateTime.Today.AddHours(12.05);
-        net.OnShapeMessage(Msg(Command.MSG_S2C_SHAPE_SERVER_TIME, (uint)new DateTimeOffset(start).ToUnixTimeSeconds()));
+        EnterMain();
         using Wire wire = new Wire();
-        Click(game.mainUI, "Union");
+        Assert.NotNull(UnionWithBossAt(12.05).Find("SelfBoss/FightSB"));
+    }
+
+    // Main screen "Union" at that hour of the server's day, then the news of union boss 10011 fighting (hp 5000, no
+    // revive wait)
+    private static Transform UnionWithBossAt(double hours)
+    {
+        NetManager net = NetManager.getInstance();
+        DateTime time = DateTime.Today.AddHours(hours);
+        net.OnShapeMessage(Msg(Command.MSG_S2C_SHAPE_SERVER_TIME, (uint)new DateTimeOffset(time).ToUnixTimeSeconds()));
+        Click(Game.GetInstance().mainUI, "Union");
         Frames.Step(0.02f);
+        Transform page = Page("UnionPage");
         net.OnUnionMessage(Msg(Command.MSG_S2C_UNION_BOSS_INFO, (byte)1, (ushort)10011, 5000u, 0u));
         Frames.Run(0.2f);
-        Assert.NotNull(Page("UnionPage").Find("SelfBoss/FightSB"));
+        return page;
     }
 }
