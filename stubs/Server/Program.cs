@@ -13,11 +13,20 @@ using USocket.Protocols;
 
 namespace CalriVex.Server
 {
-    // One message to send back: its command and its bytes on the wire.
+    // One message to send back: its command and its bytes on the wire (built for each request when its values
+    // take the request's fields: $N)
     class Reply
     {
         public Command cmd;
         public byte[] bytes;
+        public List<string> tokens;
+    }
+
+    // The replies to one client message, and the types of the request's fields that they take
+    class Section
+    {
+        public List<string> types = new List<string>();
+        public List<Reply> replies = new List<Reply>();
     }
 
     class Program
@@ -27,7 +36,7 @@ namespace CalriVex.Server
         {
             int port = args.Length > 0 ? int.Parse(args[0]) : 7100;
             string path = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "replies.txt");
-            Dictionary<Command, List<Reply>> replies = LoadReplies(path);
+            Dictionary<Command, Section> replies = LoadReplies(path);
             if (args.Length > 2)
             {
                 string folder = args.Length > 3 ? args[3] : Path.Combine(AppContext.BaseDirectory, "www");
@@ -49,7 +58,7 @@ namespace CalriVex.Server
         }
 
         // Answers one connection until the client closes it.
-        static void Serve(Socket client, IScsWireProtocol protocol, Dictionary<Command, List<Reply>> replies)
+        static void Serve(Socket client, IScsWireProtocol protocol, Dictionary<Command, Section> replies)
         {
             byte[] buffer = new byte[8192];
             try
@@ -61,12 +70,14 @@ namespace CalriVex.Server
                     {
                         Command cmd = (Command)msg.MsgID;
                         Console.WriteLine("recv " + cmd + " (" + msg.MsgLength + " bytes)");
-                        if (!replies.TryGetValue(cmd, out List<Reply> list))
+                        if (!replies.TryGetValue(cmd, out Section section))
                             continue;
-                        foreach (Reply reply in list)
+                        List<string> fields = Fields((UMessage)msg, section.types);
+                        foreach (Reply reply in section.replies)
                         {
-                            client.Send(reply.bytes);
-                            Console.WriteLine("send " + reply.cmd + " (" + reply.bytes.Length + " bytes)");
+                            byte[] bytes = reply.bytes ?? Build(reply.tokens.ConvertAll(t => t.StartsWith("$") ? fields[int.Parse(t.Substring(1)) - 1] : t), (UMessageWireProtocol)protocol).bytes;
+                            client.Send(bytes);
+                            Console.WriteLine("send " + reply.cmd + " (" + bytes.Length + " bytes)");
                         }
                     }
                 }
@@ -75,6 +86,24 @@ namespace CalriVex.Server
             {
             }
             client.Close();
+        }
+
+        // The request's fields, read in the order of the section's types, as reply values
+        static List<string> Fields(UMessage msg, List<string> types)
+        {
+            return types.ConvertAll(type => type switch
+            {
+                "u8" => msg.ReadByte().ToString(),
+                "i8" => ((sbyte)msg.ReadByte()).ToString(),
+                "u16" => msg.ReaduShort().ToString(),
+                "i16" => msg.ReadShort().ToString(),
+                "u32" => msg.ReadUInt().ToString(),
+                "i32" => msg.ReadInt().ToString(),
+                "f32" => msg.ReadSingle().ToString(CultureInfo.InvariantCulture),
+                "str" => msg.ReadString(),
+                "guid" => msg.ReadGuid().ToString(),
+                _ => throw new FormatException("unknown type " + type)
+            });
         }
 
         // GET /<file>: the file from the folder, else 404
@@ -95,13 +124,14 @@ namespace CalriVex.Server
             }
         }
 
-        // Replies file: "[CLIENT_COMMAND]" starts the replies to that client message; a line starting with a
-        // command name starts a reply, followed by "type value" pairs; an indented line continues the reply.
+        // Replies file: "[CLIENT_COMMAND]" starts the replies to that client message ("[CLIENT_COMMAND type ...]" also
+        // names the types of the request's fields, so that a reply value "$N" is its N-th field); a line starting
+        // with a command name starts a reply, followed by "type value" pairs; an indented line continues the reply.
         // Types: u8 i8 u16 i16 u32 i32 f32 str guid. "#" starts a comment; a str value with spaces is quoted.
-        static Dictionary<Command, List<Reply>> LoadReplies(string path)
+        static Dictionary<Command, Section> LoadReplies(string path)
         {
-            Dictionary<Command, List<Reply>> replies = new Dictionary<Command, List<Reply>>();
-            List<Reply> list = null;
+            Dictionary<Command, Section> replies = new Dictionary<Command, Section>();
+            Section section = null;
             List<string> tokens = null;
             UMessageWireProtocol protocol = new UMessageWireProtocol();
             int lineNo = 0;
@@ -119,15 +149,16 @@ namespace CalriVex.Server
                     continue;
                 }
                 if (tokens != null)
-                    list.Add(Build(tokens, protocol));
+                    section.replies.Add(Build(tokens, protocol));
                 tokens = null;
                 if (words[0].StartsWith("["))
                 {
                     Command key = Enum.Parse<Command>(words[0].Trim('[', ']'));
-                    if (!replies.TryGetValue(key, out list))
-                        replies[key] = list = new List<Reply>();
+                    if (!replies.TryGetValue(key, out section))
+                        replies[key] = section = new Section();
+                    section.types = words.GetRange(1, words.Count - 1).ConvertAll(w => w.TrimEnd(']'));
                 }
-                else if (list == null)
+                else if (section == null)
                 {
                     throw new FormatException(path + ":" + lineNo + ": reply before any [COMMAND]");
                 }
@@ -137,7 +168,7 @@ namespace CalriVex.Server
                 }
             }
             if (tokens != null)
-                list.Add(Build(tokens, protocol));
+                section.replies.Add(Build(tokens, protocol));
             return replies;
         }
 
@@ -145,6 +176,11 @@ namespace CalriVex.Server
         {
             Reply reply = new Reply();
             reply.cmd = Enum.Parse<Command>(tokens[0]);
+            if (tokens.Exists(t => t.StartsWith("$")))
+            {
+                reply.tokens = tokens;
+                return reply;
+            }
             UMessage msg = new UMessage((uint)reply.cmd);
             if (tokens.Count % 2 == 0)
                 throw new FormatException(reply.cmd + ": a type without its value");

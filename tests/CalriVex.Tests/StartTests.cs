@@ -54,7 +54,9 @@ public class StartTests : IDisposable
         login.Find("UserName").GetComponent<UIInput>().value = "alice";
         login.Find("LM_OURS").gameObject.SendMessage("OnClick");
         Until(() => CloverUtils.GetUIObjByName("CreateRolePage") != null);      // after the opening
-        CloverUtils.GetUIObjByName("CreateRolePage").transform.Find("Confirm").gameObject.SendMessage("OnClick");
+        Transform create = CloverUtils.GetUIObjByName("CreateRolePage").transform;
+        create.Find("Input").GetComponent<UIInput>().value = "Alice";
+        create.Find("Confirm").gameObject.SendMessage("OnClick");
         Until(() => CloverUtils.GetUIObjByName("MainUIPage") != null);
         Transform main = CloverUtils.GetUIObjByName("MainUIPage").transform;
         Assert.Null(CloverUtils.GetUIObjUnderCameraByName("LoginPage"));
