@@ -112,6 +112,7 @@ namespace CalriVex.Player
             else if (words[0] == "click")
             {
                 go.SendMessage("OnClick");
+                Frames.EndOfFrame();
             }
             else if (words[0] == "tap")
             {

@@ -74,6 +74,13 @@ namespace UnityEngine
                     Object.Destroy(kv.Key);
                 }
             }
+            EndOfFrame();
+        }
+
+        // The end of the frame: the objects destroyed in it leave their parents (the player ends the frame of a click
+        // with it, as NGUI clicks within a frame)
+        public static void EndOfFrame()
+        {
             foreach (GameObject go in s_Detach)
             {
                 go.transform.Detach();
