@@ -8,7 +8,8 @@ namespace UnityEngine
 {
     // One line per object: its path under the prefab's root, then its components ("Grid/0 UISprite BoxCollider"),
     // engine and NGUI types by name, game scripts by their name in CalriVex, each followed by the fields the prefab
-    // sets on it ("UIToggle group=1 startsActive=True", "TweenRotation enabled=False"); "#" starts a comment
+    // sets on it ("UIToggle group=1 startsActive=True", "TweenRotation enabled=False"); the word "inactive" marks an
+    // object that the prefab saves hidden ("RewardPage inactive"); "#" starts a comment
     internal static class Layout
     {
         internal static void Build(GameObject root, string file)
@@ -24,6 +25,11 @@ namespace UnityEngine
                 Component c = null;
                 for (int i = 1; i < words.Length; i++)
                 {
+                    if (words[i] == "inactive")
+                    {
+                        go.SetActive(false);
+                        continue;
+                    }
                     string[] kv = words[i].Split('=');
                     if (kv.Length == 2)
                     {

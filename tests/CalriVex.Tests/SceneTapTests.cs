@@ -63,7 +63,8 @@ public partial class PagesTests
         Assert.True(Page("ActivityPage/WorshipPage").gameObject.activeSelf);
     }
 
-    // The range (hire's "Resource"): a tapped target is shot once; the server's full hit shows over the page
+    // The range (hire's "Resource"): a tapped target is shot once; the server's full hit shows over the page; the
+    // target up again (the reward popup hidden, as the page's prefab saves it), the next tap shoots again
     [Fact]
     public void RangeTargetTappedIsShotAndItsResultShown()
     {
@@ -83,6 +84,11 @@ public partial class PagesTests
         Assert.Equal((ushort)1, shot.ReaduShort());
         net.OnRecruitMessage(Msg(Command.MSG_S2C_RECRUIT_SHOOT_RE, (byte)1, (ushort)1, (ushort)0, (ushort)0, (ushort)0));
         Assert.Equal("25", Page("DBAPage/Tips(Clone)").GetComponent<UISprite>().spriteName);
+        // gold for the second shot (DBACost_c: 10)
+        net.OnShapeMessage(Msg(Command.MSG_S2C_SHAPE_CHANGE_RESOURCE, 50000u, 10u));
+        Frames.Run(1f);
+        Tap("Scene02/DBATargets/T1");
+        wire.Next(Command.MSG_C2S_RECRUIT_SHOOT);
     }
 
     // The adjutant page's model: a touch on her head plays its voice
