@@ -549,8 +549,8 @@ namespace CalriVex
 				}
 				else
 				{
-					UIFactory.Creator<NewHirePage>("UI/Hire/", "NewHirePage", true);
 					Game.GetInstance().Go2Hire();
+					UIFactory.Creator<NewHirePage>("UI/Hire/", "NewHirePage", true);
 				}
 				AudioContorller.GetInstance().Play("Audio/Effect/fanhui");
 			}
