@@ -6,6 +6,24 @@ using Xunit;
 // The ways back of issue 23: after a capture's battle, and the shooting range's "Back"
 public partial class PagesTests
 {
+    // A rescue (or an arrest) over, the way back to the city goes on through the borderlands to the workers' page
+    [Fact]
+    public void CaptureBattleEndLeadsBackToTheWorkersPage()
+    {
+        EnterMain();
+        NetManager net = NetManager.getInstance();
+        // the borderlands open (dungeon 1102 passed: 3 stars, 2 times left, no resets); no troop in training,
+        // borderland 1 taken at stage 1, today's income not taken
+        net.OnLoginMessage(Msg(Command.MSG_S2C_LOGIN_PLAYER_QUEST, (ushort)1, 1102, (byte)3, (short)2, (ushort)0));
+        net.OnLoginMessage(Msg(Command.MSG_S2C_LOGIN_MANOR_INFO, (ushort)0, (ushort)1, (ushort)1, (ushort)1, (byte)1,
+            (byte)0));
+        Battlefield.GetInstance().pktype = Battlefield.PK_TYPE.PK_CAPTURE_RESCUE;
+        Battlefield.GetInstance().ForceEnd();
+        Click(Page("FailPage"), "Close");
+        Frames.Run(0.5f);
+        Assert.True(Page("HWorkerPage").gameObject.activeSelf);
+    }
+
     // The range's "Back" opens the hire page in the hire scene, whose boxes it finds: its own "Back" goes to the city
     [Fact]
     public void RangeBackOpensAHirePageThatGoesBackToTheCity()

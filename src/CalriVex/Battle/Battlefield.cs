@@ -560,6 +560,12 @@ namespace CalriVex
                 Report();
             }
             isQuickResult = false;
+            if (pktype == PK_TYPE.PK_CAPTURE_CATCH || pktype == PK_TYPE.PK_CAPTURE_RESCUE)
+            {
+                // 抓捕/营救之后, 回城经领地界面回到苦力界面
+                Singleton<BorderlandsReader>.GetInstance().isNeed2OpenKuli = true;
+                Game.GetInstance().flagBattleFail = "LingDi";
+            }
 
             if (!isWin && pktype != PK_TYPE.PK_PVP)
             {
