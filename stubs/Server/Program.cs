@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -22,10 +23,12 @@ namespace CalriVex.Server
         public List<string> tokens;
     }
 
-    // The replies to one client message, and the types of the request's fields that they take
+    // The replies to one client message, the types of the request's fields that they take, and the values that those
+    // fields must have for these replies (null: any)
     class Section
     {
         public List<string> types = new List<string>();
+        public List<string> values = new List<string>();
         public List<Reply> replies = new List<Reply>();
     }
 
@@ -36,7 +39,7 @@ namespace CalriVex.Server
         {
             int port = args.Length > 0 ? int.Parse(args[0]) : 7100;
             string path = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "replies.txt");
-            Dictionary<Command, Section> replies = LoadReplies(path);
+            Dictionary<Command, List<Section>> replies = LoadReplies(path);
             if (args.Length > 2)
             {
                 string folder = args.Length > 3 ? args[3] : Path.Combine(AppContext.BaseDirectory, "www");
@@ -58,7 +61,7 @@ namespace CalriVex.Server
         }
 
         // Answers one connection until the client closes it.
-        static void Serve(Socket client, IScsWireProtocol protocol, Dictionary<Command, Section> replies)
+        static void Serve(Socket client, IScsWireProtocol protocol, Dictionary<Command, List<Section>> replies)
         {
             byte[] buffer = new byte[8192];
             try
@@ -70,9 +73,12 @@ namespace CalriVex.Server
                     {
                         Command cmd = (Command)msg.MsgID;
                         Console.WriteLine("recv " + cmd + " (" + msg.MsgLength + " bytes)");
-                        if (!replies.TryGetValue(cmd, out Section section))
+                        if (!replies.TryGetValue(cmd, out List<Section> sections))
                             continue;
-                        List<string> fields = Fields((UMessage)msg, section.types);
+                        List<string> fields = Fields((UMessage)msg, sections[0].types);
+                        Section section = sections.Find(s => Enumerable.Range(0, s.values.Count).All(i => s.values[i] == null || s.values[i] == fields[i]));
+                        if (section == null)
+                            continue;
                         foreach (Reply reply in section.replies)
                         {
                             byte[] bytes = reply.bytes ?? Build(reply.tokens.ConvertAll(t => t.StartsWith("$") ? fields[int.Parse(t.Substring(1)) - 1] : t), (UMessageWireProtocol)protocol).bytes;
@@ -125,12 +131,13 @@ namespace CalriVex.Server
         }
 
         // Replies file: "[CLIENT_COMMAND]" starts the replies to that client message ("[CLIENT_COMMAND type ...]" also
-        // names the types of the request's fields, so that a reply value "$N" is its N-th field); a line starting
-        // with a command name starts a reply, followed by "type value" pairs; an indented line continues the reply.
-        // Types: u8 i8 u16 i16 u32 i32 f32 str guid. "#" starts a comment; a str value with spaces is quoted.
-        static Dictionary<Command, Section> LoadReplies(string path)
+        // names the types of the request's fields, so that a reply value "$N" is its N-th field; "type=value" answers
+        // only the requests whose field has that value: the first section of the command that fits answers); a line
+        // starting with a command name starts a reply, followed by "type value" pairs; an indented line continues the
+        // reply. Types: u8 i8 u16 i16 u32 i32 f32 str guid. "#" starts a comment; a str value with spaces is quoted.
+        static Dictionary<Command, List<Section>> LoadReplies(string path)
         {
-            Dictionary<Command, Section> replies = new Dictionary<Command, Section>();
+            Dictionary<Command, List<Section>> replies = new Dictionary<Command, List<Section>>();
             Section section = null;
             List<string> tokens = null;
             UMessageWireProtocol protocol = new UMessageWireProtocol();
@@ -154,9 +161,11 @@ namespace CalriVex.Server
                 if (words[0].StartsWith("["))
                 {
                     Command key = Enum.Parse<Command>(words[0].Trim('[', ']'));
-                    if (!replies.TryGetValue(key, out section))
-                        replies[key] = section = new Section();
-                    section.types = words.GetRange(1, words.Count - 1).ConvertAll(w => w.TrimEnd(']'));
+                    if (!replies.TryGetValue(key, out List<Section> sections))
+                        replies[key] = sections = new List<Section>();
+                    sections.Add(section = new Section());
+                    section.types = words.GetRange(1, words.Count - 1).ConvertAll(w => w.TrimEnd(']').Split('=')[0]);
+                    section.values = words.GetRange(1, words.Count - 1).ConvertAll(w => w.Contains('=') ? w.TrimEnd(']').Split('=')[1] : null);
                 }
                 else if (section == null)
                 {
