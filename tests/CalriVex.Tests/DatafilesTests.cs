@@ -118,6 +118,7 @@ public class DatafilesTests
         Assert.Equal(1u, reader.GetSegByID(2).dwBegin);
         Assert.Equal(1, reader.GetSegIndexByID(3));
         Assert.Equal(1, reader.GetTecExtro(3).dicPreBuff[0]);
+        Assert.Equal(10f, Singleton<GoodsReader>.GetInstance().FindGoods(40201).GetAttrEx(GOODS_ADDON_PROPERTIES.GAP_SKILLID).lValue1);
         TroopSelf troop = new TroopSelf(Guid.Empty);
         troop.armyData = Singleton<ArmyDataReader>.GetInstance().GetArmyData(1012);
         Assert.Equal(10, reader.GetTagTroopDecomCost(troop));
