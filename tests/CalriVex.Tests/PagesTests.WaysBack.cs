@@ -3,7 +3,7 @@ using UnityEngine;
 using USocket.Cmd;
 using Xunit;
 
-// The ways back of issue 23: after a capture's battle, and the shooting range's "Back"
+// The ways back: after a capture's battle, the shooting range's "Back" (issue 23), the troop store's technology page
 public partial class PagesTests
 {
     // A rescue (or an arrest) over, the way back to the city goes on through the borderlands to the workers' page
@@ -38,5 +38,20 @@ public partial class PagesTests
         Frames.Step(0.02f);
         Assert.Null(Page("NewHirePage"));
         Assert.True(game.mainUI.gameObject.activeSelf);
+    }
+
+    // The troop store's "Technology" opens the technology page in its place, whose "Back" shows the store again
+    [Fact]
+    public void TroopStoreTechnologyLeadsBackToTheStore()
+    {
+        Game game = EnterMain();
+        Click(game.mainUI, "BingZhong");
+        Transform store = Page("TroopPackagePage");
+        Click(store, "Technology");
+        Assert.False(store.gameObject.activeSelf);
+        Click(Page("TroopTechnologyPage"), "Back");
+        Frames.Step(0.02f);
+        Assert.True(store.gameObject.activeSelf);
+        Assert.Null(Page("TroopTechnologyPage"));
     }
 }

@@ -110,6 +110,12 @@ namespace CalriVex
                     toBeStrongObj.SetActive(true);
                 }
             }
+            else if ("Technology" == go.name)//科技界面, 返回时回到本界面
+            {
+                gameObject.SetActive(false);
+                tPage = UIFactory.Creator<TroopTechnologyPage>("UI/TroopPackage/", "TroopTechnologyPage", true, true, false);
+                tPage.parent = gameObject;
+            }
             else if ("DisMechine" == go.name)//去分解机界面
             {
                 if (!CloverUtils.IsOpen(go.name))
