@@ -45,7 +45,7 @@ public class DatafilesTests
         Assert.Equal("Scene/Battle01", scenes.GetScene(101).strPrefab);
         Assert.Equal(101, scenes.GetRandomBattleScene());
         Assert.Equal("第一章", StringUtil.GetInstance().GetString(28, 1));
-        Assert.Equal("", StringUtil.GetInstance().GetString(28, 3));
+        Assert.Equal("", StringUtil.GetInstance().GetString(28, 5));
     }
 
     // Every (file, id) that a GetString call in src names as numbers (decimal or hex, over lines) has a text
