@@ -223,7 +223,7 @@ public class DatafilesTests
         Assert.Equal(20, reader.GetTagBuffData(31).cost);
         Assert.Equal("平静", reader.GetTagHatredText(10));
         Assert.Equal("愤怒", reader.GetTagHatredText(60));
-        Assert.Equal(100u, reader.GetTagBossIDAward(100)[0].nCount);
+        Assert.Equal(100u, reader.GetTagBossIDAward(10011)[0].nCount);
         Assert.Equal(200u, reader.dicDefMend[2].cost);
     }
 
