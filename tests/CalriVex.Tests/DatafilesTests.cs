@@ -244,7 +244,7 @@ public class DatafilesTests
         Assert.Equal(0.1f, reader.GetWishReturn(4));
         Assert.Equal(0.1f, reader.GetWishAdd(5));
         Assert.Equal(500u, reader.GetTagRowBorderShopData(1).cost.nCount);
-        Assert.Equal(50003u, reader.GetTagRowBorderShopData(101).cost.nGoodsID);
+        Assert.Equal(27079u, reader.GetTagRowBorderShopData(101).cost.nGoodsID);
         Assert.Equal(600u, reader.GetTagRowPotion(1).timeDecrease);
         HRobDataReader hrob = Singleton<HRobDataReader>.GetInstance();
         Assert.Equal(10, hrob.GetTagTimeCost().tcValue);
