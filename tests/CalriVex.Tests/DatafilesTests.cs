@@ -188,6 +188,62 @@ public class DatafilesTests
         Assert.Equal("通关第一章的1-2突破后开放", reader.SetOpenCondition(1102));
     }
 
+    // Each id that a table names is a row of the table it points to: a dungeon's chapter, next dungeon, enemies and
+    // drops; a borderland's dungeon and name; the armies that hire, the atlas and the union boss name; the goods
+    // that shops, rewards and VIP boxes give or cost; a military rank's name
+    [Fact]
+    public void TablesNameIdsTheOtherTablesHold()
+    {
+        TestWorld.Start();
+        DungeonDataReader dungeons = Singleton<DungeonDataReader>.GetInstance();
+        ArmyDataReader armies = Singleton<ArmyDataReader>.GetInstance();
+        List<string> missing = new List<string>();
+        Action<string, bool> check = (what, found) => { if (!found) missing.Add(what); };
+        Action<string, uint> goods = (what, id) => check(what + " goods " + id, Singleton<GoodsReader>.GetInstance().FindGoods(id) != null);
+        foreach (string[] row in GoodsReader.ReadRows("Data/DungeonData"))
+        {
+            DungeonData dungeon = dungeons.GetDungeonData(int.Parse(row[0]));
+            check("dungeon " + row[0] + " chapter", Singleton<ChapterDataReader>.GetInstance().GetChapterData(dungeon.chapterID) != null);
+            check("dungeon " + row[0] + " next", dungeon.nextID == 0 || dungeons.GetDungeonData(dungeon.nextID) != null);
+            foreach (ushort army in dungeon.enemyIDdic.Values)
+                check("dungeon " + row[0] + " army " + army, armies.GetArmyData(army) != null);
+            foreach (uint id in dungeon.items.Keys)
+                goods("dungeon " + row[0], id);
+        }
+        foreach (BorderlandsData land in Singleton<BorderlandsReader>.GetInstance().GetBorderDataDic().Values)
+            check("borderland " + land.wID, dungeons.GetDungeonData(land.nDungeonID) != null && land.strName != "");
+        foreach (tagRecuitData hire in Singleton<RecruitReader>.GetInstance().dicRecuit.Values)
+        {
+            check("hire army " + hire.uTroopID, armies.GetArmyData(hire.uTroopID) != null);
+            hire.listGoods.ForEach(g => goods("hire", g.nGoodsID));
+        }
+        GameAtlasManeger atlas = Singleton<GameAtlasManeger>.GetInstance();
+        foreach (TagAtlas troop in atlas.GetAtlasTroopList())
+            check("atlas army " + troop.Index, armies.GetArmyData((ushort)troop.Index) != null && Singleton<BuffReader>.GetInstance().GetBuff(troop.Value1) != null);
+        foreach (TagAtlas equip in atlas.GetAtlasEquipList())
+        {
+            goods("atlas", equip.Index);
+            equip.ChannelList.ForEach(d => check("atlas dungeon " + d, dungeons.GetDungeonData((int)d) != null));
+        }
+        atlas.GetAtlasGoodsList().ForEach(a => goods("atlas", a.Index));
+        foreach (KeyValuePair<ushort, List<tagDropGoods>> boss in Singleton<UnionDataReader>.GetInstance().dicBossAward)
+        {
+            check("union boss " + boss.Key, armies.GetArmyData(boss.Key) != null);
+            boss.Value.ForEach(g => goods("union boss", g.nGoodsID));
+        }
+        Singleton<GateRewardReader>.GetInstance().gateShopList.ForEach(r => { goods("gate shop", r.goodsID); goods("gate shop", r.cost.nGoodsID); });
+        List<List<RewardData>> rewards = new List<List<RewardData>>(Singleton<GateRewardReader>.GetInstance().GetRewardData().Values);
+        rewards.AddRange(Singleton<BossRewardReader>.GetInstance().GetTargetRewardData(BOSSREWARD_TYPE.BR_HURT).Values);
+        rewards.AddRange(Singleton<BossRewardReader>.GetInstance().GetTargetRewardData(BOSSREWARD_TYPE.BR_TIMES).Values);
+        rewards.ForEach(list => list.ForEach(r => goods("reward", r.goodsID)));
+        foreach (string[] vip in GoodsReader.ReadRows("Data/vip"))
+            for (int i = 0; i < int.Parse(vip[11]); i++)
+                goods("VIP " + vip[0], uint.Parse(vip[13 + 3 * i]));
+        for (ushort rank = 1; Singleton<MilitaryrankReader>.GetInstance().GetMilitaryrank(rank).wLevel == rank; rank++)
+            check("rank " + rank, StringUtil.GetInstance().GetString(3, rank) != "");
+        Assert.Empty(missing);
+    }
+
     [Fact]
     public void FirstChargeReward()
     {
