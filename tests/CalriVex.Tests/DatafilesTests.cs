@@ -45,7 +45,7 @@ public class DatafilesTests
         Assert.Equal("Scene/Battle01", scenes.GetScene(101).strPrefab);
         Assert.Equal(101, scenes.GetRandomBattleScene());
         Assert.Equal("第一章", StringUtil.GetInstance().GetString(28, 1));
-        Assert.Equal("", StringUtil.GetInstance().GetString(28, 3));
+        Assert.Equal("", StringUtil.GetInstance().GetString(28, 5));
     }
 
     // Every (file, id) that a GetString call in src names as numbers (decimal or hex, over lines) has a text
@@ -189,6 +189,62 @@ public class DatafilesTests
         Assert.Equal("通关第一章的1-2突破后开放", reader.SetOpenCondition(1102));
     }
 
+    // Each id that a table names is a row of the table it points to: a dungeon's chapter, next dungeon, enemies and
+    // drops; a borderland's dungeon and name; the armies that hire, the atlas and the union boss name; the goods
+    // that shops, rewards and VIP boxes give or cost; a military rank's name
+    [Fact]
+    public void TablesNameIdsTheOtherTablesHold()
+    {
+        TestWorld.Start();
+        DungeonDataReader dungeons = Singleton<DungeonDataReader>.GetInstance();
+        ArmyDataReader armies = Singleton<ArmyDataReader>.GetInstance();
+        List<string> missing = new List<string>();
+        Action<string, bool> check = (what, found) => { if (!found) missing.Add(what); };
+        Action<string, uint> goods = (what, id) => check(what + " goods " + id, Singleton<GoodsReader>.GetInstance().FindGoods(id) != null);
+        foreach (string[] row in GoodsReader.ReadRows("Data/DungeonData"))
+        {
+            DungeonData dungeon = dungeons.GetDungeonData(int.Parse(row[0]));
+            check("dungeon " + row[0] + " chapter", Singleton<ChapterDataReader>.GetInstance().GetChapterData(dungeon.chapterID) != null);
+            check("dungeon " + row[0] + " next", dungeon.nextID == 0 || dungeons.GetDungeonData(dungeon.nextID) != null);
+            foreach (ushort army in dungeon.enemyIDdic.Values)
+                check("dungeon " + row[0] + " army " + army, armies.GetArmyData(army) != null);
+            foreach (uint id in dungeon.items.Keys)
+                goods("dungeon " + row[0], id);
+        }
+        foreach (BorderlandsData land in Singleton<BorderlandsReader>.GetInstance().GetBorderDataDic().Values)
+            check("borderland " + land.wID, dungeons.GetDungeonData(land.nDungeonID) != null && land.strName != "");
+        foreach (tagRecuitData hire in Singleton<RecruitReader>.GetInstance().dicRecuit.Values)
+        {
+            check("hire army " + hire.uTroopID, armies.GetArmyData(hire.uTroopID) != null);
+            hire.listGoods.ForEach(g => goods("hire", g.nGoodsID));
+        }
+        GameAtlasManeger atlas = Singleton<GameAtlasManeger>.GetInstance();
+        foreach (TagAtlas troop in atlas.GetAtlasTroopList())
+            check("atlas army " + troop.Index, armies.GetArmyData((ushort)troop.Index) != null && Singleton<BuffReader>.GetInstance().GetBuff(troop.Value1) != null);
+        foreach (TagAtlas equip in atlas.GetAtlasEquipList())
+        {
+            goods("atlas", equip.Index);
+            equip.ChannelList.ForEach(d => check("atlas dungeon " + d, dungeons.GetDungeonData((int)d) != null));
+        }
+        atlas.GetAtlasGoodsList().ForEach(a => goods("atlas", a.Index));
+        foreach (KeyValuePair<ushort, List<tagDropGoods>> boss in Singleton<UnionDataReader>.GetInstance().dicBossAward)
+        {
+            check("union boss " + boss.Key, armies.GetArmyData(boss.Key) != null);
+            boss.Value.ForEach(g => goods("union boss", g.nGoodsID));
+        }
+        Singleton<GateRewardReader>.GetInstance().gateShopList.ForEach(r => { goods("gate shop", r.goodsID); goods("gate shop", r.cost.nGoodsID); });
+        List<List<RewardData>> rewards = new List<List<RewardData>>(Singleton<GateRewardReader>.GetInstance().GetRewardData().Values);
+        rewards.AddRange(Singleton<BossRewardReader>.GetInstance().GetTargetRewardData(BOSSREWARD_TYPE.BR_HURT).Values);
+        rewards.AddRange(Singleton<BossRewardReader>.GetInstance().GetTargetRewardData(BOSSREWARD_TYPE.BR_TIMES).Values);
+        rewards.ForEach(list => list.ForEach(r => goods("reward", r.goodsID)));
+        foreach (string[] vip in GoodsReader.ReadRows("Data/vip"))
+            for (int i = 0; i < int.Parse(vip[11]); i++)
+                goods("VIP " + vip[0], uint.Parse(vip[13 + 3 * i]));
+        for (ushort rank = 1; Singleton<MilitaryrankReader>.GetInstance().GetMilitaryrank(rank).wLevel == rank; rank++)
+            check("rank " + rank, StringUtil.GetInstance().GetString(3, rank) != "");
+        Assert.Empty(missing);
+    }
+
     [Fact]
     public void FirstChargeReward()
     {
@@ -224,7 +280,7 @@ public class DatafilesTests
         Assert.Equal(20, reader.GetTagBuffData(31).cost);
         Assert.Equal("平静", reader.GetTagHatredText(10));
         Assert.Equal("愤怒", reader.GetTagHatredText(60));
-        Assert.Equal(100u, reader.GetTagBossIDAward(100)[0].nCount);
+        Assert.Equal(100u, reader.GetTagBossIDAward(10011)[0].nCount);
         Assert.Equal(200u, reader.dicDefMend[2].cost);
     }
 
@@ -245,7 +301,7 @@ public class DatafilesTests
         Assert.Equal(0.1f, reader.GetWishReturn(4));
         Assert.Equal(0.1f, reader.GetWishAdd(5));
         Assert.Equal(500u, reader.GetTagRowBorderShopData(1).cost.nCount);
-        Assert.Equal(50003u, reader.GetTagRowBorderShopData(101).cost.nGoodsID);
+        Assert.Equal(27079u, reader.GetTagRowBorderShopData(101).cost.nGoodsID);
         Assert.Equal(600u, reader.GetTagRowPotion(1).timeDecrease);
         HRobDataReader hrob = Singleton<HRobDataReader>.GetInstance();
         Assert.Equal(10, hrob.GetTagTimeCost().tcValue);
