@@ -68,6 +68,19 @@ namespace CalriVex
                                                        8.1f);
                         Game.GetInstance().AddChatText(channel,szNullText,strText, null);
                     }
+                    else if(channel == (byte)BaseDef.eChatType.CHAT_UNION)
+                    {
+                        BaseDef.tagChat chat = new BaseDef.tagChat();
+                        chat.strSendName = msg.ReadString();
+                        chat.strText = msg.ReadString();
+                        chat.infoTime = Game.GetInstance().GetServerTime();
+                        Singleton<War3>.GetInstance().unionChatList.Add(chat);
+                        GameObject page = CloverUtils.GetUIObjByName("UnionPage");
+                        if (page)
+                        {
+                            page.GetComponent<UnionPage>().uChat.Refresh();
+                        }
+                    }
                 }
                 break;
             case USocket.Cmd.Command.MSG_S2C_OTHER_TALKBOX:
