@@ -995,6 +995,7 @@ namespace CalriVex
         /// </summary>
         public void UpdateDefendResultTable()
         {
+            canOprate = true;   // 军团骚扰结束
             UnionRobReward rr = Singleton<UnionDataReader>.GetInstance().robResult;
             if (rr.rewardList.Count > 0)
             {
