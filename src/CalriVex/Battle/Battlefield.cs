@@ -540,6 +540,7 @@ namespace CalriVex
             bReady = false;
             fCNMDDelyTime = 0;
             CloseEmbattlePage();
+            Destroy(fromPage);  // 发起战斗的界面: 结算界面另开新的或回城
             foreach (Troop troop in AllTroops())
             {
                 if (bInScene && !troop.IsDied())
