@@ -37,7 +37,7 @@ public partial class PagesTests
     }
 
     // A tap on the ground walks the commander there and tells the server; the worship walk goes to the statue and
-    // then opens the worship confirm
+    // then asks to worship there, whose Confirm sends the worship of that statue
     [Fact]
     public void CommanderWalksToTheTappedGroundAndToTheStatueToWorship()
     {
@@ -58,9 +58,10 @@ public partial class PagesTests
         Singleton<Worship>.GetInstance().cPos = 0;
         Singleton<Worship>.GetInstance().Go2Colossus();
         Frames.Run(1f);
-        Assert.Null(Page("ActivityPage"));
+        Assert.Null(Page("MessageBox"));
         Frames.Run(3f);
-        Assert.True(Page("ActivityPage/WorshipPage").gameObject.activeSelf);
+        Click(Page("MessageBox"), "Confirm");
+        Assert.Equal((byte)0, wire.Next(Command.MSG_C2S_OTHER_WORSHIP_BEGIN).ReadByte());
     }
 
     // The range (hire's "Resource"): a tapped target is shot once; the server's full hit shows over the page

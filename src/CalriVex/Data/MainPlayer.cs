@@ -973,11 +973,16 @@ namespace CalriVex
             EffectManager.GetInstance().AddEffect(new EffectPlayback("Effect/Worship", obj.transform.position, obj.transform.forward, 2.0f, 0.0f));
         }
 
-        // 走到膜拜雕像前后打开膜拜界面
+        // 走到膜拜雕像前后确认膜拜, 确定后请求膜拜
         public void OpenWorshipConfirmUI()
         {
-            UIFactory.cActivityPage = ActivityPage.ack_type.ACTIVITY_PAGE_WORSHIP;
-            UIFactory.Creator<ActivityPage>("UI/Activity/", "ActivityPage", true, true, false);
+            BaseDef.TagWorshipInfo info = Singleton<Worship>.GetInstance().GetTagTypeWorshipInfo(Singleton<Worship>.GetInstance().cPos);
+            CloverUtils.OpenMessageBox(string.Format(StringUtil.GetInstance().GetString(11, 422), info.name), BaseDef.MSGBOX_TYPE.NORMAL, DoWorship);
+        }
+
+        void DoWorship()
+        {
+            NetManager.getInstance().DoWorship(Singleton<Worship>.GetInstance().cPos);
         }
 
         #endregion
