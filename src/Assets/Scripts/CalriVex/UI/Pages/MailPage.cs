@@ -168,9 +168,10 @@ namespace CalriVex
             UILabel Num; 
 
 
-            for (int i = 0; i < stMail.listGoods.Count; i++)
+            for (int i = 0; i < 4; i++)
             {
-                if (i < 4)
+                line.transform.Find((i + 1).ToString()).gameObject.SetActive(i < stMail.listGoods.Count);
+                if (i < stMail.listGoods.Count)
                 {
                     goods = Singleton<GoodsReader>.GetInstance().FindGoods(stMail.listGoods[i].nGoodsID);
                     if (goods != null)
@@ -189,6 +190,7 @@ namespace CalriVex
             }
             GameObject Get = line.transform.Find("Get").gameObject;
             GameObject Got = line.transform.Find("Got").gameObject;
+            line.transform.Find("Texture1").gameObject.SetActive(false);
             
 
             if (stMail.bRead)
