@@ -55,10 +55,10 @@ public partial class PagesTests
         Game game = EnterMain();
         NetManager net = NetManager.getInstance();
         // the login config: no seven-day, daily, flag, level or lottery rows; the shop: exp potion, 10 diamonds,
-        // unlimited (-1); gamble multiple, no gamble costs, online rewards, march rows or server VIP data
+        // unlimited (-1); gamble multiple, no gamble costs, online rewards, march rows or server VIP data; no end times
         net.OnLoginMessage(Msg(Command.MSG_S2C_LOGIN_CONFIG, (ushort)0, (ushort)0, (ushort)0, (ushort)0, (ushort)0,
             (ushort)1, (byte)1, 20001u, (ushort)1, 10u, (short)-1, (byte)0, 1f, 1f, (ushort)0, (ushort)0, (ushort)0,
-            (ushort)0, (ushort)0, (ushort)0));
+            (ushort)0, (ushort)0, (ushort)0, 0u, 0u, 0u, 0u));
         net.OnShapeMessage(Msg(Command.MSG_S2C_SHAPE_NEWDAY, (ushort)5, (ushort)0, (ushort)3));
         net.OnShapeMessage(Msg(Command.MSG_S2C_SHAPE_CHANGE_RESOURCE, 50003u, 100u));
         DateTime season = Singleton<PVPDataReader>.GetInstance().seasonClose;

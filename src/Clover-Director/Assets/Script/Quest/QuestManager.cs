@@ -585,6 +585,12 @@ namespace CalriVex
             DecodeOnlineRewardData(msg);
             DecodeFuryMarchData(msg);
             DecodeServerVipData(msg);
+
+            // 限时活动的结束时间: 狂暴转盘, 迎财神, 讨饭, 欢乐礼包
+            furyRoll_EndingTime = msg.ReadUInt();
+            moneyGod_EndingTime = msg.ReadUInt();
+            furyMarch_EndingTime = msg.ReadUInt();
+            happyGift_EndingTime = msg.ReadUInt();
         }
 
         private void DecodeFuryMarchData(UMessage msg)
