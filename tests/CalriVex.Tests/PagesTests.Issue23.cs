@@ -47,6 +47,24 @@ public partial class PagesTests
         Assert.Null(Page("UnionPage"));
     }
 
+    // The login config ends with the time-limited activities' end times: LTAct's fury roll shows its time left
+    [Fact]
+    public void FuryRollShowsTheTimeLeftThatTheLoginConfigSends()
+    {
+        Game game = EnterMain();
+        NetManager net = NetManager.getInstance();
+        net.OnLoginMessage(Msg(Command.MSG_S2C_LOGIN_SYSTEM_STATE, int.MaxValue));
+        net.OnOtherMessage(Msg(Command.MSG_S2C_OTHER_ACTIVITY_PRE, (ushort)3, (ushort)2));
+        uint end = (uint)new DateTimeOffset(game.GetServerTime().AddDays(2).AddSeconds(1830)).ToUnixTimeSeconds();
+        // no rows, no shop, gamble multiple 1, no gamble costs or online rewards, the march free to join, no server VIP
+        // data; the end times of the fury roll, the money gods, the fury march and the happy gift
+        net.OnLoginMessage(Msg(Command.MSG_S2C_LOGIN_CONFIG, (ushort)0, (ushort)0, (ushort)0, (ushort)0, (ushort)0,
+            (ushort)0, 1f, (ushort)0, (ushort)0, (ushort)0, (ushort)0, (ushort)1, (ushort)0, (ushort)0, end, end, end, end));
+        Click(game.mainUI, "LTAct");
+        Frames.Run(0.2f);
+        Assert.Equal("02天00时30分", Text(Page("TimeLimitActPage"), "FuryRollPage/FinishTime"));
+    }
+
     // Mail "Clean": the mail moved up to a line shows its own goods only, without the got-effect of the line's last mail
     [Fact]
     public void MailLineAfterCleanShowsOnlyItsOwnGoods()
