@@ -110,14 +110,10 @@ namespace UnityEngine
                     Object.DestroyImmediate(go);
                 }
             }
-            foreach (GameObject go in s_Detach)
-            {
-                go.transform.Detach();
-            }
+            EndOfFrame();
             s_Objects.Clear();
             s_Behaviours.Clear();
             s_Coroutines.Clear();
-            s_Detach.Clear();
             s_Invokes.Clear();
             s_LateDestroys.Clear();
             Resources.s_Cache.Clear();
