@@ -15,7 +15,7 @@ using USocket.Protocols;
 namespace CalriVex.Server
 {
     // One message to send back: its command and its bytes on the wire (built for each request when its values
-    // take the request's fields: $N)
+    // take the request's fields, $N, or the connection's kept values, %name)
     class Reply
     {
         public Command cmd;
@@ -64,6 +64,7 @@ namespace CalriVex.Server
         static void Serve(Socket client, IScsWireProtocol protocol, Dictionary<Command, List<Section>> replies)
         {
             byte[] buffer = new byte[8192];
+            Dictionary<string, string> kept = new Dictionary<string, string>();
             try
             {
                 int count;
@@ -81,7 +82,7 @@ namespace CalriVex.Server
                             continue;
                         foreach (Reply reply in section.replies)
                         {
-                            byte[] bytes = reply.bytes ?? Build(reply.tokens.ConvertAll(t => t.StartsWith("$") ? fields[int.Parse(t.Substring(1)) - 1] : t), (UMessageWireProtocol)protocol).bytes;
+                            byte[] bytes = reply.bytes ?? Build(reply.tokens.ConvertAll(t => Value(t, fields, kept)), (UMessageWireProtocol)protocol).bytes;
                             client.Send(bytes);
                             Console.WriteLine("send " + reply.cmd + " (" + bytes.Length + " bytes)");
                         }
@@ -92,6 +93,25 @@ namespace CalriVex.Server
             {
             }
             client.Close();
+        }
+
+        // A reply value: "$N" is the request's N-th field; "%name" is the value that the connection keeps under the
+        // name, "%name=amount" sets it, "%name+amount" and "%name-amount" change it (amount: a number, $N, or both
+        // joined with "*"); each sends the kept value.
+        static string Value(string token, List<string> fields, Dictionary<string, string> kept)
+        {
+            if (token.StartsWith("$"))
+                return fields[int.Parse(token.Substring(1)) - 1];
+            if (!token.StartsWith("%"))
+                return token;
+            int op = token.IndexOfAny(new[] { '=', '+', '-' });
+            if (op < 0)
+                return kept[token.Substring(1)];
+            string name = token.Substring(1, op - 1);
+            string amount = token.Substring(op + 1).Split('*').Select(f => Value(f, fields, kept))
+                .Aggregate((a, b) => (long.Parse(a) * long.Parse(b)).ToString());
+            kept[name] = token[op] == '=' ? amount : (long.Parse(kept[name]) + (token[op] == '+' ? 1 : -1) * long.Parse(amount)).ToString();
+            return kept[name];
         }
 
         // The request's fields, read in the order of the section's types, as reply values
@@ -135,6 +155,7 @@ namespace CalriVex.Server
         // only the requests whose field has that value: the first section of the command that fits answers); a line
         // starting with a command name starts a reply, followed by "type value" pairs; an indented line continues the
         // reply. Types: u8 i8 u16 i16 u32 i32 f32 str guid. "#" starts a comment; a str value with spaces is quoted.
+        // A value "%..." is a value that the connection keeps (see Value).
         static Dictionary<Command, List<Section>> LoadReplies(string path)
         {
             Dictionary<Command, List<Section>> replies = new Dictionary<Command, List<Section>>();
@@ -185,7 +206,7 @@ namespace CalriVex.Server
         {
             Reply reply = new Reply();
             reply.cmd = Enum.Parse<Command>(tokens[0]);
-            if (tokens.Exists(t => t.StartsWith("$")))
+            if (tokens.Exists(t => t.StartsWith("$") || t.StartsWith("%")))
             {
                 reply.tokens = tokens;
                 return reply;
