@@ -17,7 +17,7 @@ namespace CalriVex.Player
         private static double nextFrame;
 
         // usage: Player [Resources folder]; commands: click <path>, type <path> <text>, tap <scene object path>,
-        // wait <seconds>, show [path], quit
+        // swipe <x1> <y1> <x2> <y2>, wait <seconds>, show [path], quit
         static void Main(string[] args)
         {
             Start(args.Length > 0 ? args[0] : "Resources");
@@ -97,12 +97,18 @@ namespace CalriVex.Player
                 case "tap":
                     go = GameObject.Find(words[1]);
                     break;
+                case "swipe":
+                    string[] xy = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    Input.Swipe(Point(xy[1], xy[2]), Point(xy[3], xy[4]));
+                    Frame();
+                    Frame();
+                    return true;
                 case "click":
                 case "type":
                 case "show":
                     break;
                 default:
-                    Console.WriteLine("commands: click <path>, type <path> <text>, tap <scene object path>, wait <seconds>, show [path], quit");
+                    Console.WriteLine("commands: click <path>, type <path> <text>, tap <scene object path>, swipe <x1> <y1> <x2> <y2>, wait <seconds>, show [path], quit");
                     return true;
             }
             if (go == null)
@@ -132,6 +138,12 @@ namespace CalriVex.Player
                 Own<UIInput>(go)[0].value = words.Length > 2 ? words[2] : "";
             }
             return true;
+        }
+
+        // A screen point (pixels from the bottom left) from a command's numbers
+        private static Vector3 Point(string x, string y)
+        {
+            return new Vector3(float.Parse(x, System.Globalization.CultureInfo.InvariantCulture), float.Parse(y, System.Globalization.CultureInfo.InvariantCulture), 0);
         }
 
         // The first active object under the UI root whose path ends with the given path ("Login/UserName" or "UserName");

@@ -57,17 +57,30 @@ namespace UnityEngine
         public Vector2 deltaPosition;
     }
 
-    // A desktop without touches whose mouse is pressed only by the player stand-in's tap
+    // A desktop without touches whose mouse is pressed only by the player stand-in's tap or swipe
     public static class Input
     {
         internal static GameObject s_Tapped;        // the object under the tap
         private static int s_TapFrame = -2;         // the frame the mouse is down in
+        private static Vector3 s_DownPosition;      // where the mouse is until it goes up (a swipe's first point)
+        private static Vector3 s_UpPosition;        // where it goes up and stays (a swipe's second point)
 
         // Stand-in addition (not in Unity), the player stand-in's tap: the mouse goes down on the object in the next
         // frame and up in the one after
         public static void Tap(GameObject go)
         {
             s_Tapped = go;
+            s_DownPosition = s_UpPosition;
+            s_TapFrame = Time.frameCount + 1;
+        }
+
+        // Stand-in addition (not in Unity), the player stand-in's swipe: the mouse goes down at one screen point in
+        // the next frame and up at another in the one after, over no object
+        public static void Swipe(Vector3 from, Vector3 to)
+        {
+            s_Tapped = null;
+            s_DownPosition = from;
+            s_UpPosition = to;
             s_TapFrame = Time.frameCount + 1;
         }
 
@@ -78,7 +91,7 @@ namespace UnityEngine
 
         public static Vector3 mousePosition
         {
-            get { return Vector3.zero; }
+            get { return Time.frameCount <= s_TapFrame ? s_DownPosition : s_UpPosition; }
         }
 
         public static Touch GetTouch(int index)
