@@ -4,7 +4,8 @@ using UnityEngine;
 using USocket.Cmd;
 using Xunit;
 
-// The joins of issue 23, each reached from its button or the server's message as the program joins it
+// Refreshes: the union page opened after a rob's battle (its chat line, the harass result), the fury roll's time left
+// from the login config, a mail line after Clean; each reached from its button or the server's message
 public partial class PagesTests
 {
     // Main screen "Union" after a rob's battle: the page hidden for the battle is gone, so the page opened again gets
