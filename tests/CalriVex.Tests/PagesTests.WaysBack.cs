@@ -3,7 +3,7 @@ using UnityEngine;
 using USocket.Cmd;
 using Xunit;
 
-// The ways back: after a capture's battle, the shooting range's "Back" (issue 23), the troop store's technology page
+// The ways back: after a capture's or a borderland rob's battle, the shooting range's "Back" (issue 23), the troop store's technology page
 public partial class PagesTests
 {
     // A rescue (or an arrest) over, the way back to the city goes on through the borderlands to the workers' page
@@ -22,6 +22,20 @@ public partial class PagesTests
         Click(Page("FailPage"), "Close");
         Frames.Run(0.5f);
         Assert.True(Page("HWorkerPage").gameObject.activeSelf);
+    }
+
+    // A borderland rob over, the way back to the city opens the borderlands, where its result shows
+    [Fact]
+    public void BorderRobBattleEndLeadsBackToTheBorderlands()
+    {
+        EnterMain();
+        NetManager.getInstance().OnLoginMessage(Msg(Command.MSG_S2C_LOGIN_PLAYER_QUEST, (ushort)1, 1102, (byte)3,
+            (short)2, (ushort)0));
+        Battlefield.GetInstance().pktype = Battlefield.PK_TYPE.PK_BORDER_PVP;
+        Battlefield.GetInstance().ForceEnd();
+        Click(Page("FailPage"), "Close");
+        Frames.Run(0.5f);
+        Assert.True(Page("BorderlandsPage").gameObject.activeSelf);
     }
 
     // The range's "Back" opens the hire page in the hire scene, whose boxes it finds: its own "Back" goes to the city

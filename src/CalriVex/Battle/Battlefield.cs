@@ -567,6 +567,11 @@ namespace CalriVex
                 Singleton<BorderlandsReader>.GetInstance().isNeed2OpenKuli = true;
                 Game.GetInstance().flagBattleFail = "LingDi";
             }
+            else if (pktype == PK_TYPE.PK_BORDER_PVP || pktype == PK_TYPE.PK_BORDER_PVE)
+            {
+                // 边境掠夺/复仇之后, 回城经领地界面看结果
+                Game.GetInstance().flagBattleFail = "LingDi";
+            }
 
             if (!isWin && pktype != PK_TYPE.PK_PVP)
             {
