@@ -96,8 +96,8 @@ namespace CalriVex.Server
         }
 
         // A reply value: "$N" is the request's N-th field; "%name" is the value that the connection keeps under the
-        // name, "%name=amount" sets it, "%name+amount" and "%name-amount" change it (amount: a number, $N, or both
-        // joined with "*"); each sends the kept value.
+        // name, "%name=amount" sets it, "%name+amount" and "%name-amount" change it (amount: numbers, $N or kept
+        // values joined with "*"); each sends the kept value.
         static string Value(string token, List<string> fields, Dictionary<string, string> kept)
         {
             if (token.StartsWith("$"))
