@@ -108,9 +108,10 @@ namespace CalriVex
 			for( ; num < attri.childCount; num++ )
 				attri.GetChild( num ).gameObject.SetActive( false );
 
-			// 消耗: 金币与两种材料, 已满级时没有下一级的消耗
-			gcd = GoodsStrengthenDataReader.GetInstance().GetCostData( grade, (BaseDef.EQUIP_TYPE)et, nLevel );
-			canStren = gcd != null;
+			// 消耗: 金币与两种材料, 已满级时没有下一级的消耗 (gcd 留最后一级的, 给 UpdateMoneyColor)
+			GoodsCostData next = GoodsStrengthenDataReader.GetInstance().GetCostData( grade, (BaseDef.EQUIP_TYPE)et, nLevel );
+			gcd = next ?? GoodsStrengthenDataReader.GetInstance().GetCostData( grade, (BaseDef.EQUIP_TYPE)et, nLevel - 1 );
+			canStren = next != null;
 			items.gameObject.SetActive( canStren );
 			if( !canStren )
 				return;

@@ -113,6 +113,27 @@ public partial class PagesTests
         Assert.Equal(rifleID, wire.Next(Command.MSG_C2S_GOODS_STRENGTHEN).ReadGuid());
     }
 
+    // The server's strengthening to the top level (GoodsStrengthen.txt has no cost from +2) leaves the view with no
+    // next cost, and the package's money shown again after it does not fail on the missing cost
+    [Fact]
+    public void StrengthenToTheTopLevelShowsNoNextCost()
+    {
+        Game game = EnterMain();
+        Click(game.mainUI, "ZhuangBei");
+        Click(Page("GoodsPackagePage").Find("Grid").GetChild(0), "Strengthen");
+        TextWriter stdout = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        NetManager.getInstance().OnGoodsMessage(Msg(Command.MSG_S2C_GOODS_UPDATE_PROPERTY, rifleID, (ushort)1, (ushort)2,
+            2f, 0f));
+        Frames.Step(0.2f);
+        Frames.Step(0.2f);
+        Console.SetOut(stdout);
+        Assert.DoesNotContain("Exception", log.ToString());
+        Transform page = CloverUtils.FindChild(Page("GoodsPackagePage"), "StrengthenPage");
+        Assert.False(page.Find("Items").gameObject.activeSelf);
+    }
+
     // Activities' treasure hunt "Start" digs and logs the gold it brings (BaseGet, shown as "x<gold>") as bought
     [Fact]
     public void TreasureDigLogsItsGold()
