@@ -80,12 +80,15 @@ namespace CalriVex.Server
                         Section section = sections.Find(s => Enumerable.Range(0, s.values.Count).All(i => s.values[i] == null || s.values[i] == fields[i]));
                         if (section == null)
                             continue;
+                        // a request's replies go out together, as one answer
+                        List<byte> answer = new List<byte>();
                         foreach (Reply reply in section.replies)
                         {
                             byte[] bytes = reply.bytes ?? Build(reply.tokens.ConvertAll(t => Value(t, fields, kept)), (UMessageWireProtocol)protocol).bytes;
-                            client.Send(bytes);
+                            answer.AddRange(bytes);
                             Console.WriteLine("send " + reply.cmd + " (" + bytes.Length + " bytes)");
                         }
+                        client.Send(answer.ToArray());
                     }
                 }
             }
