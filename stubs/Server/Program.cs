@@ -100,7 +100,7 @@ namespace CalriVex.Server
 
         // A reply value: "$N" is the request's N-th field; "%name" is the value that the connection keeps under the
         // name, "%name=amount" sets it, "%name+amount" and "%name-amount" change it (amount: numbers, $N or kept
-        // values joined with "*"); each sends the kept value.
+        // values joined with "*"; a value not kept yet counts as 0); each sends the kept value.
         static string Value(string token, List<string> fields, Dictionary<string, string> kept)
         {
             if (token.StartsWith("$"))
@@ -113,7 +113,7 @@ namespace CalriVex.Server
             string name = token.Substring(1, op - 1);
             string amount = token.Substring(op + 1).Split('*').Select(f => Value(f, fields, kept))
                 .Aggregate((a, b) => (long.Parse(a) * long.Parse(b)).ToString());
-            kept[name] = token[op] == '=' ? amount : (long.Parse(kept[name]) + (token[op] == '+' ? 1 : -1) * long.Parse(amount)).ToString();
+            kept[name] = token[op] == '=' ? amount : (long.Parse(kept.GetValueOrDefault(name, "0")) + (token[op] == '+' ? 1 : -1) * long.Parse(amount)).ToString();
             return kept[name];
         }
 
