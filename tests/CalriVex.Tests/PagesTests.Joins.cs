@@ -6,7 +6,7 @@ using USocket.Cmd;
 using USocket.Messages;
 using Xunit;
 
-// The joins of issue 17, each reached from its button or the server's message as the program joins it
+// Joins between the pages and the network, each reached from its button or the server's message as the program joins it
 public partial class PagesTests
 {
     // The main quest completed with remind opens its reward; its Confirm starts the guide of the quest's chapter

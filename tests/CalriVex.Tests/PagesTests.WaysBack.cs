@@ -3,7 +3,8 @@ using UnityEngine;
 using USocket.Cmd;
 using Xunit;
 
-// The ways back: after a capture's or a borderland rob's battle, the shooting range's "Back" (issue 23), the troop store's technology page
+// The ways back: after a capture's or a borderland rob's battle, the shooting range's "Back", the troop store's
+// technology page
 public partial class PagesTests
 {
     // A rescue (or an arrest) over, the way back to the city goes on through the borderlands to the workers' page

@@ -9,7 +9,7 @@ using USocket.Messages;
 using USocket.Protocols;
 using Xunit;
 
-// The pages of issue 9, each opened by its first-commit caller (a button of the page that opens it, or the network
+// The game's pages, each opened by its first-commit caller (a button of the page that opens it, or the network
 // handler that looks it up, fed the server's message) and doing what that caller asks of it
 public partial class PagesTests
 {

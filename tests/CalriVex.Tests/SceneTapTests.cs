@@ -5,7 +5,7 @@ using USocket.Cmd;
 using USocket.Messages;
 using Xunit;
 
-// Taps on the 3D scene (issue 18), made as the player stand-in's tap makes them; the page helpers are PagesTests'
+// Taps on the 3D scene, made as the player stand-in's tap makes them; the page helpers are PagesTests'
 public partial class PagesTests
 {
     // The invite NPC opens the invite page and stops the city listening; "Copy" asks for a code and shows the
