@@ -84,6 +84,11 @@ namespace CalriVex.Server
                         List<byte> answer = new List<byte>();
                         foreach (Reply reply in section.replies)
                         {
+                            if (reply.bytes == null && reply.tokens[0].StartsWith("%"))
+                            {
+                                reply.tokens.ForEach(t => Value(t, fields, kept));
+                                continue;
+                            }
                             byte[] bytes = reply.bytes ?? Build(reply.tokens.ConvertAll(t => Value(t, fields, kept)), (UMessageWireProtocol)protocol).bytes;
                             answer.AddRange(bytes);
                             Console.WriteLine("send " + reply.cmd + " (" + bytes.Length + " bytes)");
@@ -100,7 +105,8 @@ namespace CalriVex.Server
 
         // A reply value: "$N" is the request's N-th field; "%name" is the value that the connection keeps under the
         // name, "%name=amount" sets it, "%name+amount" and "%name-amount" change it (amount: numbers, $N or kept
-        // values joined with "*"; a value not kept yet counts as 0); each sends the kept value.
+        // values joined with "*"; a value not kept yet counts as 0); each sends the kept value. A line of kept values
+        // alone only keeps them.
         static string Value(string token, List<string> fields, Dictionary<string, string> kept)
         {
             if (token.StartsWith("$"))
@@ -157,8 +163,9 @@ namespace CalriVex.Server
         // names the types of the request's fields, so that a reply value "$N" is its N-th field; "type=value" answers
         // only the requests whose field has that value: the first section of the command that fits answers); a line
         // starting with a command name starts a reply, followed by "type value" pairs; an indented line continues the
-        // reply. Types: u8 i8 u16 i16 u32 i32 f32 str guid. "#" starts a comment; a str value with spaces is quoted.
-        // A value "%..." is a value that the connection keeps (see Value).
+        // reply. Types: u8 i8 u16 i16 u32 i32 f32 str guid (a number N: the guid 00000000-0000-0000-0000-N, in hex).
+        // "#" starts a comment; a str value with spaces is quoted. A value "%..." is a value that the connection keeps
+        // (see Value); a line of them alone sends nothing.
         static Dictionary<Command, List<Section>> LoadReplies(string path)
         {
             Dictionary<Command, List<Section>> replies = new Dictionary<Command, List<Section>>();
@@ -208,6 +215,11 @@ namespace CalriVex.Server
         static Reply Build(List<string> tokens, UMessageWireProtocol protocol)
         {
             Reply reply = new Reply();
+            if (tokens[0].StartsWith("%"))
+            {
+                reply.tokens = tokens;
+                return reply;
+            }
             reply.cmd = Enum.Parse<Command>(tokens[0]);
             if (tokens.Exists(t => t.StartsWith("$") || t.StartsWith("%")))
             {
@@ -230,7 +242,7 @@ namespace CalriVex.Server
                     case "i32": msg.Add(int.Parse(value)); break;
                     case "f32": msg.Add(float.Parse(value, CultureInfo.InvariantCulture)); break;
                     case "str": msg.Add(value); break;
-                    case "guid": msg.Add(Guid.Parse(value)); break;
+                    case "guid": msg.Add(long.TryParse(value, out long n) ? Guid.Parse("00000000-0000-0000-0000-" + n.ToString("x12")) : Guid.Parse(value)); break;
                     default: throw new FormatException(reply.cmd + ": unknown type " + tokens[i]);
                 }
             }
