@@ -293,6 +293,7 @@ public class DatafilesTests
         Assert.Equal(1000, reader.GetCost(1, 1)[50000]);
         Assert.Equal(10, reader.GetTrainingList(1)[1].nNum);
         Assert.Equal(2, reader.GetTrainingList(3).Count);
+        Assert.Equal(1, reader.GetTrainingList(1)[0].nTime);   // hours, as SetTraining adds them
         Assert.Equal("前哨基地", reader.GetBorderData(1).strName);
         Assert.Equal(1102, reader.GetBorderData(1).nDungeonID);
         Assert.Equal(5, reader.nMaxRobTimes);

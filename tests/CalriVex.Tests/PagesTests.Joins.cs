@@ -27,6 +27,22 @@ public partial class PagesTests
         Singleton<Guide>.GetInstance().Clear();
     }
 
+    // The main quest completed in a battle waits; back in the city (the guide dungeon's way back) its reward opens
+    [Fact]
+    public void MainQuestCompletedInBattleOpensItsRewardBackInTheCity()
+    {
+        Game game = EnterMain();
+        NetManager net = NetManager.getInstance();
+        net.OnQuestMessage(Msg(Command.MSG_S2C_QUEST_ADD, 1, (byte)1));
+        game.ChangeRgn(101);
+        Frames.Run(0.1f);
+        net.OnQuestMessage(Msg(Command.MSG_S2C_QUEST_COMPLETE, 1, (byte)1));
+        Assert.Null(Page("QuestRewardPage"));
+        game.ChangeRgn(2);
+        Frames.Run(0.1f);
+        Assert.Equal("100", Text(Page("QuestRewardPage"), "Item/I0/Label"));
+    }
+
     // Main screen "YouJian", "GetAll": each mail that the server marks read takes the next unread one, up to the last
     [Fact]
     public void MailGetAllReadsOneMailAfterAnother()

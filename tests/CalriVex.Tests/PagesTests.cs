@@ -65,12 +65,16 @@ public partial class PagesTests
         Assert.True(Page("FriendPage").gameObject.activeSelf);
     }
 
-    // Main screen "ChongZhi": the VIP level and exp, redrawn when the server changes the exp; "Back" shows the main screen
+    // Main screen "ChongZhi": the VIP level and exp, redrawn when the server changes the exp; the gifts' bought states,
+    // asked for on the first opening, show in "Privilege"; "Back" shows the main screen
     [Fact]
     public void ChargeShowsTheVipExpAsTheServerChangesIt()
     {
         Game game = EnterMain();
+        using Wire wire = new Wire();
         Click(game.mainUI, "ChongZhi");
+        wire.Next(Command.MSG_C2S_GOODS_VIP_PACKAGE);
+        NetManager.getInstance().OnGoodsMessage(Msg(Command.MSG_S2C_GOODS_VIP_SHOP_PRE, (ushort)1, (byte)1));
         Transform vip = Page("VipPage");
         Assert.Equal("VIP0", Text(vip, "VipLevel"));
         Assert.Equal("50/100", Text(vip, "VipExp/Label"));
@@ -79,6 +83,11 @@ public partial class PagesTests
             (ushort)1, (byte)34, (byte)2, 80u));
         Frames.Run(0.2f);
         Assert.Equal("80/100", Text(vip, "VipExp/Label"));
+        Click(vip, "Privilege");
+        Transform info = Page("VipInfoPage");
+        Click(info, "Panel/Grid/1");
+        Assert.Equal("35", info.Find("Buy/Background").GetComponent<UISprite>().spriteName);
+        Click(info, "Back");
         Click(vip, "Back");
         Assert.True(game.mainUI.gameObject.activeSelf);
     }

@@ -384,6 +384,12 @@ namespace CalriVex
             {
                 InitAllWorshipStatues();
             }
+            // 战斗中完成的主线任务，回到主城再打开奖励
+            if (wait4OpenQuestReward)
+            {
+                wait4OpenQuestReward = false;
+                OpenQuestReward01();
+            }
             OpenFlagPage();
         }
 

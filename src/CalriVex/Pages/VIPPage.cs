@@ -20,6 +20,11 @@ namespace CalriVex
             grid = data.GetUIElem<UIGrid>("Grid");
             UIEventListener.Get(data.GetUIObject("Back")).onClick = OnClick;
             UIEventListener.Get(data.GetUIObject("Privilege")).onClick = OnClick;
+            //每天第一次打开时向服务器要各级VIP礼包的购买状态
+            if (!Singleton<QuestManager>.GetInstance().bSendVip)
+            {
+                NetManager.getInstance().SendGetVipInfo();
+            }
 
             UpdateState();
         }
