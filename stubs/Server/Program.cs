@@ -23,12 +23,13 @@ namespace CalriVex.Server
         public List<string> tokens;
     }
 
-    // The replies to one client message, the types of the request's fields that they take, and the values that those
-    // fields must have for these replies (null: any)
+    // The replies to one client message, the types of the request's fields that they take, the values that those
+    // fields must have for these replies (null: any), and the kept values that they must find
     class Section
     {
         public List<string> types = new List<string>();
         public List<string> values = new List<string>();
+        public Dictionary<string, string> keptValues = new Dictionary<string, string>();
         public List<Reply> replies = new List<Reply>();
     }
 
@@ -77,7 +78,8 @@ namespace CalriVex.Server
                         if (!replies.TryGetValue(cmd, out List<Section> sections))
                             continue;
                         List<string> fields = Fields((UMessage)msg, sections[0].types);
-                        Section section = sections.Find(s => Enumerable.Range(0, s.values.Count).All(i => s.values[i] == null || s.values[i] == fields[i]));
+                        Section section = sections.Find(s => Enumerable.Range(0, s.values.Count).All(i => s.values[i] == null || s.values[i] == fields[i])
+                            && s.keptValues.All(k => kept.GetValueOrDefault(k.Key, "0") == k.Value));
                         if (section == null)
                             continue;
                         // a request's replies go out together, as one answer
@@ -161,7 +163,8 @@ namespace CalriVex.Server
 
         // Replies file: "[CLIENT_COMMAND]" starts the replies to that client message ("[CLIENT_COMMAND type ...]" also
         // names the types of the request's fields, so that a reply value "$N" is its N-th field; "type=value" answers
-        // only the requests whose field has that value: the first section of the command that fits answers); a line
+        // only the requests whose field has that value, "%name=value" only while the connection keeps that value: the
+        // first section of the command that fits answers); a line
         // starting with a command name starts a reply, followed by "type value" pairs; an indented line continues the
         // reply. Types: u8 i8 u16 i16 u32 i32 f32 str guid (a number N: the guid 00000000-0000-0000-0000-N, in hex).
         // "#" starts a comment; a str value with spaces is quoted. A value "%..." is a value that the connection keeps
@@ -195,8 +198,10 @@ namespace CalriVex.Server
                     if (!replies.TryGetValue(key, out List<Section> sections))
                         replies[key] = sections = new List<Section>();
                     sections.Add(section = new Section());
-                    section.types = words.GetRange(1, words.Count - 1).ConvertAll(w => w.TrimEnd(']').Split('=')[0]);
-                    section.values = words.GetRange(1, words.Count - 1).ConvertAll(w => w.Contains('=') ? w.TrimEnd(']').Split('=')[1] : null);
+                    List<string> fieldWords = words.GetRange(1, words.Count - 1).ConvertAll(w => w.TrimEnd(']')).FindAll(w => !w.StartsWith("%"));
+                    section.types = fieldWords.ConvertAll(w => w.Split('=')[0]);
+                    section.values = fieldWords.ConvertAll(w => w.Contains('=') ? w.Split('=')[1] : null);
+                    words.FindAll(w => w.StartsWith("%")).ForEach(w => section.keptValues[w.TrimEnd(']').Split('=')[0].Substring(1)] = w.TrimEnd(']').Split('=')[1]);
                 }
                 else if (section == null)
                 {
