@@ -1155,8 +1155,8 @@ namespace CalriVex
 					return;
 				}
 				
-				NetManager.getInstance().MendUnionDefend();
 				CloverUtils.PurchasDiamond(BaseDef.PurchaseWay.Union_Mend,(int)Singleton<UnionDataReader>.GetInstance().GetNextMendTimeData().cost);
+				NetManager.getInstance().MendUnionDefend();
 			}
 			else if("UpGrade" == go.name)
 			{
