@@ -107,7 +107,7 @@ namespace CalriVex.Server
 
         // A reply value: "$N" is the request's N-th field; "%name" is the value that the connection keeps under the
         // name, "%name=amount" sets it, "%name+amount" and "%name-amount" change it (amount: numbers, $N or kept
-        // values joined with "*"; a value not kept yet counts as 0); each sends the kept value. A line of kept values
+        // values joined with "*"; a value not kept yet counts as 0, and none goes below 0); each sends the kept value. A line of kept values
         // alone only keeps them.
         static string Value(string token, List<string> fields, Dictionary<string, string> kept)
         {
@@ -121,7 +121,7 @@ namespace CalriVex.Server
             string name = token.Substring(1, op - 1);
             string amount = token.Substring(op + 1).Split('*').Select(f => Value(f, fields, kept))
                 .Aggregate((a, b) => (long.Parse(a) * long.Parse(b)).ToString());
-            kept[name] = token[op] == '=' ? amount : (long.Parse(kept.GetValueOrDefault(name, "0")) + (token[op] == '+' ? 1 : -1) * long.Parse(amount)).ToString();
+            kept[name] = token[op] == '=' ? amount : Math.Max(0, long.Parse(kept.GetValueOrDefault(name, "0")) + (token[op] == '+' ? 1 : -1) * long.Parse(amount)).ToString();
             return kept[name];
         }
 
