@@ -237,7 +237,7 @@ namespace CalriVex
 
         private void SetDicText()
         {
-            if (!this.oprateSucessShowPage.dicText.ContainsKey("RLevel2"))
+            if (!this.oprateSucessShowPage.dicText.ContainsKey("LV_Up"))
             {
                 string tmText = this.other.transform.Find("RLevel2").GetComponent<UILabel>().text;
                 this.oprateSucessShowPage.dicText.Add("LV_Up", tmText);

@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using CalriVex;
+using UnityEngine;
+using USocket.Cmd;
+using Xunit;
+
+// The troops' own pages, reached from the main screen's "BingZhong" (TroopPackagePage) as the program joins them
+public partial class PagesTests
+{
+    // TroopShowPage "Inherit", "TroopL" → the troop that gives, "Inherit" twice before the success popup is tapped:
+    // both are sent, and the popup's level text, kept once, throws nothing
+    [Fact]
+    public void InheritTwiceBeforeThePopupIsTappedThrowsNothing()
+    {
+        Game game = EnterMain();
+        // a second troop, to give: 1012, level 4, not fighting
+        NetManager.getInstance().OnLoginMessage(Msg(Command.MSG_S2C_LOGIN_PLAYER_ARMY, (ushort)2, (ushort)1011, (ushort)1,
+            (byte)0, troopID, (byte)1, 0u, 100u, (ushort)0, (ushort)1012, (ushort)4, (byte)0, Guid.NewGuid(), (byte)0, 0u,
+            100u, (ushort)0));
+        Click(game.mainUI, "BingZhong");
+        Click(Page("TroopPackagePage").Find("Grid").GetChild(0), "0");
+        Click(Page("TroopShowPage"), "Inherit");
+        Frames.Run(0.1f);
+        Transform inherit = Page("TroopInheritPage");
+        using Wire wire = new Wire();
+        Click(inherit, "TroopL");
+        Frames.Run(0.1f);
+        Transform select = Page("TroopSelect4InheritPage");
+        Click(select.Find("Grid").GetChild(0), "0");
+        Click(select, "Confirm");
+        wire.Next(Command.MSG_C2S_ARMY_QUEST_INHERIT);
+        TextWriter stdout = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        Click(inherit, "Inherit");
+        Click(inherit, "Inherit");
+        Console.SetOut(stdout);
+        wire.Next(Command.MSG_C2S_ARMY_INHERIT);
+        wire.Next(Command.MSG_C2S_ARMY_INHERIT);
+        Assert.DoesNotContain("Exception", log.ToString());
+    }
+}
