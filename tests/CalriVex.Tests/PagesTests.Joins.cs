@@ -137,15 +137,14 @@ public partial class PagesTests
         Game game = EnterMain();
         Click(game.mainUI, "ZhuangBei");
         Click(Page("GoodsPackagePage").Find("Grid").GetChild(0), "Strengthen");
-        TextWriter stdout = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        NetManager.getInstance().OnGoodsMessage(Msg(Command.MSG_S2C_GOODS_UPDATE_PROPERTY, rifleID, (ushort)1, (ushort)2,
-            2f, 0f));
-        Frames.Step(0.2f);
-        Frames.Step(0.2f);
-        Console.SetOut(stdout);
-        Assert.DoesNotContain("Exception", log.ToString());
+        string log = Log(() =>
+        {
+            NetManager.getInstance().OnGoodsMessage(Msg(Command.MSG_S2C_GOODS_UPDATE_PROPERTY, rifleID, (ushort)1,
+                (ushort)2, 2f, 0f));
+            Frames.Step(0.2f);
+            Frames.Step(0.2f);
+        });
+        Assert.DoesNotContain("Exception", log);
         Transform page = CloverUtils.FindChild(Page("GoodsPackagePage"), "StrengthenPage");
         Assert.False(page.Find("Items").gameObject.activeSelf);
     }
@@ -165,13 +164,9 @@ public partial class PagesTests
         Transform treasure = Page("ActivityPage").Find("BG_Right/TreasurePage");
         string strGold = Text(treasure, "BaseGet");
         Assert.StartsWith("x", strGold);
-        TextWriter stdout = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        Click(treasure, "Start");
-        Console.SetOut(stdout);
+        string log = Log(() => Click(treasure, "Start"));
         wire.Next(Command.MSG_C2S_OTHER_GOLD_EXCHANGE);
-        Assert.Contains(" " + strGold + " for ", log.ToString());
+        Assert.Contains(" " + strGold + " for ", log);
     }
 
     // FailPage's "Strength" goes back to the city, where the "to be stronger" page opens the package from its own

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using CalriVex;
 using UnityEngine;
 using USocket.Cmd;
@@ -30,14 +29,13 @@ public partial class PagesTests
         Click(select.Find("Grid").GetChild(0), "0");
         Click(select, "Confirm");
         wire.Next(Command.MSG_C2S_ARMY_QUEST_INHERIT);
-        TextWriter stdout = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        Click(inherit, "Inherit");
-        Click(inherit, "Inherit");
-        Console.SetOut(stdout);
+        string log = Log(() =>
+        {
+            Click(inherit, "Inherit");
+            Click(inherit, "Inherit");
+        });
         wire.Next(Command.MSG_C2S_ARMY_INHERIT);
         wire.Next(Command.MSG_C2S_ARMY_INHERIT);
-        Assert.DoesNotContain("Exception", log.ToString());
+        Assert.DoesNotContain("Exception", log);
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using CalriVex;
 using UnityEngine;
 using USocket.Cmd;
@@ -28,12 +27,8 @@ public partial class PagesTests
         Click(manage, "Build");
         string cost = Text(manage, "BuildDeffence/MendCost");
         Assert.Equal("100", cost);
-        TextWriter stdout = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        Click(manage, "BuildDeffence/Mend");
-        Console.SetOut(stdout);
+        string log = Log(() => Click(manage, "BuildDeffence/Mend"));
         wire.Next(Command.MSG_C2S_UNION_DEFEND);
-        Assert.Contains("Union_Mend x1 for " + cost + Environment.NewLine, log.ToString());
+        Assert.Contains("Union_Mend x1 for " + cost + Environment.NewLine, log);
     }
 }

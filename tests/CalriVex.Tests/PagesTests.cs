@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using CalriVex;
@@ -236,6 +237,23 @@ public partial class PagesTests
     private static string Text(Transform tr, string path) => tr.Find(path).GetComponent<UILabel>().text;
 
     private static void Click(Component tr, string path) => tr.transform.Find(path).gameObject.SendMessage("OnClick");
+
+    // What the action writes to the log (standard output)
+    private static string Log(Action action)
+    {
+        TextWriter stdout = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(stdout);
+        }
+        return log.ToString();
+    }
 
     // A message of the values in the order given, each written as its type
     private static UMessage Msg(Command cmd, params object[] values)
