@@ -39,6 +39,23 @@ public partial class PagesTests
         Assert.True(Page("BorderlandsPage").gameObject.activeSelf);
     }
 
+    // A borderland revenge won: back in the city the borderlands show it as won, with its loot
+    [Fact]
+    public void BorderRevengeWonShowsItsSuccessInTheBorderlands()
+    {
+        EnterMain();
+        NetManager.getInstance().OnLoginMessage(Msg(Command.MSG_S2C_LOGIN_PLAYER_QUEST, (ushort)1, 1102, (byte)3,
+            (short)2, (ushort)0));
+        Battlefield battle = Battlefield.GetInstance();
+        battle.pktype = Battlefield.PK_TYPE.PK_BORDER_PVP;
+        battle.isWin = true;
+        battle.BattleEnd();
+        // the loot: 600 gold
+        NetManager.getInstance().OnBorderlandsMessage(Msg(Command.MSG_S2C_MANOR_BATTLE_END, (ushort)1, 50000u, 600));
+        Frames.Run(3f);
+        Assert.Equal("复仇成功，获得以下物品：", Text(Page("BorderlandsPage"), "Msg"));
+    }
+
     // The range's "Back" opens the hire page in the hire scene, whose boxes it finds: its own "Back" goes to the city
     [Fact]
     public void RangeBackOpensAHirePageThatGoesBackToTheCity()

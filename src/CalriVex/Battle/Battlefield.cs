@@ -570,6 +570,7 @@ namespace CalriVex
             else if (pktype == PK_TYPE.PK_BORDER_PVP || pktype == PK_TYPE.PK_BORDER_PVE)
             {
                 // 边境掠夺/复仇之后, 回城经领地界面看结果
+                Singleton<BorderlandsReader>.GetInstance().isRobWin = isWin;
                 Game.GetInstance().flagBattleFail = "LingDi";
             }
 
