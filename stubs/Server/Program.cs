@@ -107,8 +107,8 @@ namespace CalriVex.Server
 
         // A reply value: "$N" is the request's N-th field; "%name" is the value that the connection keeps under the
         // name, "%name=amount" sets it, "%name+amount" and "%name-amount" change it (amount: numbers, $N or kept
-        // values joined with "*"; a value not kept yet counts as 0, and none goes below 0); each sends the kept value. A line of kept values
-        // alone only keeps them.
+        // values joined with "*"; a value not kept yet counts as 0, and none goes below 0); each sends the kept value.
+        // A line of kept values alone only keeps them.
         static string Value(string token, List<string> fields, Dictionary<string, string> kept)
         {
             if (token.StartsWith("$"))
@@ -164,11 +164,11 @@ namespace CalriVex.Server
         // Replies file: "[CLIENT_COMMAND]" starts the replies to that client message ("[CLIENT_COMMAND type ...]" also
         // names the types of the request's fields, so that a reply value "$N" is its N-th field; "type=value" answers
         // only the requests whose field has that value, "%name=value" only while the connection keeps that value: the
-        // first section of the command that fits answers); a line
-        // starting with a command name starts a reply, followed by "type value" pairs; an indented line continues the
-        // reply. Types: u8 i8 u16 i16 u32 i32 f32 str guid (a number N: the guid 00000000-0000-0000-0000-N, in hex).
-        // "#" starts a comment; a str value with spaces is quoted. A value "%..." is a value that the connection keeps
-        // (see Value); a line of them alone sends nothing.
+        // first section of the command that fits answers); a line starting with a command name starts a reply,
+        // followed by "type value" pairs; an indented line continues the reply. Types: u8 i8 u16 i16 u32 i32 f32 str
+        // guid (a number N: the guid 00000000-0000-0000-0000-N, in hex). "#" starts a comment; a str value with spaces
+        // is quoted. A value "%..." is a value that the connection keeps (see Value); a line of them alone sends
+        // nothing.
         static Dictionary<Command, List<Section>> LoadReplies(string path)
         {
             Dictionary<Command, List<Section>> replies = new Dictionary<Command, List<Section>>();
@@ -198,10 +198,17 @@ namespace CalriVex.Server
                     if (!replies.TryGetValue(key, out List<Section> sections))
                         replies[key] = sections = new List<Section>();
                     sections.Add(section = new Section());
-                    List<string> fieldWords = words.GetRange(1, words.Count - 1).ConvertAll(w => w.TrimEnd(']')).FindAll(w => !w.StartsWith("%"));
-                    section.types = fieldWords.ConvertAll(w => w.Split('=')[0]);
-                    section.values = fieldWords.ConvertAll(w => w.Contains('=') ? w.Split('=')[1] : null);
-                    words.FindAll(w => w.StartsWith("%")).ForEach(w => section.keptValues[w.TrimEnd(']').Split('=')[0].Substring(1)] = w.TrimEnd(']').Split('=')[1]);
+                    foreach (string word in words.GetRange(1, words.Count - 1).ConvertAll(w => w.TrimEnd(']')))
+                    {
+                        string[] kv = word.Split('=');
+                        if (word.StartsWith("%"))
+                        {
+                            section.keptValues[kv[0].Substring(1)] = kv[1];
+                            continue;
+                        }
+                        section.types.Add(kv[0]);
+                        section.values.Add(kv.Length > 1 ? kv[1] : null);
+                    }
                 }
                 else if (section == null)
                 {

@@ -25,35 +25,33 @@ public partial class PagesTests
         Assert.True(Page("HWorkerPage").gameObject.activeSelf);
     }
 
-    // A borderland rob over, the way back to the city opens the borderlands, where its result shows
-    [Fact]
-    public void BorderRobBattleEndLeadsBackToTheBorderlands()
+    // A borderland revenge over, won or lost, the way back to the city opens the borderlands, where its result shows
+    [Theory]
+    [InlineData(false, "复仇失败，获得以下物品：")]
+    [InlineData(true, "复仇成功，获得以下物品：")]
+    public void BorderRevengeEndLeadsBackToTheBorderlandsAndItsResult(bool bWin, string strMsg)
     {
         EnterMain();
-        NetManager.getInstance().OnLoginMessage(Msg(Command.MSG_S2C_LOGIN_PLAYER_QUEST, (ushort)1, 1102, (byte)3,
-            (short)2, (ushort)0));
-        Battlefield.GetInstance().pktype = Battlefield.PK_TYPE.PK_BORDER_PVP;
-        Battlefield.GetInstance().ForceEnd();
-        Click(Page("FailPage"), "Close");
-        Frames.Run(0.5f);
-        Assert.True(Page("BorderlandsPage").gameObject.activeSelf);
-    }
-
-    // A borderland revenge won: back in the city the borderlands show it as won, with its loot
-    [Fact]
-    public void BorderRevengeWonShowsItsSuccessInTheBorderlands()
-    {
-        EnterMain();
-        NetManager.getInstance().OnLoginMessage(Msg(Command.MSG_S2C_LOGIN_PLAYER_QUEST, (ushort)1, 1102, (byte)3,
-            (short)2, (ushort)0));
+        NetManager net = NetManager.getInstance();
+        net.OnLoginMessage(Msg(Command.MSG_S2C_LOGIN_PLAYER_QUEST, (ushort)1, 1102, (byte)3, (short)2, (ushort)0));
         Battlefield battle = Battlefield.GetInstance();
         battle.pktype = Battlefield.PK_TYPE.PK_BORDER_PVP;
-        battle.isWin = true;
-        battle.BattleEnd();
+        if (bWin)
+        {
+            battle.isWin = true;
+            battle.BattleEnd();
+        }
+        else
+        {
+            battle.ForceEnd();
+            Click(Page("FailPage"), "Close");
+        }
         // the loot: 600 gold
-        NetManager.getInstance().OnBorderlandsMessage(Msg(Command.MSG_S2C_MANOR_BATTLE_END, (ushort)1, 50000u, 600));
+        net.OnBorderlandsMessage(Msg(Command.MSG_S2C_MANOR_BATTLE_END, (ushort)1, 50000u, 600));
         Frames.Run(3f);
-        Assert.Equal("复仇成功，获得以下物品：", Text(Page("BorderlandsPage"), "Msg"));
+        Transform page = Page("BorderlandsPage");
+        Assert.True(page.gameObject.activeSelf);
+        Assert.Equal(strMsg, Text(page, "Msg"));
     }
 
     // The range's "Back" opens the hire page in the hire scene, whose boxes it finds: its own "Back" goes to the city
