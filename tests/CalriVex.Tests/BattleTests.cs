@@ -13,7 +13,8 @@ public class BattleTests
 {
     // A dungeon battle that the server readies: the player's troops (as the login decodes them) against the enemies
     // of the ready message, fought frame by frame; a win is reported with status 3 and the server's battle-end
-    // message fills the result page, a loss is reported with status 0 and opens the fail page
+    // message fills the result page, a loss is reported with status 0 and opens the fail page; a next fight after a
+    // win waits for its own line-up and its start
     [Theory]
     [InlineData(2, 1, true)]
     [InlineData(1, 5, false)]
@@ -70,6 +71,16 @@ public class BattleTests
         Assert.Equal("x2", page.Find("Reward/R3/Number").GetComponent<UILabel>().text);
         Assert.Equal("1", page.Find("Items/I1/Icon").GetComponent<UISprite>().spriteName);
         Assert.Equal("2", page.Find("Items/I2/Icon").GetComponent<UISprite>().spriteName);
+
+        // the next fight readied from the page the result opens, while the won battle's scene is still loaded: its
+        // line-up opens and waits for its start
+        server.Send(Ready(1));
+        Until(() => CloverUtils.GetUIObjByName("BattleCardUI") != null);
+        Frames.Run(0.5f);
+        Assert.NotNull(CloverUtils.GetUIObjByName("BattleCardUI"));
+        Assert.False(battle.init);
+        CloverUtils.GetUIObjByName("BattleCardUI").transform.Find("3DUI/Scale/button_On").gameObject.SendMessage("OnClick");
+        Until(() => battle.init);
     }
 
     // Frames run until it is so

@@ -7,8 +7,9 @@ using Xunit;
 // The troops' own pages, reached from the main screen's "BingZhong" (TroopPackagePage) as the program joins them
 public partial class PagesTests
 {
-    // TroopShowPage "Inherit", "TroopL" → the troop that gives, "Inherit" twice before the success popup is tapped:
-    // both are sent, and the popup's level text, kept once, throws nothing
+    // TroopShowPage "Inherit", "TroopL" → the troop that gives; "Inherit" short of the gold it costs shows 金币不足 and
+    // sends nothing; at no cost, "Inherit" twice before the success popup is tapped: both are sent, and the popup's
+    // level text, kept once, throws nothing
     [Fact]
     public void InheritTwiceBeforeThePopupIsTappedThrowsNothing()
     {
@@ -29,6 +30,15 @@ public partial class PagesTests
         Click(select.Find("Grid").GetChild(0), "0");
         Click(select, "Confirm");
         wire.Next(Command.MSG_C2S_ARMY_QUEST_INHERIT);
+        // the server's cost, 500 gold, with none in the bag: the tip alone, nothing is sent
+        NetManager.getInstance().OnTroopMessage(Msg(Command.MSG_S2C_ARMY_QUEST_INHERIT, 40u, 500u, 0.5f, (ushort)3,
+            Guid.Empty, Guid.Empty));
+        Click(inherit, "Inherit");
+        Frames.Run(0.1f);
+        Assert.Equal(StringUtil.GetInstance().GetString(11, 60), Text(Page("Tips"), "Label"));
+        Assert.Empty(inherit.GetComponent<TroopInheritPage>().oprateSucessShowPage.dicText);
+        NetManager.getInstance().OnTroopMessage(Msg(Command.MSG_S2C_ARMY_QUEST_INHERIT, 40u, 0u, 0.5f, (ushort)3,
+            Guid.Empty, Guid.Empty));
         string log = Log(() =>
         {
             Click(inherit, "Inherit");

@@ -56,6 +56,7 @@ namespace CalriVex
         int nDungeonID;
         bool bFirstBlood;
         bool bReady;                        // 部队已就绪, 等待进入战斗场景
+        bool bOldScene;                     // 就绪时还停在上一场战斗的场景里(结算界面打开了它后面的界面), 等它换掉
         bool bInScene;                      // 部队已在战斗场景中
         bool bCommanderSkill;
         float fXp;                          // 指挥官XP
@@ -116,6 +117,7 @@ namespace CalriVex
                 }
             }
             bReady = true;
+            bOldScene = Game.GetInstance().GetGameState() == GameState.BATTLE;
             OpenEmbattlePage();
         }
 
@@ -195,9 +197,10 @@ namespace CalriVex
                 {
                     ClearTroops();
                 }
+                bOldScene = false;
                 return;
             }
-            if (bReady)
+            if (bReady && !bOldScene)
             {
                 Begin();
             }

@@ -193,6 +193,7 @@ namespace CalriVex
                 if (Game.GetInstance().mainShape.FindGoodsINResPkg(50000) < this.dwNeedMoney)
                 {
                     Game.GetInstance().ShowTips(StringUtil.GetInstance().GetString(11, 60));
+                    return;
                 }
                 if(leftTroop!=null && rightTroop!=null)
 				{
