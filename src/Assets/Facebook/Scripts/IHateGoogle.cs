@@ -35,6 +35,7 @@ namespace CalriVex
             {
                 strID = s[0];
                 strToken = s[1];
+                bIsLoggedIn = true;
                 onLogin(null, value);
             }
             else
