@@ -58,7 +58,7 @@ namespace CalriVex
                             rsPage.AddReward(stGoods);
                             if (Game.GetInstance().GetGameState() != GameState.BATTLE && Game.GetInstance().GetGameState() != GameState.GT4)
                             {
-                                GameObject.Destroy(rsPage);
+                                GameObject.Destroy(rsPage.gameObject);
                             }
                         }
 
