@@ -333,7 +333,7 @@ namespace CalriVex
                         UnityEngine.Object.Destroy(penniesList[nPenniesListIndex++], 2.0f);
                         
                     }
-                    if (nMoneySplitCount == 1)
+                    if (nMoneySplitCount == 1 || nPenniesListIndex >= penniesList.Count)
                     {
                         cLastResult = -1;
                     }
