@@ -17,6 +17,10 @@ namespace CalriVex
         Camera lastCamera;
         int nLastCullMask;
         int nLastEventMask;
+        UICamera hireCamera;
+        LayerMask nHireEventMask;
+        UICamera cardCamera;
+        LayerMask nCardEventMask;
         UIPanel panel;
         public int nCurrentStep;
         bool fReset;
@@ -137,12 +141,24 @@ namespace CalriVex
                                     GameObject hire3d = CloverUtils.GetUIObjByName("Hire3DPage");
                                     if (hire3d)
                                     {
-                                        hire3d.transform.Find("Camera").GetComponent<UICamera>().eventReceiverMask = 0;
+                                        UICamera hireCam = hire3d.transform.Find("Camera").GetComponent<UICamera>();
+                                        if (hireCamera != hireCam)
+                                        {
+                                            hireCamera = hireCam;
+                                            nHireEventMask = hireCam.eventReceiverMask;
+                                        }
+                                        hireCam.eventReceiverMask = 0;
                                     }
                                     hire3d = CloverUtils.GetUIObjByName("BattleCardUI");
                                     if (hire3d)
                                     {
-                                        hire3d.transform.Find("3DUI/3DUICamera").GetComponent<UICamera>().eventReceiverMask = 0;
+                                        UICamera cardCam = hire3d.transform.Find("3DUI/3DUICamera").GetComponent<UICamera>();
+                                        if (cardCamera != cardCam)
+                                        {
+                                            cardCamera = cardCam;
+                                            nCardEventMask = cardCam.eventReceiverMask;
+                                        }
+                                        cardCam.eventReceiverMask = 0;
                                     }
                                 }
                                 else
@@ -307,6 +323,16 @@ namespace CalriVex
                 lastCamera.cullingMask = nLastCullMask;
                 lastCamera.GetComponent<UICamera>().eventReceiverMask = nLastEventMask;
             }
+            if (hireCamera)
+            {
+                hireCamera.eventReceiverMask = nHireEventMask;
+            }
+            hireCamera = null;
+            if (cardCamera)
+            {
+                cardCamera.eventReceiverMask = nCardEventMask;
+            }
+            cardCamera = null;
             GameObject.Find("UIRoot/Camera").GetComponent<UICamera>().eventReceiverMask = 1 << LayerMask.NameToLayer("2DUI");
             if (guidePage)
             {
