@@ -282,6 +282,10 @@ namespace CalriVex
             if (HpDic.ContainsKey(id))
             {
                 Transform combinationSkill = HpDic[id].transform.Find("CombSkill");
+                if (combinationSkill == null)
+                {
+                    return;
+                }
                 UILabel combSkillLab = combinationSkill.GetComponent<UILabel>();
 
                 if (string.IsNullOrEmpty(combSkillLab.text))
