@@ -99,7 +99,7 @@ namespace CalriVex
                         resultPage.SetReward(rewards, diff, dMili);
                         if (Game.GetInstance().GetGameState() != GameState.BATTLE)
                         {
-                            UnityEngine.Object.Destroy(resultPage);
+                            UnityEngine.Object.Destroy(resultPage.gameObject);
                         }
                     }
                     else
@@ -108,7 +108,7 @@ namespace CalriVex
                         failPage.SetReward(rewards, diff, dMili);
                         if (Game.GetInstance().GetGameState() != GameState.BATTLE)
                         {
-                            UnityEngine.Object.Destroy(failPage);
+                            UnityEngine.Object.Destroy(failPage.gameObject);
                         }
                     }
                     Battlefield.GetInstance().init = false;
