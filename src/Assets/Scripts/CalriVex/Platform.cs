@@ -145,7 +145,7 @@ namespace CalriVex
 
         public void OpenWeb(string strurl)
         {
-            CallNativeAPI("StartWebView", new object[] { "" });
+            CallNativeAPI("StartWebView", new object[] { strurl });
         }
 
         public void CheckNetState()
