@@ -71,7 +71,7 @@ public class ChapterSelectPage : UIPage{
 			if (Game.GetInstance().mainShape.HasNewChapter(data.id)) {
 				chapterObj.transform.Find("New").gameObject.SetActive(true);
 			}
-			if (Game.GetInstance().mainShape.HasChapter(data.id)) {
+			if (!Game.GetInstance().mainShape.HasChapter(data.id)) {
 				chapterObj.transform.Find("Locked").gameObject.SetActive(true);
 			}
 		}
