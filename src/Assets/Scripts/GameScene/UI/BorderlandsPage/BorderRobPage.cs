@@ -418,6 +418,7 @@ namespace CalriVex
         private void BCQ()
         {
             NetManager.getInstance().BattleReady4PVP(guid, 1);
+            Singleton<BorderlandsReader>.GetInstance().robGuid = guid;
             if (50003 == Singleton<BorderlandsReader>.GetInstance().dwRobCostID)
             {
                 CloverUtils.PurchasDiamond(BaseDef.PurchaseWay.Border_BuyRobTime, Singleton<BorderlandsReader>.GetInstance().nRobCostNum, 1);
