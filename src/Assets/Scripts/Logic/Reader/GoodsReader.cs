@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using System.Globalization;
 using System;
 
 using UnityEngine;
@@ -174,7 +175,7 @@ namespace CalriVex
                             dwXPV1 = uint.Parse(data[1]);
                             break;
                         case "fRoleRecoverRatio":
-                            dwXPV2 = float.Parse(data[1]);
+                            dwXPV2 = float.Parse(data[1], CultureInfo.InvariantCulture);
                             break;
                         case "dwArmyRecoverXP":
                             nArmyXPV1 = int.Parse(data[1]);
@@ -186,31 +187,31 @@ namespace CalriVex
                             nArmyXPV3 = int.Parse(data[1]);
                             break;
                         case "fRecoverSkillV1":
-                            fCureExtroV1 = float.Parse(data[1]);
+                            fCureExtroV1 = float.Parse(data[1], CultureInfo.InvariantCulture);
                             break;
                         case "fRecoverSkillV2":
-                            fCureExtroV2 = float.Parse(data[1]);
+                            fCureExtroV2 = float.Parse(data[1], CultureInfo.InvariantCulture);
                             break;
                         case "fHurtSkillV1":
-                            fAtkExtroV1 = float.Parse(data[1]);
+                            fAtkExtroV1 = float.Parse(data[1], CultureInfo.InvariantCulture);
                             break;
                         case "fHurtSkillV2":
-                            fAtkExtroV2 = float.Parse(data[1]);
+                            fAtkExtroV2 = float.Parse(data[1], CultureInfo.InvariantCulture);
                             break;
                         case "fPowerHitRatio":
-                            fPowerHitRatio = float.Parse(data[1]);
+                            fPowerHitRatio = float.Parse(data[1], CultureInfo.InvariantCulture);
                             break;
                         case "fHitRatio":
-                            fHitRatio = float.Parse(data[1]);
+                            fHitRatio = float.Parse(data[1], CultureInfo.InvariantCulture);
                             break;
                         case "初始XP值":
-                            dwXPInit = float.Parse(data[1]);
+                            dwXPInit = float.Parse(data[1], CultureInfo.InvariantCulture);
                             break;                        
                         case "系统恢复体力上限":
                             maxStrength4Commander = uint.Parse(data[1]);
                             break;
                         case "体力恢复间隔时间(分)":
-                            timeOfEachRevert = double.Parse(data[1]);
+                            timeOfEachRevert = double.Parse(data[1], CultureInfo.InvariantCulture);
                             break;
                         case "单次体力恢复值":
                             valueOfEachRevert = ushort.Parse(data[1]);
@@ -294,10 +295,10 @@ namespace CalriVex
                             Singleton<War3>.GetInstance().baUpper = int.Parse(data[1]);
                             break;
                         case "军团Boss出手时间下限":
-                            Singleton<War3>.GetInstance().bgLower = float.Parse(data[1]);
+                            Singleton<War3>.GetInstance().bgLower = float.Parse(data[1], CultureInfo.InvariantCulture);
                             break;
                         case "军团Boss出手时间上限":
-                            Singleton<War3>.GetInstance().bgUpper = float.Parse(data[1]);
+                            Singleton<War3>.GetInstance().bgUpper = float.Parse(data[1], CultureInfo.InvariantCulture);
                             break;
                         case "军团骚扰攻击次数下限":
                             Singleton<War3>.GetInstance().spaLower = int.Parse(data[1]);
@@ -306,19 +307,19 @@ namespace CalriVex
                             Singleton<War3>.GetInstance().spaUpper = int.Parse(data[1]);
                             break;
                         case "军团骚扰出手间隔下限":
-                            Singleton<War3>.GetInstance().spgLower = float.Parse(data[1]);
+                            Singleton<War3>.GetInstance().spgLower = float.Parse(data[1], CultureInfo.InvariantCulture);
                             break;
                         case "军团骚扰出手间隔上限":
-                            Singleton<War3>.GetInstance().spgUpper = float.Parse(data[1]);
+                            Singleton<War3>.GetInstance().spgUpper = float.Parse(data[1], CultureInfo.InvariantCulture);
                             break;
                         case "征兵令功能开放关卡ID":
                             ID4Cons1TypeOpen = int.Parse(data[1]);
                             break;
                         case "物品分解返还金币的比例":
-                            fEquipDisReturn_Money = float.Parse(data[1]);
+                            fEquipDisReturn_Money = float.Parse(data[1], CultureInfo.InvariantCulture);
                             break;
                         case "物品分解返还道具的比例":
-                            fEquipDisReturn_Goods = float.Parse(data[1]);
+                            fEquipDisReturn_Goods = float.Parse(data[1], CultureInfo.InvariantCulture);
                             break;
                         case "竞技场付费清CD的最小时间(分钟)":
                             Singleton<PVPDataReader>.GetInstance().maxFreePVPCD = int.Parse(data[1]);
