@@ -79,7 +79,7 @@ namespace CalriVex
 			foreach(var info in infos)
 			{
 				line = null;
-				if(info.Key < grid.transform.childCount)
+				if(info.Key <= grid.transform.childCount)
 				{
 					line = grid.transform.GetChild(info.Key-1).gameObject;
 					line.SetActive(true);	
