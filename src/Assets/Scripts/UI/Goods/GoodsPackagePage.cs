@@ -740,6 +740,9 @@ namespace CalriVex {
                     }
                 }
             }
+            for( ; num < 4; num++ ) {
+                attrTransform.Find("A" + num).GetComponent<UILabel>().text = "";
+            }
             #endregion
 
             #region 添加按钮事件
@@ -909,7 +912,7 @@ namespace CalriVex {
                 int fight0 = troop0.IsFight()? 1 :0 ;
                 compareValue = fight0 - fight1;
                 if( compareValue == 0 ) {
-                    compareValue = troop0.commanderViewPos == troop1.commanderViewPos ? 0 : -1;
+                    compareValue = troop1.commanderViewPos - troop0.commanderViewPos;
                 }
             }
             else {
