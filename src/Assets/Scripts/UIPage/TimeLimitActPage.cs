@@ -787,6 +787,7 @@ public class TimeLimitActPage : UIPage
 			}
 			
 			UnityEngine.GameObject goSrc = Item.transform.FindChild("SrcHead").gameObject;
+			goSrc.SetActive(true);
 			goSrc.GetComponent<UISprite>().spriteName = srcGoods.strImage;
 			
 			UnityEngine.GameObject goSrcLabel = goSrc.transform.GetChild(0).gameObject;
@@ -1066,6 +1067,7 @@ public class TimeLimitActPage : UIPage
 		tagGoods goods = Game.GetInstance().mainShape.FindGoods( goodsGuid );
 		if ( null != goods )
 		{
+			HuanhuanLeItemList[LineNum].transform.FindChild("SrcHead").gameObject.SetActive(true);
 			HuanhuanLeItemList[LineNum].transform.FindChild("SrcHead").gameObject.GetComponent<UISprite>().spriteName = goods.goods.strImage;
 			SelectDKGuidList[LineNum] = goodsGuid;
 			
