@@ -191,6 +191,7 @@ namespace CalriVex
             {
                 DebugUtil.GetInstance().Log(e.ToString());
                 strError = PatcherConfig.GetInstance().listTextRes[10];
+                yield break;
             }
             
             string strServerList = null ;
@@ -217,6 +218,7 @@ namespace CalriVex
             if (downloadServerList.error != null)
             {               
                 ShowError(downloadServerList.error, 1);
+                yield break;
             }
             else
             {
