@@ -44,7 +44,7 @@ namespace CalriVex
                 {
                     string[] data = Regex.Split(strList[i], @"\s+");
                     UIEffectData eft = new UIEffectData();
-                    eft.fTime = float.Parse(data[1]);
+                    eft.fTime = float.Parse(data[1], System.Globalization.CultureInfo.InvariantCulture);
                     eft.isEnable = false;
                     if (data.Length >= 3)
                     {
