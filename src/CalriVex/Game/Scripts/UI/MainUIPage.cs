@@ -542,7 +542,8 @@ namespace CalriVex
                         data.GetUIObject("fx001").gameObject.SetActive(true);
                         data.GetUIObject("fx001").GetComponent<UISpriteAnimation>().Reset();
                         isShow = true;
-                        if (Singleton<QuestManager>.GetInstance().FindQuest(Game.GetInstance().mainShape.stMainQuest.nQuestID).nChapterID > 3115)
+                        CQuest mainQuest = Singleton<QuestManager>.GetInstance().FindQuest(Game.GetInstance().mainShape.stMainQuest.nQuestID);
+                        if (mainQuest != null && mainQuest.nChapterID > 3115)
                         {
                             isShow = false;
                         }
