@@ -346,6 +346,7 @@ namespace CalriVex {
 				}
 				else
 				{
+					data.GetUIObject("Fight").gameObject.SetActive(true);
 					data.GetUIObject("Fight").transform.Find("Label").GetComponent<UILabel>().text = StringUtil.GetInstance().GetString(14, 208);
 					UIEventListener.Get(data.GetUIObject("Fight")).onClick = OnClick;
 				}
