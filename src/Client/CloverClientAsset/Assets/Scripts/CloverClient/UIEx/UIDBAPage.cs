@@ -667,11 +667,11 @@ namespace CalriVex
 		
 		private void HitEffect(RaycastHit target)
 		{
-			shootFlag = false;
-			
 			TweenRotation tr = target.transform.GetComponent<TweenRotation>();
 			
 			if (tr.enabled) return;
+			
+			shootFlag = false;
 			
 			AudioContorller.GetInstance().Play(dba_One);
 
@@ -764,6 +764,10 @@ namespace CalriVex
 					TargetDown(tr, delyTime);
 					list.RemoveAt(rnd);
 					yield return new WaitForSeconds(delyTime);
+				}
+				else
+				{
+					yield return null;
 				}
 			}
 			yield return new WaitForSeconds(delyTime);
