@@ -183,7 +183,7 @@ namespace CalriVex
         private void CloseAllBox()
         {
             // 将所有宝箱取消开盖动画
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < boxList.Count; i++)
             {
                 for (int j = 0, lenth = boxList[i].transform.childCount; j < lenth; j++)
                 {
@@ -340,6 +340,19 @@ namespace CalriVex
         {
             isShowing = true;
             factorDelta = 0;        // 动态调节收起上去招募界面时每个宝箱的移动步长，重置防止显示错误
+
+            if (boxList.Count == 0 || huaDaiAnim == null)     // 没有宝箱节点时不播放动画，直接显示结果
+            {
+                if (isOpen)
+                {
+                    ShowNewResult();
+                }
+                else
+                {
+                    isShowing = false;
+                }
+                return;
+            }
 
             if (factor == 0)
             {
@@ -828,7 +841,7 @@ namespace CalriVex
             else
             {
                 timeCountOfB.text = "00:00:00";
-                ChangeState(data.GetUIObject("Get2"), true);
+                ChangeState(data.GetUIObject("Get2"), consData.leftTime4B > 0);
             }
 
             span = (consData.nextFreeTime4C - Game.GetInstance().GetServerTime());
@@ -913,6 +926,8 @@ namespace CalriVex
                     {
                         Debug.LogError("没有找到服务器发过来的ID为" + showData.rGoods.nGoodsID + "的部队数据！");
                         isShowing = false;
+                        index = 0;
+                        resultList.Clear();
                         return;
                     }
                     quality = troopData.XD;                 // 部队品质
@@ -932,6 +947,8 @@ namespace CalriVex
                     {
                         Debug.LogError("没有找到服务器发过来的ID为" + showData.rGoods.nGoodsID + "的碎片物品！");
                         isShowing = false;
+                        index = 0;
+                        resultList.Clear();
                         return;
                     }
                     quality = (int)pice.GetAttrEx(GOODS_ADDON_PROPERTIES.GAP_QUALITY).lValue1;
