@@ -406,6 +406,7 @@ namespace CalriVex
                         }
 
                         Singleton<BorderlandsReader>.GetInstance().hwInfoList.Clear();
+                        Singleton<BorderlandsReader>.GetInstance().dicRescue.Clear();
                         ushort wRescueNum = msg.ReaduShort();
                         for (ushort i = 0; i < wRescueNum; ++i)
                         {
