@@ -5,6 +5,7 @@ using System.Text;
 using UnityEngine;
 using USocket.Messages;
 using System.Runtime.InteropServices;
+using System.Globalization;
 
 namespace CalriVex
 {
@@ -304,7 +305,7 @@ namespace CalriVex
                     tmp.times = ushort.Parse(col[1]);
                     tmp.diaCost = ushort.Parse(col[2]);
                     tmp.baseOutGold = uint.Parse(col[3]);
-                    tmp.multiNum = float.Parse(col[4]);
+                    tmp.multiNum = float.Parse(col[4], CultureInfo.InvariantCulture);
 
                     dicTCost.Add(tmp.times, tmp);
                 }
@@ -1618,14 +1619,16 @@ namespace CalriVex
         }
         public void CheckFriendIviNotice()
         {
-            if (null != GameObject.Find("Scene00/Npc/C_NPC_meinvpinmin_01/Notice"))
+            GameObject npc = GameObject.Find("Scene00/Npc/C_NPC_meinvpinmin_01");
+            Transform notice = null != npc ? npc.transform.Find("Notice") : null;
+            if (null != notice)
             {
                 if (GameState.NORMAL == Game.GetInstance().GetGameState() && HasAnyFriendInviteReward())
                 {
-                    GameObject.Find("Scene00/Npc/C_NPC_meinvpinmin_01/Notice").SetActive(true);
+                    notice.gameObject.SetActive(true);
                 } else
                 {
-                    GameObject.Find("Scene00/Npc/C_NPC_meinvpinmin_01/Notice").SetActive(false);
+                    notice.gameObject.SetActive(false);
                 }
             }
         }
