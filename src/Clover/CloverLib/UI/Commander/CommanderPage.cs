@@ -482,8 +482,8 @@ namespace CalriVex
             MainPlayer player = Game.GetInstance().mainShape;
 
             if (uint.Parse(attribute0.text) == player.tagPFPty.dwMilitary &&
-                uint.Parse(attribute1.text) == player.tagPFPty.dwLogistics &&
-                uint.Parse(attribute2.text) == player.tagPFPty.dwKnowledge)
+                uint.Parse(attribute1.text) == player.tagPFPty.dwKnowledge &&
+                uint.Parse(attribute2.text) == player.tagPFPty.dwLogistics)
             {
                 showAttrChange = false;
             }
@@ -496,12 +496,12 @@ namespace CalriVex
                     attribute0.text = (uint.Parse(attribute0.text) + 5).ToString();
                 }
 
-                if (uint.Parse(attribute1.text) < player.tagPFPty.dwLogistics)
+                if (uint.Parse(attribute1.text) < player.tagPFPty.dwKnowledge)
                 {
                     attribute1.text = (uint.Parse(attribute1.text) + 5).ToString();
                 }
 
-                if (uint.Parse(attribute2.text) < player.tagPFPty.dwKnowledge)
+                if (uint.Parse(attribute2.text) < player.tagPFPty.dwLogistics)
                 {
                     attribute2.text = (uint.Parse(attribute2.text) + 5).ToString();
                 }
@@ -511,14 +511,14 @@ namespace CalriVex
                     attribute0.text = (player.tagPFPty.dwMilitary).ToString();
                 }
 
-                if (uint.Parse(attribute1.text) > player.tagPFPty.dwLogistics)
+                if (uint.Parse(attribute1.text) > player.tagPFPty.dwKnowledge)
                 {
-                    attribute1.text = (player.tagPFPty.dwLogistics).ToString();
+                    attribute1.text = (player.tagPFPty.dwKnowledge).ToString();
                 }
 
-                if (uint.Parse(attribute2.text) > player.tagPFPty.dwKnowledge)
+                if (uint.Parse(attribute2.text) > player.tagPFPty.dwLogistics)
                 {
-                    attribute2.text = (player.tagPFPty.dwKnowledge).ToString();
+                    attribute2.text = (player.tagPFPty.dwLogistics).ToString();
                 }
             }
 
