@@ -59,6 +59,7 @@ namespace CalriVex
                 {
                     battle.PlayAllAnim();
                     battle.OnCommanderSkillComplete();
+                    isCommanderSkill = false;
                 }
             }
             skillInfo = null;
