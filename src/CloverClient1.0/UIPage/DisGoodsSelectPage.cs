@@ -137,6 +137,9 @@ namespace CalriVex
 					}
 				}
 			}
+			for (int j = num; j < 4; j++) {
+				transform2.Find ("A" + j).GetComponent<UILabel> ().text = string.Empty;
+			}
 		}
 		private void OnGoodsClick (GameObject go)
 		{
