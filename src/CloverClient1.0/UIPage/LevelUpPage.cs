@@ -16,6 +16,7 @@ namespace CalriVex
 		private UILabel unLock;
 		private MainPlayer player;
 		private bool isExsit;
+		private Vector3 shownScale;
 		public bool bNeedReturn;
 		
 		public override void InitPage ()
@@ -23,6 +24,7 @@ namespace CalriVex
 			this.data.InitDM (base.gameObject);
 			base.gameObject.SetActive (false);
 			base.gameObject.transform.localPosition = new Vector3 (0f, 0f, -7f);
+			this.shownScale = base.gameObject.transform.localScale;
 			this.level = this.data.GetUIElem<UILabel> ("Level");
 			this.attri00 = this.data.GetUIElem<UILabel> ("Attri00");
 			this.attri01 = this.data.GetUIElem<UILabel> ("Attri01");
@@ -68,6 +70,9 @@ namespace CalriVex
 				bool flag2 = !(null != uIObjUnderCameraByName) && GameState.LOADING != Game.GetInstance().GetGameState();
 				if (flag2) {
 					this.SetActive ();
+				} else if (!this.isExsit && null == uIObjUnderCameraByName) {
+					base.gameObject.transform.localScale = Vector3.zero;
+					base.gameObject.SetActive (true);
 				}
 			}
 		}
@@ -75,6 +80,7 @@ namespace CalriVex
 		private void SetActive ()
 		{
 			this.isExsit = true;
+			base.gameObject.transform.localScale = this.shownScale;
 			base.gameObject.SetActive (true);
 			AudioContorller.GetInstance ().Play ("Audio/FunctionAudio/lvUp");
 		}
