@@ -62,7 +62,7 @@ namespace CalriVex
                         }
                         catch
                         {
-                            DebugUtil.GetInstance().Log("items Error!!!:" + newIndex.ToString() + "  " + nCount.ToString() + "  " + strnewline[newIndex]);
+                            DebugUtil.GetInstance().Log("items Error!!!:" + newIndex.ToString() + "  " + nCount.ToString() + "  " + (newIndex < strnewline.Length ? strnewline[newIndex] : ""));
                         }
                         newIndex++;
                     }
