@@ -145,9 +145,9 @@ namespace CalriVex
                 if (null != tran)
                 {
                     tran.gameObject.SetActive(true);
-                    item.rewardList[i].nLevel %= 100;
-                    tran.Find("0").GetComponent<UISprite>().spriteName = (item.rewardList[i].nLevel % 10).ToString();
-                    tran.Find("1").GetComponent<UISprite>().spriteName = (item.rewardList[i].nLevel / 10).ToString();
+                    var showLevel = item.rewardList[i].nLevel % 100;
+                    tran.Find("0").GetComponent<UISprite>().spriteName = (showLevel % 10).ToString();
+                    tran.Find("1").GetComponent<UISprite>().spriteName = (showLevel / 10).ToString();
 
                     UISprite icon = tran.Find("Icon").GetComponent<UISprite>();
                     icon.spriteName = goodBD.strImage;
@@ -305,7 +305,7 @@ namespace CalriVex
         {
             ushort nLevel = ushort.Parse(go.transform.parent.name.Substring(2));
             List<FinviteReturn> list = null;
-            Singleton<QuestManager>.GetInstance().m_mapFReturn.TryGetValue((byte)1, out list);
+            Singleton<QuestManager>.GetInstance().m_mapFReturn.TryGetValue(byte.Parse(go.transform.parent.name.Split('-')[0]), out list);
             if (1 == list[nLevel].gotState)
             {
                 Debug.LogError(go.transform.parent.name + "已经领过了，怎么会可以再领呢？");
