@@ -963,11 +963,10 @@ public class UnionDataReader: Singleton<UnionDataReader>
     /// <param name="tagGuid"></param>
     public void SetTagUnionPlayerPosition(System.Guid tagGuid ,byte pos)
     {
-        GetTagUnionPlayerData(tagGuid).position = pos;
-
         UnionPlayerData data = GetTagUnionPlayerData(tagGuid);
         if (data != null)
         {
+            data.position = pos;
             if (pos == 1)
             {
                 for (int i = 0, imax = asUnionLeaderList.Count; i < imax; i++)
@@ -1346,7 +1345,11 @@ public class UnionDataReader: Singleton<UnionDataReader>
         {
             newsList.Sort(delegate(BaseDef.tagUnionNews info1, BaseDef.tagUnionNews info0)
             {
-                if (info0.time <= info1.time)
+                if (info0.time == info1.time)
+                {
+                    return 0;
+                }
+                if (info0.time < info1.time)
                 {
                     return -1;
                 }
