@@ -251,6 +251,11 @@ namespace CalriVex
             }
 
             DebugUtil.GetInstance().Log(result);
+
+            if (error == null && platform.sdk.IsLoggedIn())
+            {
+                Login();
+            }
         }
         #endregion
 
