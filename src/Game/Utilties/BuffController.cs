@@ -31,10 +31,12 @@ namespace CalriVex
                 {
                     troop.CalcBuff4FightPro(false, buffDic[lastedIDFormTheType]);
                 }
+                Battlefield.GetInstance().battleUI.DelBuff(troop.embattleID, buffDic[lastedIDFormTheType]);
                 buffDic.Remove(lastedIDFormTheType);
 
                 buffDic.Add(data.id, data);
                 troop.CalcBuff4FightPro(true, data);
+                Battlefield.GetInstance().battleUI.AddBuff(troop.embattleID, data);
                 return;
             }
 
@@ -85,13 +87,16 @@ namespace CalriVex
 
         public void UpdateTime(bool flag = false)
         {
-            foreach (uint id in buffDic.Keys)
+            if (!flag)
             {
-                if (!flag)
+                foreach (BuffData data in buffDic.Values)
                 {
-                    buffDic[id].surplusRound--;
+                    data.surplusRound--;
                 }              
 
+            }
+            foreach (uint id in buffDic.Keys)
+            {
                 if (buffDic[id].surplusRound <= 0)
                 {
                     Battlefield.GetInstance().battleUI.DelBuff(troop.embattleID, buffDic[id]);
