@@ -120,11 +120,10 @@ namespace CalriVex
             if (iQuestID > 0 && !bComplete)
             {
                 CQuest quest = Singleton<QuestManager>.GetInstance().FindQuest(iQuestID);
-                if (null == quest)
+                if (null != quest)
                 {
-                    return;
+                    currentQuest = quest.nChapterID;
                 }
-                currentQuest = quest.nChapterID;
             }
 
             UIEventListener.Get(this.data.GetUIObject("Reward1")).onClick = (UIEventListener.VoidDelegate)this.OnClick;
