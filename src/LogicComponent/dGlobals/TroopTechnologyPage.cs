@@ -312,7 +312,7 @@ namespace CalriVex
 						foreach(KeyValuePair<uint,ushort> kp in te.dicPreBuff)
 						{	
 							if(kp.Key >= listTec.Count || listTec[(int)kp.Key].wLevel < kp.Value) {
-								BuffData bdd = Singleton<BuffReader>.GetInstance().GetBuff(Singleton<TroopDataReader>.GetInstance().GetSegByID(listTec[(int)kp.Key].dwBuffID).dwEnd);
+								BuffData bdd = kp.Key >= listTec.Count ? null : Singleton<BuffReader>.GetInstance().GetBuff(Singleton<TroopDataReader>.GetInstance().GetSegByID(listTec[(int)kp.Key].dwBuffID).dwEnd);
 								if(bdd != null){
 									string desc = StringUtil.GetInstance().GetString(14, 3805);
 									desc = string.Format(desc, EffectType2Name ((BaseDef.TROOP_FIGHTATTR_TYPE)((int)bdd.effectType)), kp.Value);
