@@ -306,6 +306,8 @@ namespace CalriVex
                             if (tec == null)
                             {
                                 DebugUtil.GetInstance().Log("科技buffID:" + id + "无效");
+                                msg.ReaduShort();
+                                msg.ReadUInt();
                                 continue; ;
                             }
                             tec.wLevel = msg.ReaduShort();
