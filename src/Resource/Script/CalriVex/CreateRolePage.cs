@@ -84,7 +84,7 @@ namespace CalriVex
             if (Application.platform == RuntimePlatform.Android ||
                 Application.platform == RuntimePlatform.IPhonePlayer)
             {
-                if (Input.touchCount == 1)
+                if (Input.touchCount == 1 && Input.GetTouch(0).phase == TouchPhase.Began)
                 {
                     KeyListener(Input.GetTouch(0).position);
                     return;
