@@ -76,7 +76,8 @@ namespace CalriVex
                 {
                     vipIcon.spriteName = null;
                 }
-                hGirlHead.spriteName = Singleton<GoodsReader>.GetInstance().FindGoods(info.hGirlID).strImage;
+                var girlGoods = Singleton<GoodsReader>.GetInstance().FindGoods(info.hGirlID);
+                hGirlHead.spriteName = girlGoods != null ? girlGoods.strImage : null;
 
                 Transform child;
                 UILabel label;
