@@ -104,7 +104,7 @@ namespace CalriVex
                 fCircling = 2.0f;
             }
             armyData.fVeerSpeed = fVeerSpeed;
-            armyData.fVeerSpeed = fCircling;
+            armyData.fCircling = fCircling;
             if (friend)
             {
                 if (Battlefield.GetInstance().pktype != Battlefield.PK_TYPE.PK_LIMIT)

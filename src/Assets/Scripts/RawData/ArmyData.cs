@@ -55,6 +55,7 @@ namespace CalriVex
 		public float				fViewDist;				// 视野距离
 
 		public float				fVeerSpeed;				// 转向速度
+		public float				fCircling;				// 盘旋速度
 
 		public ArmyData()
 		{
