@@ -184,7 +184,21 @@ namespace CalriVex
                 modeID      = this.modeID,
 
                 PJ          = this.PJ,
+                XD          = this.XD,
+                wLevel      = this.wLevel,
+                wType       = this.wType,
                 extraType   = this.extraType,
+
+                dwBaseMaxHp = this.dwBaseMaxHp,
+                dwMaxHpUp   = this.dwMaxHpUp,
+                dwBaseAtk   = this.dwBaseAtk,
+                dwAtkUp     = this.dwAtkUp,
+                dwBaseDef   = this.dwBaseDef,
+                dwDefUp     = this.dwDefUp,
+                dwBaseCure  = this.dwBaseCure,
+                dwCureUp    = this.dwCureUp,
+                wMaxRange   = this.wMaxRange,
+                wMinRange   = this.wMinRange,
 
                 atkDeltaInit = this.atkDeltaInit,
                 atkDelta    = this.atkDelta,
