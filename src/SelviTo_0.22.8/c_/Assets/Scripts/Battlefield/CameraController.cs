@@ -119,6 +119,12 @@ namespace CalriVex
 
         void LateUpdate()
         {
+            if (isCloseup && targetTroop != null)
+            {
+                this.UpdateCloseup();
+                return;
+            }
+
             if (this.smoothFollow && !isCloseup)
             {
                 if (this.sfTarget != null)
@@ -446,6 +452,7 @@ namespace CalriVex
             if (Vector3.Distance(camera.transform.position, target) < 0.2f)
             {
                 isCloseup = false;
+                targetTroop = null;
             }
         }
 
