@@ -93,6 +93,14 @@ namespace CalriVex
             UnityEngine.Object.Destroy(this.gameObject);
         }
 
+        void OnDestroy()
+        {
+            if (this.meshFilter != null && this.meshFilter.sharedMesh != null)
+            {
+                UnityEngine.Object.Destroy(this.meshFilter.sharedMesh);
+            }
+        }
+
         public void Pause()
         {
             this.isPlaying = false;
