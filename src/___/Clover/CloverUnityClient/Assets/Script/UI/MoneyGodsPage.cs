@@ -62,6 +62,7 @@ namespace CalriVex
         {
             bStart = false;
             bSetResult = false;
+            resultIndex = 5;
             for(int i = 0, iEnd = numGroup.transform.childCount; i < iEnd; i++)
             {
                 numGroup.transform.GetChild(i).GetComponent<UILabel>().text = UnityEngine.Random.Range(0, 10).ToString();
