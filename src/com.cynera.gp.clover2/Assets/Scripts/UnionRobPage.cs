@@ -305,8 +305,11 @@ namespace CalriVex
                     grid.transform.GetChild(i).Find("Rob/Label").GetComponent<UILabel>().text = StringUtil.GetInstance().GetString(14, 928); // "发动突袭";
                     grid.transform.GetChild(i).Find("Harass/Label").GetComponent<UILabel>().text = StringUtil.GetInstance().GetString(14, 927); // "骚扰"
                     //等时间更新结束后，恢复鼠标点击事件
-                    UIEventListener.Get(grid.transform.GetChild(i).Find("Rob").gameObject).onClick = OnClick;
-                    UIEventListener.Get(grid.transform.GetChild(i).Find("Harass").gameObject).onClick = OnClick;
+                    if (ud.unionDefence > Singleton<GlobalConfig>.GetInstance().unionProtectDefence && Singleton<UnionDataReader>.GetInstance().CanInteractWithTagUnion(ud.unionGuid))
+                    {
+                        UIEventListener.Get(grid.transform.GetChild(i).Find("Rob").gameObject).onClick = OnClick;
+                        UIEventListener.Get(grid.transform.GetChild(i).Find("Harass").gameObject).onClick = OnClick;
+                    }
                 }
             }
         }
