@@ -786,7 +786,7 @@ namespace CalriVex
 
                         if (Game.GetInstance().GetGameState() != GameState.BATTLE)
                         {
-                            UnityEngine.Object.Destroy(resultPage);
+                            UnityEngine.Object.Destroy(resultPage.gameObject);
                         }
                     }
                     break;
