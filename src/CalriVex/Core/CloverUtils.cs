@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using USocket.Messages;
+using System.Globalization;
 
 namespace CalriVex
 {
@@ -286,7 +287,7 @@ namespace CalriVex
         public static Vector3 String2Vector3(string str)
         {
             string[] ss = str.Split(',');
-            return new Vector3(float.Parse(ss[0]), float.Parse(ss[1]), float.Parse(ss[2]));
+            return new Vector3(float.Parse(ss[0], CultureInfo.InvariantCulture), float.Parse(ss[1], CultureInfo.InvariantCulture), float.Parse(ss[2], CultureInfo.InvariantCulture));
         }
 
         // 属性值按数据类型从消息里读出，转成字符串

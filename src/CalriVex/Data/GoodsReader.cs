@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using BaseDef;
+using System.Globalization;
 
 namespace CalriVex
 {
@@ -37,8 +38,8 @@ namespace CalriVex
                 {
                     Goods.tagGoodsAttriTExtro attr = new Goods.tagGoodsAttriTExtro();
                     attr.lIndex = uint.Parse(values[i]);
-                    attr.lValue1 = float.Parse(values[i + 1]);
-                    attr.lValue2 = float.Parse(values[i + 2]);
+                    attr.lValue1 = float.Parse(values[i + 1], CultureInfo.InvariantCulture);
+                    attr.lValue2 = float.Parse(values[i + 2], CultureInfo.InvariantCulture);
                     attr.bShow = true;
                     goods.AddExtroAttr(attr.lIndex, attr);
                 }

@@ -7,6 +7,7 @@
 //         fValue1 fValue2 fValue3 fValue4 fValue5 buffLastRound
 using System.Collections.Generic;
 using BaseDef;
+using System.Globalization;
 
 namespace CalriVex
 {
@@ -27,21 +28,21 @@ namespace CalriVex
                 {
                     SkillData.subSkillData sub = new SkillData.subSkillData();
                     sub.flyEffectName = Str(v[1]);
-                    sub.flyDelay = float.Parse(v[2]);
-                    sub.flySpeed = float.Parse(v[3]);
-                    sub.fFlySpeed_y = float.Parse(v[4]);
+                    sub.flyDelay = float.Parse(v[2], CultureInfo.InvariantCulture);
+                    sub.flySpeed = float.Parse(v[3], CultureInfo.InvariantCulture);
+                    sub.fFlySpeed_y = float.Parse(v[4], CultureInfo.InvariantCulture);
                     sub.shoujiEffectName = Str(v[5]);
-                    sub.shoujiLastTime = float.Parse(v[6]);
+                    sub.shoujiLastTime = float.Parse(v[6], CultureInfo.InvariantCulture);
                     sub.shoujiAudio = Str(v[7]);
                     sub.target = (TARGET_TYPE)int.Parse(v[8]);
                     sub.targetExtro = int.Parse(v[9]);
                     sub.targetExtro1 = int.Parse(v[10]);
                     sub.effectType = (SKILL_EFFECT_TYPE)int.Parse(v[11]);
-                    sub.fValue1 = float.Parse(v[12]);
-                    sub.fValue2 = float.Parse(v[13]);
-                    sub.fValue3 = float.Parse(v[14]);
-                    sub.fValue4 = float.Parse(v[15]);
-                    sub.fValue5 = float.Parse(v[16]);
+                    sub.fValue1 = float.Parse(v[12], CultureInfo.InvariantCulture);
+                    sub.fValue2 = float.Parse(v[13], CultureInfo.InvariantCulture);
+                    sub.fValue3 = float.Parse(v[14], CultureInfo.InvariantCulture);
+                    sub.fValue4 = float.Parse(v[15], CultureInfo.InvariantCulture);
+                    sub.fValue5 = float.Parse(v[16], CultureInfo.InvariantCulture);
                     sub.buffLastRound = uint.Parse(v[17]);
                     skill.subSkillList.Add(sub);
                     continue;
@@ -52,19 +53,19 @@ namespace CalriVex
                 skill.icon = Str(v[2]);
                 skill.desc = Str(v[3]);
                 skill.type = int.Parse(v[4]);
-                skill.cd = float.Parse(v[5]);
+                skill.cd = float.Parse(v[5], CultureInfo.InvariantCulture);
                 skill.xp = int.Parse(v[6]);
                 skill.shifaAnim = Str(v[7]);
                 skill.single = v[8] == "1";
                 skill.shifaEffectName = Str(v[9]);
                 skill.shifaAudio = Str(v[10]);
                 skill.tagPoint = CloverUtils.String2Vector3(v[11]);
-                skill.shifaEffectDelay = float.Parse(v[12]);
-                skill.shifaEffectLatTime = float.Parse(v[13]);
+                skill.shifaEffectDelay = float.Parse(v[12], CultureInfo.InvariantCulture);
+                skill.shifaEffectLatTime = float.Parse(v[13], CultureInfo.InvariantCulture);
                 skill.additionShifaEffect = v[14] == "1";
                 skill.additionShifaEffectName = Str(v[15]);
-                skill.additionShifaEffectDelay = float.Parse(v[16]);
-                skill.additionShifaEffectLatTime = float.Parse(v[17]);
+                skill.additionShifaEffectDelay = float.Parse(v[16], CultureInfo.InvariantCulture);
+                skill.additionShifaEffectLatTime = float.Parse(v[17], CultureInfo.InvariantCulture);
                 dicSkill.Add(skill.id, skill);
             }
         }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 namespace CalriVex
 {
@@ -27,7 +28,7 @@ namespace CalriVex
                     BuffData tempBuffData = new BuffData();
                     tempBuffData.id = uint.Parse(tempData[0]);
                     string[] tempEffect = tempData[1].Split(',');
-                    tempBuffData.value = float.Parse(tempEffect[1]);
+                    tempBuffData.value = float.Parse(tempEffect[1], CultureInfo.InvariantCulture);
                     tempBuffData.effectType = uint.Parse(tempEffect[0]);
                     tempBuffData.lastRound = 0;
                     tempBuffData.surplusRound = tempBuffData.lastRound;

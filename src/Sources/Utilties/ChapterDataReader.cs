@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Text.RegularExpressions;
 using System.Collections.Generic;
+using System.Globalization;
 
 
 namespace CalriVex
@@ -53,7 +54,7 @@ namespace CalriVex
                     ChapterData cd = new ChapterData();
                     cd.id = int.Parse(tempData[0]);
                     cd.icon = tempData[1];
-                    cd.rotation = new Vector3(float.Parse(tempData[2]), 0, 0);
+                    cd.rotation = new Vector3(float.Parse(tempData[2], CultureInfo.InvariantCulture), 0, 0);
                     cd.name = StringUtil.GetInstance().GetString(28u, uint.Parse(tempData[3]));
                     cd.desc = StringUtil.GetInstance().GetString(28u, uint.Parse(tempData[4]));
                     cd.state = 0;

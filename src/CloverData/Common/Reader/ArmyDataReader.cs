@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System;
 using BaseDef;
+using System.Globalization;
 
 namespace CalriVex
 {
@@ -149,17 +150,17 @@ namespace CalriVex
                     data.dwCureUp = UInt32.Parse(fields[18]);
                     data.wMaxRange = ushort.Parse(fields[19]);
                     data.wMinRange = ushort.Parse(fields[20]);
-                    data.fAtkSpeed = float.Parse(fields[21]);
-                    data.fMoveSpeed = float.Parse(fields[22]);
-                    data.fHarm4Infantry = float.Parse(fields[23]);
-                    data.fHarm4Machine = float.Parse(fields[24]);
-                    data.fHarm4Tank = float.Parse(fields[25]);
-                    data.fHarm4InfantryD = float.Parse(fields[26]);
-                    data.fHarm4MachineD = float.Parse(fields[27]);
-                    data.fHarm4TankD = float.Parse(fields[28]);
-                    data.fPowerRatio = float.Parse(fields[29]);
-                    data.fHitRatio = float.Parse(fields[30]);
-                    data.fDodgeRatio = float.Parse(fields[31]);
+                    data.fAtkSpeed = float.Parse(fields[21], CultureInfo.InvariantCulture);
+                    data.fMoveSpeed = float.Parse(fields[22], CultureInfo.InvariantCulture);
+                    data.fHarm4Infantry = float.Parse(fields[23], CultureInfo.InvariantCulture);
+                    data.fHarm4Machine = float.Parse(fields[24], CultureInfo.InvariantCulture);
+                    data.fHarm4Tank = float.Parse(fields[25], CultureInfo.InvariantCulture);
+                    data.fHarm4InfantryD = float.Parse(fields[26], CultureInfo.InvariantCulture);
+                    data.fHarm4MachineD = float.Parse(fields[27], CultureInfo.InvariantCulture);
+                    data.fHarm4TankD = float.Parse(fields[28], CultureInfo.InvariantCulture);
+                    data.fPowerRatio = float.Parse(fields[29], CultureInfo.InvariantCulture);
+                    data.fHitRatio = float.Parse(fields[30], CultureInfo.InvariantCulture);
+                    data.fDodgeRatio = float.Parse(fields[31], CultureInfo.InvariantCulture);
                     data.dwDamageRlt = UInt32.Parse(fields[32]);
                     data.dwDamageSub = UInt32.Parse(fields[33]);
                     data.nSkillID = int.Parse(fields[34]);

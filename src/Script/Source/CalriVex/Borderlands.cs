@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 
 using BaseDef;
 using USocket.Messages;
+using System.Globalization;
 
 namespace CalriVex
 {
@@ -317,8 +318,8 @@ namespace CalriVex
 					WishAdd WishAdd = new WishAdd();
 					WishAdd.nMin = int.Parse(infos[1]);
 					WishAdd.nMax = int.MaxValue;
-					WishAdd.fReturn = float.Parse(infos[2]);
-					WishAdd.fAdd = float.Parse(infos[3]);
+					WishAdd.fReturn = float.Parse(infos[2], CultureInfo.InvariantCulture);
+					WishAdd.fAdd = float.Parse(infos[3], CultureInfo.InvariantCulture);
 					
 					wishList.Add(WishAdd);
 					if (wishList.Count > 1)

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace CalriVex
 {
@@ -60,7 +61,7 @@ namespace CalriVex
 			int i;
 			for( i = 0 ; i < segmentCount ; ++i ) {
 				string[] nums = line[i+2].Split(',');
-				vecs[i] = new Vector3( float.Parse(nums[0]), 0.0f, float.Parse(nums[1]) );
+				vecs[i] = new Vector3( float.Parse(nums[0], CultureInfo.InvariantCulture), 0.0f, float.Parse(nums[1], CultureInfo.InvariantCulture) );
 			}
 			
 			int segCount;

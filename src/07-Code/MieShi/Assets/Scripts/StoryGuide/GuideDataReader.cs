@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 namespace CalriVex
 {
@@ -84,7 +85,7 @@ namespace CalriVex
                     }
                     else
                     {
-                        item.fDely = float.Parse(values[8]);
+                        item.fDely = float.Parse(values[8], CultureInfo.InvariantCulture);
                     }
 
                     guide.listGuidData.Add(item);
