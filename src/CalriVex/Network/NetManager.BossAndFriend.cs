@@ -239,7 +239,7 @@ public partial class NetManager : MonoBehaviour
     /// </summary>
     public void ResetTagDungeonTimes(int dungeonID)
     {
-        UMessage msg = new UMessage(262413u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BATTLE_CHAPTER_RESET);
         msg.Add(dungeonID);
         this.socket.Send(msg);
     }
@@ -249,7 +249,7 @@ public partial class NetManager : MonoBehaviour
     /// </summary>
     public void ReadyForBattle(int id)
     {
-        UMessage msg = new UMessage(262401u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BATTLE_READY);
         msg.Add(id);
         this.socket.Send(msg);
 
@@ -259,7 +259,7 @@ public partial class NetManager : MonoBehaviour
     //询问是否可以挑战BOSS
     public void AskCanChallengeBoss()
     {
-        UMessage msg = new UMessage(264713u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BOSS_OPEN);
         this.socket.Send(msg);
     }
 
@@ -268,7 +268,7 @@ public partial class NetManager : MonoBehaviour
     /// </summary>
     public void SendForBossData()
     {
-        UMessage msg = new UMessage(264705u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BOSS_DATA);
         this.socket.Send(msg);
     }
 
@@ -284,7 +284,7 @@ public partial class NetManager : MonoBehaviour
         Battlefield.GetInstance().SetDungeonID(-1);
         Battlefield.GetInstance().pktype = Battlefield.PK_TYPE.PK_BOSS;
 
-        UMessage msg = new UMessage(264706u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BOSS_READY);
         this.socket.Send(msg);
 
         isSendBattleReadyFlag = true;
@@ -295,7 +295,7 @@ public partial class NetManager : MonoBehaviour
     /// </summary>
     public void BuyBuff4Boss()
     {
-        UMessage msg = new UMessage(264711u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BOSS_BUFF_SHOPPING);
         this.socket.Send(msg);
     }
 
@@ -304,7 +304,7 @@ public partial class NetManager : MonoBehaviour
     /// </summary>
     public void ClearCD4Boss()
     {
-        UMessage msg = new UMessage(264712u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BOSS_CD);
         this.socket.Send(msg);
     }
 
@@ -314,7 +314,7 @@ public partial class NetManager : MonoBehaviour
     /// <param name="damage">达标的伤害值</param>
     public void GetBossHurtReward(uint damage)
     {
-        UMessage msg = new UMessage(264709u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BOSS_HURT_REWARD);
         msg.Add(damage);
         this.socket.Send(msg);
     }
@@ -325,14 +325,14 @@ public partial class NetManager : MonoBehaviour
     /// <param name="times">达标的次数</param>
     public void GetBossTimesReward(ushort times)
     {
-        UMessage msg = new UMessage(264710u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BOSS_TIMES_REWARD);
         msg.Add(times);
         this.socket.Send(msg);
     }
     //援军抓捕点击发送到服务器
     public void SendLotteryID(byte type, ushort uID)
     {
-        UMessage msg = new UMessage(262406u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BATTLE_DOLOTTERY);
         msg.Add(type);//type=0抓捕类型，type=1援军类型
         if (type == 1)
         {
@@ -343,7 +343,7 @@ public partial class NetManager : MonoBehaviour
     //询问抓捕援军剩余次数
     public void AskVipLotteryLeftTimes()
     {
-        UMessage msg = new UMessage(262410u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BATTLE_DOLOTTERY_PRE);
         this.socket.Send(msg);
     }
 
@@ -353,7 +353,7 @@ public partial class NetManager : MonoBehaviour
     /// <param name="wCount">索要抓捕的次数</param>
     public void RollsForBattle(int id, ushort wCount)
     {
-        UMessage msg = new UMessage(262405u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BATTLE_ROLLS);
         msg.Add(id);
         msg.Add(wCount);
         this.socket.Send(msg);
@@ -364,7 +364,7 @@ public partial class NetManager : MonoBehaviour
     /// </summary>
     public void ApplyForEraseCD()
     {
-        UMessage msg = new UMessage(262408u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BATTLE_ROLL_CD_ERASE);
         this.socket.Send(msg);
     }
 
@@ -374,7 +374,7 @@ public partial class NetManager : MonoBehaviour
     /// </summary>
     public void RequestForCDTime()
     {
-        UMessage msg = new UMessage(262407u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BATTLE_ROLL_PRE);
         this.socket.Send(msg);
     }
 
@@ -425,7 +425,7 @@ public partial class NetManager : MonoBehaviour
     /// </summary>
     public void QuestNextRound()
     {
-        UMessage msg = new UMessage(262404u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BATTLE_XP);
         msg.Add((byte)0);
         this.socket.Send(msg);
     }
@@ -434,7 +434,7 @@ public partial class NetManager : MonoBehaviour
     /// </summary>
     public void CommanderSkill(int skillID)
     {
-        UMessage msg = new UMessage(262404u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BATTLE_XP);
         msg.Add((byte)1);
         msg.Add((int)skillID);
         this.socket.Send(msg);
@@ -464,7 +464,7 @@ public partial class NetManager : MonoBehaviour
 
     public void SendChapterReward(ushort nID, ushort nStar)
     {
-        UMessage msg = new UMessage(262409u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BATTLE_CHAPTER_STAR);
         msg.Add(nID);
         msg.Add(nStar);
         this.socket.Send(msg);
@@ -472,7 +472,7 @@ public partial class NetManager : MonoBehaviour
 
     public void IHateBattle()
     {
-        UMessage msg = new UMessage(262411u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BATTLE_QUICK);
         ushort sendLength = (ushort)Singleton<PVPDataReader>.GetInstance().embattleDic.Count;
         msg.Add(sendLength);
         foreach (var data in Singleton<PVPDataReader>.GetInstance().embattleDic)
@@ -485,7 +485,7 @@ public partial class NetManager : MonoBehaviour
 
     public void SendBattleResult(byte cStar)
     {
-        UMessage msg = new UMessage(262412u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BATTLE_TEST);
         ushort sendLength = (ushort)Singleton<PVPDataReader>.GetInstance().embattleDic.Count;
         msg.Add(sendLength);
         foreach (var data in Singleton<PVPDataReader>.GetInstance().embattleDic)
@@ -521,7 +521,7 @@ public partial class NetManager : MonoBehaviour
 
     public void IHateNormalBattle()
     {
-        UMessage msg = new UMessage(262414u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_BATTLE_CHARPTER_QUICK);
         ushort sendLength = (ushort)Singleton<PVPDataReader>.GetInstance().embattleDic.Count;
         msg.Add(sendLength);
         foreach (var data in Singleton<PVPDataReader>.GetInstance().embattleDic)
@@ -858,7 +858,7 @@ public partial class NetManager : MonoBehaviour
             return;
         }
 
-        UMessage msg = new UMessage(262913u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_FRIEND_ADD);
         msg.Add(strName);
         this.socket.Send(msg);
     }
@@ -868,7 +868,7 @@ public partial class NetManager : MonoBehaviour
     /// </summary>
     public void SendDelFriendMsg(string strName)
     {
-        UMessage msg = new UMessage(262914u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_FRIEND_DEL);
         msg.Add(strName);
         this.socket.Send(msg);
     }
@@ -878,7 +878,7 @@ public partial class NetManager : MonoBehaviour
     /// </summary>
     public void SendWishFriend(string strFriendName)
     {
-        UMessage msg = new UMessage(262916u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_FRIEND_WISH);
         msg.Add(strFriendName);
         this.socket.Send(msg);
     }
@@ -889,7 +889,7 @@ public partial class NetManager : MonoBehaviour
     /// </summary>
     public void SendQueryFriend()
     {
-        UMessage msg = new UMessage(262917u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_FRIEND_REQUEST_PUSH);
         this.socket.Send(msg);
     }
 
@@ -898,7 +898,7 @@ public partial class NetManager : MonoBehaviour
     /// </summary>
     public void SendQueryFriendReward(string strName)
     {
-        UMessage msg = new UMessage(262918u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2C_FRIEND_ASSITANT_REWARD);
         msg.Add(strName);
         this.socket.Send(msg);
     }
@@ -910,7 +910,7 @@ public partial class NetManager : MonoBehaviour
     /// </summary>
     public void MakeMyInviteCode()
     {
-        UMessage msg = new UMessage(262919u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_FRIEND_GENERATECODE);
         this.socket.Send(msg);
     }
 
@@ -920,7 +920,7 @@ public partial class NetManager : MonoBehaviour
     /// <param name="code"></param>
     public void QuestCodePlayerInfo(string code)
     {
-        UMessage msg = new UMessage(262920u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_FRIEND_ACCEPTCODE);
         msg.Add(code);
         this.socket.Send(msg);
     }
@@ -930,7 +930,7 @@ public partial class NetManager : MonoBehaviour
     /// </summary>
     public void Sure2AcceptInvite()
     {
-        UMessage msg = new UMessage(262921u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_FRIEND_ACCEPTCODE_AFFIRM);
         this.socket.Send(msg);
         GameObject picturePart = CloverUtils.GetUIObjByName("FriendCommanderPage");
 
@@ -945,7 +945,7 @@ public partial class NetManager : MonoBehaviour
     /// </summary>
     public void ConcelBoundThisCode()
     {
-        UMessage msg = new UMessage(262925u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_FRIEND_LINK_CANCEL_ACCEP);
         this.socket.Send(msg);
     }
 
@@ -956,7 +956,7 @@ public partial class NetManager : MonoBehaviour
 
     public void GiveMeReChargeReward(ushort indexID)
     {
-        UMessage msg = new UMessage(262922u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_FRIEND_LINK_RECHARGE_REWARD);
         msg.Add(indexID);
         this.socket.Send(msg);
     }
@@ -968,7 +968,7 @@ public partial class NetManager : MonoBehaviour
     /// <param name="tagGuid">被领奖的玩家</param>
     public void GiveMeFriendLvReward(Guid tagGuid, ushort index)
     {
-        UMessage msg = new UMessage(262923u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_FRIEND_LINK_LEVEL_REWARD);
         msg.Add(tagGuid);
         msg.Add(index);
         this.socket.Send(msg);
@@ -976,7 +976,7 @@ public partial class NetManager : MonoBehaviour
 
     public void GiveMeFriendVipLvReward(Guid tagGuid, ushort index)
     {
-        UMessage msg = new UMessage(262924u);
+        UMessage msg = new UMessage((uint)Command.MSG_C2S_FRIEND_LINK_VIP_REWARD);
         msg.Add(tagGuid);
         msg.Add(index);
         this.socket.Send(msg);

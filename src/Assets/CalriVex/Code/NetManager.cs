@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using UnityEngine;
 using USocket.Net;
 using USocket.Messages;
+using USocket.Cmd;
 
 namespace CalriVex
 {
@@ -13,7 +14,7 @@ namespace CalriVex
         /**  玩家请求继承部队天赋 */
         public void SendTroopInheritMsg(Guid troopID, Guid benefitID)
         {
-            UMessage msg = new UMessage(263172u);
+            UMessage msg = new UMessage((uint)Command.MSG_C2S_ARMY_INHERIT);
             msg.Add(troopID);
             msg.Add(benefitID);
             socket.Send(msg);
@@ -22,7 +23,7 @@ namespace CalriVex
         /**   请求部队出场加上PJ分数 */
         public void QuestTroopPJUp(Guid troopID)
         {
-            UMessage msg = new UMessage(263176u);
+            UMessage msg = new UMessage((uint)Command.MSG_C2S_ARMY_QUEST_PJUP);
             msg.Add(troopID);
 
             socket.Send(msg);
@@ -31,7 +32,7 @@ namespace CalriVex
         /** 玩家请求部队升级 */
         public void SendTroopUpMsg(Guid troopID)
         {
-            UMessage msg = new UMessage(263173u);
+            UMessage msg = new UMessage((uint)Command.MSG_C2S_ARMY_PJUP);
             msg.Add(troopID);
             socket.Send(msg);
         }
@@ -39,7 +40,7 @@ namespace CalriVex
         /** 请求部队分解 */
         public void QuestTroopDecompose(Guid troopID, byte type)
         {
-            UMessage msg = new UMessage(263177u);
+            UMessage msg = new UMessage((uint)Command.MSG_C2S_ARMY_QUEST_DECOMPOSE);
             msg.Add(troopID);
             msg.Add(type);
             socket.Send(msg);
@@ -48,7 +49,7 @@ namespace CalriVex
         /**   玩家进行部队分解 */
         public void SendTroopDecomposeMsg(Guid troopID, byte type)
         {
-            UMessage msg = new UMessage(263174u);
+            UMessage msg = new UMessage((uint)Command.MSG_C2S_ARMY_DECOMPOSE);
             msg.Add(troopID);
             msg.Add(type);
             socket.Send(msg);
@@ -56,7 +57,7 @@ namespace CalriVex
         //请求皇家部队上阵
         public void SendPartnerFightMsg(System.Guid guid, bool bFight, ushort wPos)
         {
-            UMessage msg = new UMessage(263179u);
+            UMessage msg = new UMessage((uint)Command.MSG_C2S_ARMY_PARTNER);
             msg.Add(guid);
             msg.Add((byte)(bFight ? 1 : 0));
             msg.Add(wPos);
@@ -66,7 +67,7 @@ namespace CalriVex
         /**  请求激活阵型*/
         public void ActivateArmyform(ushort id)
         {
-            UMessage msg = new UMessage(263180u);
+            UMessage msg = new UMessage((uint)Command.MSG_C2S_ARMY_FORM_ACTIVATE);
             msg.Add(id);
             socket.Send(msg);
         }
@@ -74,7 +75,7 @@ namespace CalriVex
         /**  请求进阶阵型*/
         public void UpArmyfrom(ushort id)
         {
-            UMessage msg = new UMessage(263181u);
+            UMessage msg = new UMessage((uint)Command.MSG_C2S_ARMY_FORM_LEVEL_UP);
             msg.Add(id);
             socket.Send(msg);
         }
@@ -82,7 +83,7 @@ namespace CalriVex
         /**  初始化当前阵型*/
         public void ResetArmyfrom(ushort id)
         {
-            UMessage msg = new UMessage(263182u);
+            UMessage msg = new UMessage((uint)Command.MSG_C2S_ARMY_FORM_RESET);
             msg.Add(id);
             socket.Send(msg);
         }

@@ -13,19 +13,19 @@ namespace CalriVex
     {
         public void DoGameble()
         {
-            UMessage uMessage = new UMessage(261655u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_OTHER_STAKE);
             this.socket.Send(uMessage);
         }
 
         public void StartFuryMarch()
         {
-            UMessage uMessage = new UMessage(261659u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_OTHER_DO_FURYMARCH);
             this.socket.Send(uMessage);
         }
 
         public void DoFuryMarchRisk(byte multi, byte direction)
         {
-            UMessage uMessage = new UMessage(261660u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_OTHER_FURYMARCH);
             uMessage.Add<byte>(multi);
             uMessage.Add<byte>(direction);
             this.socket.Send(uMessage);
@@ -33,13 +33,13 @@ namespace CalriVex
 
         public void GetFuryMarchReward()
         {
-            UMessage uMessage = new UMessage(261661u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_OTHER_GETMARCH);
             this.socket.Send(uMessage);
         }
 
         public void SendTigerFresh(ushort ChiplibId, uint ChipID)
         {
-            UMessage uMessage = new UMessage(261662u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_OTHER_TIGER_FRESH);
             uMessage.Add<ushort>(ChiplibId);
             uMessage.Add<uint>(ChipID);
             this.socket.Send(uMessage);
@@ -47,7 +47,7 @@ namespace CalriVex
 
         public void SendTigerGet(ushort ChiplibId, uint ChipID)
         {
-            UMessage uMessage = new UMessage(261663u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_OTHER_TIGER_GET);
             uMessage.Add<ushort>(ChiplibId);
             uMessage.Add<uint>(ChipID);
             this.socket.Send(uMessage);
@@ -55,20 +55,20 @@ namespace CalriVex
 
         public void QuestReChargeDailyState()
         {
-            UMessage uMessage = new UMessage(261664u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_OTHER_RECHARGE_REWARD_INFO);
             this.socket.Send(uMessage);
         }
 
         public void GiveReChargeDailyReward(ushort day)
         {
-            UMessage uMessage = new UMessage(261665u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_OTHER_RECHARGE_REWARD_GOODS);
             uMessage.Add<ushort>(day);
             this.socket.Send(uMessage);
         }
 
         public void GiveMeReChargeSectionReward(ushort days)
         {
-            UMessage uMessage = new UMessage(261666u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_OTHER_RECHARGE_REWARD_DAYS_GOODS);
             uMessage.Add<ushort>(days);
             this.socket.Send(uMessage);
         }
@@ -220,40 +220,40 @@ namespace CalriVex
 
         public void ExchangeServerRandomGoods(ushort wListID)
         {
-            UMessage uMessage = new UMessage(264206u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_ASYN_SHOP);
             uMessage.Add<ushort>(wListID);
             this.socket.Send(uMessage);
         }
 
         public void RefreshAsynShop()
         {
-            UMessage uMessage = new UMessage(264207u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_ASYN_RESET_SHOP);
             this.socket.Send(uMessage);
         }
 
         public void ExchangeGoods(ushort wListID)
         {
-            UMessage uMessage = new UMessage(264197u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_ASYN_GOODS_EXCHANGE);
             uMessage.Add<ushort>(wListID);
             this.socket.Send(uMessage);
         }
 
         public void PVPExchangeOpen()
         {
-            UMessage uMessage = new UMessage(264198u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_ASYN_GOODS_EXCHANGE_PRE);
             this.socket.Send(uMessage);
         }
 
         public void PVPOpen()
         {
-            UMessage uMessage = new UMessage(264193u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_ASYN_READY);
             this.socket.Send(uMessage);
         }
 
         public void PVPChallenge(Guid guid)
         {
             Singleton<PVPDataReader>.GetInstance().target = guid;
-            UMessage uMessage = new UMessage(264194u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_ASYN_BATTLE_READY);
             uMessage.Add(guid);
             this.socket.Send(uMessage);
             this.isSendBattleReadyFlag = true;
@@ -266,32 +266,32 @@ namespace CalriVex
 
         public void Quest4PVPInfoData()
         {
-            UMessage uMessage = new UMessage(264199u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_ASYN_BATTLE_INFO);
             this.socket.Send(uMessage);
         }
 
         public void ErasePVPCD()
         {
-            UMessage uMessage = new UMessage(264201u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_ASYN_ERASE_CD);
             this.socket.Send(uMessage);
         }
 
         public void Quest4CommanderArmyData(Guid tagGuid)
         {
-            UMessage uMessage = new UMessage(264202u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_ASYN_ARMY_INFO);
             uMessage.Add(tagGuid);
             this.socket.Send(uMessage);
         }
 
         public void QuesetTop10Info()
         {
-            UMessage uMessage = new UMessage(264204u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_ASYN_TOP10);
             this.socket.Send(uMessage);
         }
 
         public void QuestNewTarget()
         {
-            UMessage uMessage = new UMessage(264203u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_ASYN_PUSH);
             uMessage.Add<byte>((byte)((!Battlefield.GetInstance().isFreePVP) ? 1 : 0));
             this.socket.Send(uMessage);
             Battlefield.GetInstance().isFreePVP = false;
@@ -299,7 +299,7 @@ namespace CalriVex
 
         public void GetPVPWinTimeReward(byte index)
         {
-            UMessage uMessage = new UMessage(264205u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_ASYN_WIN_REWARD);
             uMessage.Add<byte>(index);
             this.socket.Send(uMessage);
         }
@@ -428,21 +428,21 @@ namespace CalriVex
 
         public void SendAcceptQuestMsg(int nQuestID)
         {
-            UMessage uMessage = new UMessage(262657u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_QUEST_ACCEPT);
             uMessage.Add<int>(nQuestID);
             this.socket.Send(uMessage);
         }
 
         public void SendDelQuestMsg(int nQuestID)
         {
-            UMessage uMessage = new UMessage(262659u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_QUEST_DELETE);
             uMessage.Add<int>(nQuestID);
             this.socket.Send(uMessage);
         }
 
         public void SendFinishQuestMsg(int nQuestID)
         {
-            UMessage uMessage = new UMessage(262658u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_QUEST_COMPLETE);
             uMessage.Add<int>(nQuestID);
             this.socket.Send(uMessage);
         }
@@ -511,7 +511,7 @@ namespace CalriVex
             {
                 return;
             }
-            UMessage uMessage = new UMessage(263681u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_RANK_REQUEST);
             uMessage.Add((byte)etype);
             this.socket.Send(uMessage);
         }
@@ -634,7 +634,7 @@ namespace CalriVex
                     return false;
                 }
             }
-            UMessage uMessage = new UMessage(263425u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_RECRUIT_GET);
             uMessage.Add<ushort>(uID);
             this.socket.Send(uMessage);
             return true;
@@ -642,7 +642,7 @@ namespace CalriVex
 
         public void SendRecruitShoot(byte cResType, ushort uShootTime)
         {
-            UMessage uMessage = new UMessage(263426u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_RECRUIT_SHOOT);
             uMessage.Add<byte>(cResType);
             uMessage.Add<ushort>(uShootTime);
             this.socket.Send(uMessage);
@@ -650,27 +650,27 @@ namespace CalriVex
 
         public void SendRecruitReward(ushort uShootTimes)
         {
-            UMessage uMessage = new UMessage(263427u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_RECRUIT_SHOOT_REWARD);
             uMessage.Add<ushort>(uShootTimes);
             this.socket.Send(uMessage);
         }
 
         public void SendExchangePre()
         {
-            UMessage uMessage = new UMessage(263429u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_RECRUIT_RES_EXCHANGE_PRE);
             this.socket.Send(uMessage);
         }
 
         public void SendExhange(uint nResID)
         {
-            UMessage uMessage = new UMessage(263430u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C2S_RECRUIT_RES_EXCHANGE);
             uMessage.Add<uint>(nResID);
             this.socket.Send(uMessage);
         }
 
         public void QuestDBAData()
         {
-            UMessage uMessage = new UMessage(263428u);
+            UMessage uMessage = new UMessage((uint)Command.MSG_C22_RECRUIT_QUEST_DBA);
             this.socket.Send(uMessage);
         }
 
