@@ -388,11 +388,11 @@ public partial class NetManager : MonoBehaviour
         UInt32 iType = 0;
         if (pktype == Battlefield.PK_TYPE.PK_BOSS)
         {
-            iType = 264707u;
+            iType = (uint)Command.MSG_C2S_BOSS_BATTLE_BEGIN;
         }
         else if (pktype == Battlefield.PK_TYPE.PK_UNION_ROB)
         {
-            iType = 265499u;
+            iType = (uint)Command.MSG_C2S_UNION_ROB_BEGIN;
             Singleton<War3>.GetInstance().Clear();
         }
         else
@@ -447,11 +447,11 @@ public partial class NetManager : MonoBehaviour
         UInt32 iType = 0;
         if (pktype == Battlefield.PK_TYPE.PK_BOSS)
         {
-            iType = 264708u;
+            iType = (uint)Command.MSG_C2S_BOSS_BATTLE_END;
         }
         else if (pktype == Battlefield.PK_TYPE.PK_UNION_ROB)
         {
-            iType = 265500u;
+            iType = (uint)Command.MSG_C2S_UNION_ROB_END;
         }
         else
         {

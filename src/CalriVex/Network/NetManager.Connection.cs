@@ -64,7 +64,7 @@ namespace CalriVex
         public void Confirm2CreateUnion(string unionName, ushort icon)
         {
             USocket.Messages.UMessage msg =
-                        new USocket.Messages.UMessage(265473u);
+                        new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_CREATE);
             msg.Add(unionName);
             msg.Add(icon);
             socket.Send(msg);
@@ -74,7 +74,7 @@ namespace CalriVex
         public void Confirm2DismissUnion()
         {
             USocket.Messages.UMessage msg =
-                        new USocket.Messages.UMessage(265474u);
+                        new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_DEL);
             socket.Send(msg);
         }
 
@@ -82,7 +82,7 @@ namespace CalriVex
         public void Apply4JoinUnion(Guid tagUnionGuid)
         {
             USocket.Messages.UMessage msg =
-                        new USocket.Messages.UMessage(265475u);
+                        new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_APPLY);
             msg.Add(tagUnionGuid);
             socket.Send(msg);
         }
@@ -91,7 +91,7 @@ namespace CalriVex
         public void Agree4JoinApply(Guid tagPlayerGuid)
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265476u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_APPLY_AGREE);
             msg.Add(tagPlayerGuid);
             socket.Send(msg);
         }
@@ -100,7 +100,7 @@ namespace CalriVex
         public void Delete4JoinApply(Guid tagPlayerGuid)
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265477u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_APPLY_DEL);
             msg.Add(tagPlayerGuid);
             socket.Send(msg);
         }
@@ -109,7 +109,7 @@ namespace CalriVex
         public void Quest4UnionResDefData()
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265490u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_DEFEND_INFO);
             socket.Send(msg);
         }
 
@@ -117,7 +117,7 @@ namespace CalriVex
         public void MendUnionDefend()
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265489u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_DEFEND);
             socket.Send(msg);
             Singleton<UnionDataReader>.GetInstance().mendTime++;
         }
@@ -132,7 +132,7 @@ namespace CalriVex
         public void GetUnionWelfare(byte type)
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265491u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_INCOME);
             msg.Add(type);
             socket.Send(msg);
         }
@@ -141,7 +141,7 @@ namespace CalriVex
         public void ExitUnion()
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265478u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_EXIT);
             socket.Send(msg);
         }
 
@@ -149,7 +149,7 @@ namespace CalriVex
         public void KickOutUnion(Guid tagPlayerGuid)
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265479u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_KICKOUT);
             msg.Add(tagPlayerGuid);
             socket.Send(msg);
         }
@@ -158,7 +158,7 @@ namespace CalriVex
         public void ChangePlayerPosition(Guid tagPlayerGuid)
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265480u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_JOB_CHANGE);
             msg.Add(tagPlayerGuid);
             socket.Send(msg);
         }
@@ -167,7 +167,7 @@ namespace CalriVex
         public void ChangeUnionIcon(ushort iconIndex)
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265510u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_CHANGE_ICON);
             msg.Add(iconIndex);
             socket.Send(msg);
         }
@@ -176,7 +176,7 @@ namespace CalriVex
         public void InheritLeader2Player(Guid tagPlayerGuid)
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265481u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_INHERIT);
             msg.Add(tagPlayerGuid);
             socket.Send(msg);
         }
@@ -185,7 +185,7 @@ namespace CalriVex
         public void UpGradeUnion()
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265482u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_LEVEL_UP);
             socket.Send(msg);
         }
 
@@ -193,7 +193,7 @@ namespace CalriVex
         public void Quest4UnionAllInfo()
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265483u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_ALL_INFO);
             socket.Send(msg);
         }
 
@@ -201,7 +201,7 @@ namespace CalriVex
         public void Quest4UnionPlayerData()
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265484u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_MEMBER_DATA);
             socket.Send(msg);
         }
 
@@ -209,7 +209,7 @@ namespace CalriVex
         public void Quest4UnionProData()
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265485u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_APPLY_DATA);
             socket.Send(msg);
         }
 
@@ -217,7 +217,7 @@ namespace CalriVex
         public void Quest4UnionNews()
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265486u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_POST_INFO);
             socket.Send(msg);
         }
 
@@ -225,7 +225,7 @@ namespace CalriVex
         public void Donate2Union(byte type)
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265487u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_CONTRIBUTE);
             msg.Add(type);
             socket.Send(msg);
         }
@@ -234,7 +234,7 @@ namespace CalriVex
         public void UnionShopping(byte rowNum)
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265488u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_SHOPPING);
             msg.Add(rowNum);
             socket.Send(msg);
         }
@@ -242,28 +242,28 @@ namespace CalriVex
         public void Quest4UnionSelfBossInfo()
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265492u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_BOSS_INFO);
             socket.Send(msg);
         }
 
         public void UnionSBossFeed()
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265493u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_BOSS_FEED);
             socket.Send(msg);
         }
 
         public void UnionSelfBossBattleReady()
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265494u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_BOSS_READY);
             socket.Send(msg);
         }
 
         public void UnionSelfBossBattleBegin()
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265495u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_BOSS_BATTLE_BEGIN);
             uint equ = (uint)0;
             msg.Add(equ);
             socket.Send(msg);
@@ -272,14 +272,14 @@ namespace CalriVex
         public void UnionSelfBossBattleEnd()
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265496u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_BOSS_BATTLE_END);
             socket.Send(msg);
         }
 
         public void Quest4UnionSelfBossRank()
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265497u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_BOSS_RANK);
             socket.Send(msg);
         }
 
@@ -295,7 +295,7 @@ namespace CalriVex
         public void BuyBuff4UnionWorldBoss(uint buffID)
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265507u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_SHOP_BUFF);
             msg.Add(buffID);
             socket.Send(msg);
         }
@@ -303,14 +303,14 @@ namespace CalriVex
         public void Quest4UnionWorldBossInfo()
         {
             USocket.Messages.UMessage msg =
-           new USocket.Messages.UMessage(265503u);
+           new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_MANOR_INFO);
             socket.Send(msg);
         }
 
         public void UnionWorldBossBattleBegin()
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265505u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_MANOR_BEGIN);
             uint equ = (uint)0;
             msg.Add(equ);
             socket.Send(msg);
@@ -319,7 +319,7 @@ namespace CalriVex
         public void Quest4UnionWBossRankUData()
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265508u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_RANK);
             socket.Send(msg);
         }
 
@@ -335,7 +335,7 @@ namespace CalriVex
         public void Quest4UnionWBossPData()
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265509u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_PLAYER_RANK);
             socket.Send(msg);
         }
 
@@ -352,7 +352,7 @@ namespace CalriVex
         {
             isSendBattleReadyFlag = true;
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265498u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_ROB_READY);
             msg.Add(tagGuid);
             socket.Send(msg);
         }
@@ -360,7 +360,7 @@ namespace CalriVex
         public void Went2Harass(Guid tagGuid)
         {
             USocket.Messages.UMessage msg =
-            new USocket.Messages.UMessage(265501u);
+            new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_UNION_HARASS);
             msg.Add(tagGuid);
             socket.Send(msg);
         }
@@ -488,7 +488,7 @@ namespace CalriVex
             bSendPing = true;
             if (ResetServer(strGSIP, nGSPort))
             {
-                USocket.Messages.UMessage rMsg = new USocket.Messages.UMessage(261125u);
+                USocket.Messages.UMessage rMsg = new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_LOGIN_RECONNECT);
                 rMsg.Add(nSingCode);
                 rMsg.Add(Game.GetInstance().mainShape.ID);
                 socket.Send(rMsg);
@@ -604,7 +604,7 @@ namespace CalriVex
         /// </summary>
         private void SendPingMsg()
         {
-            USocket.Messages.UMessage msg = new USocket.Messages.UMessage(261124u);
+            USocket.Messages.UMessage msg = new USocket.Messages.UMessage((uint)USocket.Cmd.Command.MSG_C2S_LOGIN_PING);
             socket.Send(msg);
         }
 

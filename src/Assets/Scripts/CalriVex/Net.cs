@@ -307,20 +307,20 @@ namespace CalriVex
         public void SendPVPDetail(bool win, uint msgType)
         {
             UMessage uMessage = new UMessage(msgType);
-            if (msgType == 264974u)
+            if (msgType == (uint)Command.MSG_C2S_MANOR_BATTLE_VP_ONCE)
             {
                 uMessage.Add(Singleton<PVPDataReader>.GetInstance().target);
                 uMessage.Add(Singleton<BorderlandsReader>.GetInstance().cFreePK);
             }
-            else if (msgType == 264973u)
+            else if (msgType == (uint)Command.MSG_C2S_MANOR_BATTLE_VE_ONCE)
             {
                 uMessage.Add<ushort>(Singleton<PVPDataReader>.GetInstance().wTargetID);
             }
-            else if (msgType == 264200u)
+            else if (msgType == (uint)Command.MSG_C2S_ASYN_BATTLE_ONCE)
             {
                 uMessage.Add(Singleton<PVPDataReader>.GetInstance().target);
             }
-            else if (msgType == 265230u || msgType == 265229u)
+            else if (msgType == (uint)Command.MSG_C2S_CAPTURE_RESCURE_ONCE || msgType == (uint)Command.MSG_C2S_CAPTURE_BATTLE_ONCE)
             {
                 uMessage.Add(Singleton<PVPDataReader>.GetInstance().target);
             }
