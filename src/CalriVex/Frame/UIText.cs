@@ -75,36 +75,29 @@ namespace CalriVex
 			int i = 0;
 			int length = strText.Length;
 			while (i < length) {
-				bool flag4 = strText [i] != '{' && strText [i] != '}';
-				if (flag4) {
-					bool flag5 = !flag;
-					if (flag5) {
+				if (strText [i] != '{' && strText [i] != '}') {
+					if (!flag) {
 						text += strText [i];
 						num3++;
-						bool flag6 = strText [i] == '\n';
-						if (flag6) {
+						if (strText [i] == '\n') {
 							num2++;
 							num3 = 0;
 						}
 					} else {
-						bool flag7 = flag2;
-						if (flag7) {
+						if (flag2) {
 							text2 += strText [i];
 							num3++;
 							text += "    ";
 						} else {
-							bool flag8 = !flag3;
-							if (flag8) {
+							if (!flag3) {
 								text3 += strText [i];
 							}
 						}
 					}
 				} else {
-					bool flag9 = strText [i] == '{';
-					if (flag9) {
+					if (strText [i] == '{') {
 						flag2 = false;
-						bool flag10 = !flag;
-						if (flag10) {
+						if (!flag) {
 							flag = true;
 							item = default(UIText.TagTextNode);
 							item.Index = num;
@@ -116,15 +109,12 @@ namespace CalriVex
 							num++;
 						}
 					} else {
-						bool flag11 = strText [i] == '}';
-						if (flag11) {
-							bool flag12 = flag && !flag3;
-							if (flag12) {
+						if (strText [i] == '}') {
+							if (flag && !flag3) {
 								flag2 = true;
 								flag3 = true;
 							} else {
-								bool flag13 = flag && flag3;
-								if (flag13) {
+								if (flag && flag3) {
 									flag = false;
 									flag3 = false;
 									item.NodeText = text2;
@@ -149,11 +139,9 @@ namespace CalriVex
 		{
 			for (int i = 0; i < this.TextNodeList.Count; i++) {
 				GameObject gameObject = Resources.Load ("UI/GameAtlas/FormatTextItem") as GameObject;
-				bool flag = null != gameObject;
-				if (flag) {
+				if (null != gameObject) {
 					GameObject gameObject2 = NGUITools.AddChild (this.m_PartentObj, gameObject);
-					bool flag2 = null != gameObject2;
-					if (flag2) {
+					if (null != gameObject2) {
 						this.NodeBtnObjList.Add (gameObject2);
 						Transform child = gameObject2.transform.FindChild ("Text");
 						Transform child2 = gameObject2.transform.FindChild ("Line");
@@ -169,8 +157,7 @@ namespace CalriVex
 						gameObject2.transform.localPosition = new Vector3 (this.TextNodeList [i].locPos.x, this.TextNodeList [i].locPos.y, 0f);
 						gameObject2.name = this.TextNodeList [i].Index.ToString ();
 						BoxCollider component3 = gameObject2.GetComponent<BoxCollider> ();
-						bool flag3 = null != component3;
-						if (flag3) {
+						if (null != component3) {
 							int num = this.TextNodeList [i].NodeText.Length * this.FontSize;
 							component3.center = new Vector3 ((float)num / 2f, 0f, 0f);
 							component3.size = new Vector3 ((float)num, (float)this.FontSize, 1f);
@@ -193,8 +180,7 @@ namespace CalriVex
 		{
 			UIText.TagTextNode result = default(UIText.TagTextNode);
 			foreach (UIText.TagTextNode current in this.TextNodeList) {
-				bool flag = current.Index == Index;
-				if (flag) {
+				if (current.Index == Index) {
 					result = current;
 				}
 			}
@@ -203,16 +189,12 @@ namespace CalriVex
 		
 		private void OnItemClick (GameObject go)
 		{
-			bool flag = this.m_PageObj != null;
-			if (flag) {
+			if (this.m_PageObj != null) {
 				UIText.TagTextNode tagTextNode = this.FindEventNode (ushort.Parse (go.name));
-				bool flag2 = Singleton<TextEventManeger>.GetInstance ().RunEvent ((EM_TEXT_EVENT)tagTextNode.Event.EventType, tagTextNode.Event.Value1, "");
-				if (flag2) {
-					bool flag3 = "GameAtlasPage" == this.m_PageObj.name;
-					if (flag3) {
+				if (Singleton<TextEventManeger>.GetInstance ().RunEvent ((EM_TEXT_EVENT)tagTextNode.Event.EventType, tagTextNode.Event.Value1, "")) {
+					if ("GameAtlasPage" == this.m_PageObj.name) {
 						GameAtlasPage component = this.m_PageObj.GetComponent<GameAtlasPage> ();
-						bool flag4 = component;
-						if (flag4) {
+						if (component) {
 							component.DestroyPage ();
 						}
 					} else {

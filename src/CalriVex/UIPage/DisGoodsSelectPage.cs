@@ -27,11 +27,9 @@ namespace CalriVex
 		{
 			List<tagGoods> list = new List<tagGoods> ();
 			foreach (tagGoods current in Game.GetInstance ().mainShape.m_mapPackage.Values) {
-				bool flag = current.goods.IsEquipt ();
-				if (flag) {
+				if (current.goods.IsEquipt ()) {
 					int lValue = (int)current.goods.GetAttrEx (BaseDef.GOODS_ADDON_PROPERTIES.GAP_LEVEL).lValue1;
-					bool flag2 = lValue < 1;
-					if (flag2) {
+					if (lValue < 1) {
 						list.Add (current);
 					}
 				}
@@ -52,12 +50,10 @@ namespace CalriVex
 			int result = 0;
 			int lValue = (int)goods1.goods.GetAttrEx (BaseDef.GOODS_ADDON_PROPERTIES.GAP_QUALITY).lValue1;
 			int lValue2 = (int)goods0.goods.GetAttrEx (BaseDef.GOODS_ADDON_PROPERTIES.GAP_QUALITY).lValue1;
-			bool flag = lValue > lValue2;
-			if (flag) {
+			if (lValue > lValue2) {
 				result = 1;
 			} else {
-				bool flag2 = lValue2 > lValue;
-				if (flag2) {
+				if (lValue2 > lValue) {
 					result = -1;
 				}
 			}
@@ -71,8 +67,7 @@ namespace CalriVex
 			int count = goodsList.Count;
 			while (i < count) {
 				GameObject gameObject = null;
-				bool flag = i < this.grid.transform.childCount;
-				if (flag) {
+				if (i < this.grid.transform.childCount) {
 					gameObject = this.grid.transform.GetChild (i).gameObject;
 				} else {
 					gameObject = (ResourcesManager.GetInstance ().Load ("UI/GoodsPackage/ItemLine") as GameObject);
@@ -99,8 +94,7 @@ namespace CalriVex
 			line.transform.Find ("Strengthen").gameObject.SetActive (false);
 			bool flag = this.disMpage.IsSelected (int.Parse (line.name));
 			line.transform.Find ("Selected").gameObject.SetActive (flag);
-			bool flag2 = flag;
-			if (flag2) {
+			if (flag) {
 				line.transform.Find ("Selected").GetComponent<UITexture> ().UpdateVisibility (true);
 			}
 			line.transform.Find ("Icon/Background").GetComponent<UISprite> ().spriteName = goods.goods.strImage;
@@ -109,8 +103,7 @@ namespace CalriVex
 			line.transform.Find ("Name").GetComponent<UILabel> ().text = goodsNameColor + goods.goods.strName;
 			Transform transform = line.transform.Find ("Grade");
 			for (int i = 0; i < 5; i++) {
-				bool flag3 = i < lValue;
-				if (flag3) {
+				if (i < lValue) {
 					transform.Find ("G" + i).gameObject.SetActive (true);
 				} else {
 					transform.Find ("G" + i).gameObject.SetActive (false);
@@ -119,19 +112,16 @@ namespace CalriVex
 			int num = 0;
 			Transform transform2 = line.transform.Find ("Attri");
 			foreach (KeyValuePair<uint, Goods.tagGoodsAttriTExtro> current in goods.goods.mapExtroAttr) {
-				bool flag4 = !this.IsNeedShowAttri (current);
-				if (!flag4) {
+				if (this.IsNeedShowAttri (current)) {
 					string text = Singleton<GoodsReader>.GetInstance ().FindAttrExtro (current.Key);
 					float lValue2 = current.Value.lValue1;
-					bool flag5 = (int)lValue2 != lValue2;
-					if (flag5) {
+					if ((int)lValue2 != lValue2) {
 						transform2.Find ("A" + num).GetComponent<UILabel> ().text =text + " [54ff00]+" + (lValue2 * 100f).ToString ("F1") + "%";
 					} else {
 						transform2.Find ("A" + num).GetComponent<UILabel> ().text =text + " [54ff00]+" + lValue2;
 					}
 					num++;
-					bool flag6 = num >= 4;
-					if (flag6) {
+					if (num >= 4) {
 						Debug.LogError ("说好的4个呢");
 						break;
 					}
@@ -144,8 +134,7 @@ namespace CalriVex
 		private void OnGoodsClick (GameObject go)
 		{
 			int num = int.Parse(go.name);
-			bool flag = !this.disMpage.IsSelected (num) && !this.disMpage.CanChooseMore ();
-			if (flag) {
+			if (!this.disMpage.IsSelected (num) && !this.disMpage.CanChooseMore ()) {
 				Game.GetInstance ().ShowTips (StringUtil.GetInstance ().GetString (11u, 50u), null, 0, true, 0.8f);
 			} else {
 				this.disMpage.ChangeSelectedState (num);

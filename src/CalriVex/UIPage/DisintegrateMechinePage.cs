@@ -42,12 +42,10 @@ namespace CalriVex
 		
 		public override void DestroyPage ()
 		{
-			bool flag = null != this.goodsSelect;
-			if (flag) {
+			if (null != this.goodsSelect) {
 				this.goodsSelect.DestroyPage ();
 			}
-			bool flag2 = null != this.troopSelect;
-			if (flag2) {
+			if (null != this.troopSelect) {
 				this.troopSelect.DestroyPage ();
 			}
 			UnityEngine.Object.Destroy (base.gameObject);
@@ -55,8 +53,7 @@ namespace CalriVex
 		
 		public void SelfRefresh ()
 		{
-			bool flag = base.IsInvoking ("WaitCallFunc");
-			if (!flag) {
+			if (!base.IsInvoking ("WaitCallFunc")) {
 				base.Invoke ("WaitCallFunc", 1f);
 			}
 		}
@@ -79,10 +76,8 @@ namespace CalriVex
 
 		private void CreatSubPage ()
 		{
-			bool flag = 1 == (int)this.type;
-			if (flag) {
-				bool flag2 = null != this.goodsSelect;
-				if (flag2) {
+			if (1 == (int)this.type) {
+				if (null != this.goodsSelect) {
 					return;
 				}
 				this.goodsList = new List<tagGoods> ();
@@ -92,10 +87,8 @@ namespace CalriVex
 				this.goodsSelect.disMpage = this;
 				this.goodsSelect.UpdateGoodsList ();
 			} else {
-				bool flag3 = 2 == (int)this.type;
-				if (flag3) {
-					bool flag4 = null != this.troopSelect;
-					if (!flag4) {
+				if (2 == (int)this.type) {
+					if (null == this.troopSelect) {
 						this.troopSelect = UIFactory.Creator<TroopSelect4DisPage> ("UI/TroopPackage/", "TroopSelect4InheritPage", true, true, false);
 						this.troopSelect.gameObject.transform.parent = base.gameObject.transform;
 						this.troopSelect.gameObject.transform.localPosition = new Vector3 (0f, 0f, -2f);
@@ -112,21 +105,18 @@ namespace CalriVex
 			int childCount = this.itemRoot.transform.childCount;
 			while (i < childCount) {
 				UISprite uISprite = null;
-				bool flag = 1 == (int)this.type;
-				if (flag) {
+				if (1 == (int)this.type) {
 					this.itemRoot.transform.GetChild (i).Find ("troopIcon").gameObject.SetActive (false);
 					this.itemRoot.transform.GetChild (i).Find ("goodsIcon").gameObject.SetActive (true);
 					uISprite = this.itemRoot.transform.GetChild (i).Find ("goodsIcon").GetComponent<UISprite> ();
 				} else {
-					bool flag2 = 2 == (int)this.type;
-					if (flag2) {
+					if (2 == (int)this.type) {
 						this.itemRoot.transform.GetChild (i).Find ("troopIcon").gameObject.SetActive (true);
 						this.itemRoot.transform.GetChild (i).Find ("goodsIcon").gameObject.SetActive (false);
 						uISprite = this.itemRoot.transform.GetChild (i).Find ("troopIcon").GetComponent<UISprite> ();
 					}
 				}
-				bool flag3 = null != uISprite;
-				if (flag3) {
+				if (null != uISprite) {
 					uISprite.spriteName = "";
 				}
 				i++;
@@ -135,8 +125,7 @@ namespace CalriVex
 
 		public void ChangeSelectedState (int index)
 		{
-			bool flag = this.dicSelectState.ContainsKey (index);
-			if (flag) {
+			if (this.dicSelectState.ContainsKey (index)) {
 				this.dicSelectState [index] = !this.dicSelectState [index];
 				this.UpdateDicIcon (index);
 			} else {
@@ -147,12 +136,10 @@ namespace CalriVex
 		private void UpdateDicIcon (int index)
 		{
 			Guid empty = Guid.Empty;
-			bool flag = 1 == (int)this.type;
-			if (flag) {
+			if (1 == (int)this.type) {
 				empty = this.goodsList [index].guid;
 			} else {
-				bool flag2 = 2 == (int)this.type;
-				if (flag2) {
+				if (2 == (int)this.type) {
 					empty = this.troopSelect.GetTagIndexTroop (index).guid;
 				}
 			}
@@ -160,16 +147,13 @@ namespace CalriVex
 			int i = 0;
 			int count = list.Count;
 			while (i < count) {
-				bool flag3 = this.dicSelectState [index];
-				if (flag3) {
-					bool flag4 = Guid.Empty == this.dicGuid [list [i]];
-					if (flag4) {
+				if (this.dicSelectState [index]) {
+					if (Guid.Empty == this.dicGuid [list [i]]) {
 						this.dicGuid [list [i]] = empty;
 						break;
 					}
 				} else {
-					bool flag5 = empty == this.dicGuid [list [i]];
-					if (flag5) {
+					if (empty == this.dicGuid [list [i]]) {
 						this.dicGuid [list [i]] = Guid.Empty;
 						break;
 					}
@@ -188,33 +172,27 @@ namespace CalriVex
 				this.dicSelectState [list [i]] = false;
 				i++;
 			}
-			bool flag = 1 == (int)this.type && null != this.goodsSelect;
-			if (flag) {
+			if (1 == (int)this.type && null != this.goodsSelect) {
 				int count2 = this.goodsList.Count;
-				bool flag2 = count2 == 0;
-				if (flag2) {
+				if (count2 == 0) {
 					Game.GetInstance ().ShowTips (StringUtil.GetInstance ().GetString (11u, 51u), null, 0, true, 0.8f);
 				}
 				int j = 0;
 				while (j < count2) {
-					bool flag3 = j >= this.dicGuid.Count;
-					if (flag3) {
+					if (j >= this.dicGuid.Count) {
 						break;
 					}
 					this.ChangeSelectedState (j);
 					j++;
 				}
 			} else {
-				bool flag4 = 2 == (int)this.type && null != this.troopSelect;
-				if (flag4) {
+				if (2 == (int)this.type && null != this.troopSelect) {
 					int k = 0;
 					int count3 = this.dicGuid.Count;
 					while (k < count3) {
 						TroopSelf tagIndexTroop = this.troopSelect.GetTagIndexTroop (k);
-						bool flag5 = tagIndexTroop == null;
-						if (flag5) {
-							bool flag6 = k != 0;
-							if (!flag6) {
+						if (tagIndexTroop == null) {
+							if (k == 0) {
 								Game.GetInstance ().ShowTips (StringUtil.GetInstance ().GetString (11u, 74u), null, 0, true, 0.8f);
 							}
 							break;
@@ -239,23 +217,19 @@ namespace CalriVex
 				UISprite uISprite = null;
 				UISprite uISprite2 = null;
 				UILabel uILabel = null;
-				bool flag = 1 == (int)this.type;
-				if (flag) {
+				if (1 == (int)this.type) {
 					uISprite2 = this.itemRoot.transform.GetChild (i).Find ("goodsIcon").GetComponent<UISprite> ();
 					tagGoods tagGoods = Game.GetInstance ().mainShape.FindGoods (this.dicGuid [i]);
-					bool flag2 = tagGoods != null;
-					if (flag2) {
+					if (tagGoods != null) {
 						text3 = ((int)tagGoods.goods.GetAttrEx (BaseDef.GOODS_ADDON_PROPERTIES.GAP_QUALITY).lValue1).ToString ();
 						text = tagGoods.goods.strImage;
 						text2 = tagGoods.goods.strName;
 					}
 				}
-				bool flag3 = 2 == (int)this.type;
-				if (flag3) {
+				if (2 == (int)this.type) {
 					uISprite2 = this.itemRoot.transform.GetChild (i).Find ("troopIcon").GetComponent<UISprite> ();
 					TroopSelf troop = Game.GetInstance ().mainShape.GetTroop (this.dicGuid [i]);
-					bool flag4 = troop != null;
-					if (flag4) {
+					if (troop != null) {
 						text3 = troop.armyData.XD.ToString ();
 						text = troop.armyData.strICon;
 						text2 = troop.armyData.strName;
@@ -263,8 +237,7 @@ namespace CalriVex
 				}
 				uILabel = this.itemRoot.transform.GetChild (i).Find ("Name").GetComponent<UILabel> ();
 				uISprite = this.itemRoot.transform.GetChild (i).Find ("Sprite").GetComponent<UISprite> ();
-				bool flag5 = null != uISprite2 && null != uILabel && null != uISprite;
-				if (flag5) {
+				if (null != uISprite2 && null != uILabel && null != uISprite) {
 					uILabel.text = text2;
 					uISprite2.spriteName = text;
 					uISprite.spriteName = text3;
@@ -278,8 +251,7 @@ namespace CalriVex
 			int num = 0;
 			List<bool> list = new List<bool> (this.dicSelectState.Values);
 			foreach (bool current in list) {
-				bool flag = current;
-				if (flag) {
+				if (current) {
 					num++;
 				}
 			}
@@ -292,12 +264,10 @@ namespace CalriVex
 		public bool IsSelected (int index)
 		{
 			bool result;
-			bool flag = !this.dicSelectState.ContainsKey (index);
-			if (flag) {
+			if (!this.dicSelectState.ContainsKey (index)) {
 				result = true;
 			} else {
-				bool flag2 = this.dicSelectState [index];
-				if (flag2) {
+				if (this.dicSelectState [index]) {
 					result = true;
 				} else {
 					result = false;
@@ -310,27 +280,21 @@ namespace CalriVex
 		{
 			List<Guid> list = new List<Guid> (this.dicGuid.Values);
 			foreach (Guid current in list) {
-				bool flag = 1 == (int)this.type;
-				if (flag) {
+				if (1 == (int)this.type) {
 					tagGoods tagGoods = Game.GetInstance ().mainShape.FindGoods (current);
-					bool flag2 = tagGoods == null;
-					if (!flag2) {
+					if (tagGoods != null) {
 						int lValue = (int)tagGoods.goods.GetAttrEx (BaseDef.GOODS_ADDON_PROPERTIES.GAP_QUALITY).lValue1;
-						bool flag3 = lValue <= 3;
-						if (!flag3) {
+						if (lValue > 3) {
 							textIndex = 301u;
 							return true;
 						}
 					}
 				} else {
-					bool flag4 = 2 == (int)this.type;
-					if (flag4) {
+					if (2 == (int)this.type) {
 						TroopSelf troop = Game.GetInstance ().mainShape.GetTroop (current);
-						bool flag5 = troop != null;
-						if (flag5) {
+						if (troop != null) {
 							int xD = troop.armyData.XD;
-							bool flag6 = xD > 4;
-							if (flag6) {
+							if (xD > 4) {
 								textIndex = 215u;
 								return true;
 							}
@@ -348,8 +312,7 @@ namespace CalriVex
 			int i = 0;
 			int count = list.Count;
 			while (i < count) {
-				bool flag2 = !(list [i] == Guid.Empty);
-				if (flag2) {
+				if (list [i] != Guid.Empty) {
 					flag = true;
 					this.TalkingDataItemDisappearStatistics (list [i]);
 					this.Confirm2Dis (list [i], 1);
@@ -357,28 +320,22 @@ namespace CalriVex
 				i++;
 			}
 			this.waitRefresh = flag;
-			bool flag3 = !flag;
-			if (flag3) {
+			if (!flag) {
 				Game.GetInstance ().ShowTips (StringUtil.GetInstance ().GetString (11u, 75u), null, 0, true, 0.8f);
 			}
 		}
 		private void TalkingDataItemDisappearStatistics (Guid tagGuid)
 		{
-			bool flag = PlatformType.PT_RK == Platform.GetInstance ().pType;
-			if (flag) {
-				bool flag2 = 1 == (int)this.type;
-				if (flag2) {
+			if (PlatformType.PT_RK == Platform.GetInstance ().pType) {
+				if (1 == (int)this.type) {
 					tagGoods tagGoods = Game.GetInstance ().mainShape.FindGoods (tagGuid);
-					bool flag3 = tagGoods != null;
-					if (flag3) {
+					if (tagGoods != null) {
 						TDGAItem.OnUse (tagGoods.goods.strName, 1);
 					}
 				} else {
-					bool flag4 = 2 == (int)this.type;
-					if (flag4) {
+					if (2 == (int)this.type) {
 						TroopSelf troop = Game.GetInstance ().mainShape.GetTroop (tagGuid);
-						bool flag5 = troop != null;
-						if (flag5) {
+						if (troop != null) {
 							TDGAItem.OnUse (troop.armyData.strName, 1);
 						}
 					}
@@ -387,15 +344,12 @@ namespace CalriVex
 		}
 		private void OnItemClick (GameObject go)
 		{
-			bool flag = this.waitRefresh;
-			if (!flag) {
-				bool flag2 = 1 == (int)this.type && null != this.goodsSelect;
-				if (flag2) {
+			if (!this.waitRefresh) {
+				if (1 == (int)this.type && null != this.goodsSelect) {
 					this.goodsSelect.gameObject.SetActive (true);
 					this.goodsSelect.Refresh ();
 				} else {
-					bool flag3 = 2 == (int)this.type && null != this.troopSelect;
-					if (flag3) {
+					if (2 == (int)this.type && null != this.troopSelect) {
 						this.troopSelect.gameObject.SetActive (true);
 						this.troopSelect.Refresh ();
 					}
@@ -405,36 +359,28 @@ namespace CalriVex
 		
 		private void OnClick (GameObject go)
 		{
-			bool flag = ("Back" == go.name);
-			if (flag) {
+			if (("Back" == go.name)) {
 				this.DestroyPage ();
 			} else {
-				bool flag2 = ("Confirm" == go.name);
-				if (flag2) {
-					bool flag3 = this.waitRefresh;
-					if (!flag3) {
+				if (("Confirm" == go.name)) {
+					if (!this.waitRefresh) {
 						uint num = 0u;
-						bool flag4 = this.IsNotice (ref num);
-						if (flag4) {
+						if (this.IsNotice (ref num)) {
 							CloverUtils.OpenMessageBox (StringUtil.GetInstance ().GetString (14u, num), BaseDef.MSGBOX_TYPE.NORMAL, new MessageBox.MessageBoxDo (this.DoConfirm), null);
 						} else {
 							this.DoConfirm ();
 						}
 					}
 				} else {
-					bool flag5 = ("QuickFill" == go.name);
-					if (flag5) {
-						bool flag6 = this.waitRefresh;
-						if (!flag6) {
+					if (("QuickFill" == go.name)) {
+						if (!this.waitRefresh) {
 							this.QuickFill ();
 						}
 					} else {
-						bool flag7 = ("Detail" == go.name);
-						if (flag7) {
+						if (("Detail" == go.name)) {
 							this.disDetail.SetActive (true);
 						} else {
-							bool flag8 = ("CollideDetail" == go.name);
-							if (flag8) {
+							if (("CollideDetail" == go.name)) {
 								this.disDetail.SetActive (false);
 							}
 						}
@@ -451,13 +397,11 @@ namespace CalriVex
 				this.type = value;
 				this.CreatSubPage();
 				this.SetIconSprites();
-				bool flag = 1 == (int)this.type;
-				if (flag) {
+				if (1 == (int)this.type) {
 					this.Confirm2Dis = new DisintegrateMechinePage.OnConfirm (NetManager.getInstance ().SendDecompseGoodsMsg);
 					this.RefreshData = new DisintegrateMechinePage.SubRefresh (this.goodsSelect.UpdateGoodsList);
 				} else {
-					bool flag2 = 2 == (int)this.type;
-					if (flag2) {
+					if (2 == (int)this.type) {
 						this.Confirm2Dis = new DisintegrateMechinePage.OnConfirm (NetManager.getInstance ().SendTroopDecomposeMsg);
 						this.RefreshData = new DisintegrateMechinePage.SubRefresh (this.troopSelect.RefreshTroop);
 					}

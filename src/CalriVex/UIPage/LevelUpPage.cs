@@ -47,8 +47,7 @@ namespace CalriVex
 		public void UpateView (ushort wCurrentLevel)
 		{
 			LevelupData levelupData = Singleton<LevelupDataReader>.GetInstance ().GetLevelupData (wCurrentLevel);
-			bool flag = levelupData == null;
-			if (flag) {
+			if (levelupData == null) {
 				this.DestroyPage ();
 			} else {
 				this.level.text = wCurrentLevel + "                                                  [4bff64]" + (wCurrentLevel + 1);
@@ -67,8 +66,7 @@ namespace CalriVex
 					i++;
 				}
 				GameObject uIObjUnderCameraByName = CloverUtils.GetUIObjUnderCameraByName ("BattleResultPage");
-				bool flag2 = !(null != uIObjUnderCameraByName) && GameState.LOADING != Game.GetInstance().GetGameState();
-				if (flag2) {
+				if (!(null != uIObjUnderCameraByName) && GameState.LOADING != Game.GetInstance().GetGameState()) {
 					this.SetActive ();
 				} else if (!this.isExsit && null == uIObjUnderCameraByName) {
 					base.gameObject.transform.localScale = Vector3.zero;
@@ -87,11 +85,9 @@ namespace CalriVex
 		
 		private void OnClick (GameObject go)
 		{
-			bool flag = go.name == "Collider";
-			if (flag) {
+			if (go.name == "Collider") {
 				this.DestroyPage ();
-				bool flag2 = this.bNeedReturn && GameState.NORMAL != Game.GetInstance().GetGameState();
-				if (flag2) {
+				if (this.bNeedReturn && GameState.NORMAL != Game.GetInstance().GetGameState()) {
 					Game.GetInstance().ChangeRgn(2);
 				}
 			}
@@ -103,8 +99,7 @@ namespace CalriVex
 			if (isGuide) {
 				this.DestroyPage ();
 			}
-			bool flag = GameState.NORMAL == Game.GetInstance().GetGameState() && !this.isExsit;
-			if (flag) {
+			if (GameState.NORMAL == Game.GetInstance().GetGameState() && !this.isExsit) {
 				this.SetActive ();
 			}
 		}
