@@ -61,8 +61,7 @@ namespace CalriVex
 				this.unLock.text = "";
 				int i = 0;
 				while (i < levelupData.listUnlock.Count) {
-					UILabel unLockLabel = this.unLock;
-					unLockLabel.text += levelupData.listUnlock [i] + "\n";
+					this.unLock.text += levelupData.listUnlock [i] + "\n";
 					i++;
 				}
 				GameObject uIObjUnderCameraByName = CloverUtils.GetUIObjUnderCameraByName ("BattleResultPage");
