@@ -62,63 +62,63 @@ namespace CalriVex
 			this.TextNodeList.Clear ();
 			this.ReleaseNodeBtnList ();
 			this.FontSize = this.CurUILabel.fontSize;
-			bool flag = false;
-			bool flag2 = false;
-			bool flag3 = false;
+			bool bInNode = false;
+			bool bInNodeText = false;
+			bool bEventRead = false;
 			UIText.TagTextNode item = default(UIText.TagTextNode);
-			ushort num = 0;
-			string text = "";
-			string text2 = "";
-			string text3 = "";
-			int num2 = 0;
-			int num3 = 0;
+			ushort wIndex = 0;
+			string strShow = "";
+			string strNodeText = "";
+			string strEvent = "";
+			int nLine = 0;
+			int nColumn = 0;
 			int i = 0;
 			int length = strText.Length;
 			while (i < length) {
 				if (strText [i] != '{' && strText [i] != '}') {
-					if (!flag) {
-						text += strText [i];
-						num3++;
+					if (!bInNode) {
+						strShow += strText [i];
+						nColumn++;
 						if (strText [i] == '\n') {
-							num2++;
-							num3 = 0;
+							nLine++;
+							nColumn = 0;
 						}
 					} else {
-						if (flag2) {
-							text2 += strText [i];
-							num3++;
-							text += "    ";
+						if (bInNodeText) {
+							strNodeText += strText [i];
+							nColumn++;
+							strShow += "    ";
 						} else {
-							if (!flag3) {
-								text3 += strText [i];
+							if (!bEventRead) {
+								strEvent += strText [i];
 							}
 						}
 					}
 				} else {
 					if (strText [i] == '{') {
-						flag2 = false;
-						if (!flag) {
-							flag = true;
+						bInNodeText = false;
+						if (!bInNode) {
+							bInNode = true;
 							item = default(UIText.TagTextNode);
-							item.Index = num;
-							int num4 = num3 * this.FontSize;
-							int num5 = -num2 * this.FontSize;
-							item.locPos = new Vector2 ((float)num4, (float)num5);
-							text2 = "";
-							text3 = "";
-							num++;
+							item.Index = wIndex;
+							int nX = nColumn * this.FontSize;
+							int nY = -nLine * this.FontSize;
+							item.locPos = new Vector2 ((float)nX, (float)nY);
+							strNodeText = "";
+							strEvent = "";
+							wIndex++;
 						}
 					} else {
 						if (strText [i] == '}') {
-							if (flag && !flag3) {
-								flag2 = true;
-								flag3 = true;
+							if (bInNode && !bEventRead) {
+								bInNodeText = true;
+								bEventRead = true;
 							} else {
-								if (flag && flag3) {
-									flag = false;
-									flag3 = false;
-									item.NodeText = text2;
-									string[] array = Regex.Split (text3, "\\s+");
+								if (bInNode && bEventRead) {
+									bInNode = false;
+									bEventRead = false;
+									item.NodeText = strNodeText;
+									string[] array = Regex.Split (strEvent, "\\s+");
 									item.Event = new UIText.TagEvent {
 										EventType = int.Parse (array [1]),
 										Value1 = array [2],
@@ -132,7 +132,7 @@ namespace CalriVex
 				}
 				i++;
 			}
-			return text;
+			return strShow;
 		}
 		
 		private void FormatEventBtn ()
