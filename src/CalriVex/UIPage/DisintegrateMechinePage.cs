@@ -255,10 +255,7 @@ namespace CalriVex
 					num++;
 				}
 			}
-			bool result;
-			bool flag2 = num < this.dicGuid.Count;
-			result = flag2;
-			return result;
+			return num < this.dicGuid.Count;
 		}
 
 		public bool IsSelected (int index)
