@@ -103,7 +103,7 @@ namespace CalriVex
 							item.Index = wIndex;
 							int nX = nColumn * this.FontSize;
 							int nY = -nLine * this.FontSize;
-							item.locPos = new Vector2 ((float)nX, (float)nY);
+							item.locPos = new Vector2 (nX, nY);
 							strNodeText = "";
 							strEvent = "";
 							wIndex++;
@@ -159,8 +159,8 @@ namespace CalriVex
 						BoxCollider component3 = gameObject2.GetComponent<BoxCollider> ();
 						if (null != component3) {
 							int num = this.TextNodeList [i].NodeText.Length * this.FontSize;
-							component3.center = new Vector3 ((float)num / 2f, 0f, 0f);
-							component3.size = new Vector3 ((float)num, (float)this.FontSize, 1f);
+							component3.center = new Vector3 (num / 2f, 0f, 0f);
+							component3.size = new Vector3 (num, this.FontSize, 1f);
 						}
 						UIEventListener.Get (gameObject2).onClick = new UIEventListener.VoidDelegate (this.OnItemClick);
 					}

@@ -76,7 +76,7 @@ namespace CalriVex
 
 		private void CreatSubPage ()
 		{
-			if (1 == (int)this.type) {
+			if (1 == this.type) {
 				if (null != this.goodsSelect) {
 					return;
 				}
@@ -87,7 +87,7 @@ namespace CalriVex
 				this.goodsSelect.disMpage = this;
 				this.goodsSelect.UpdateGoodsList ();
 			} else {
-				if (2 == (int)this.type) {
+				if (2 == this.type) {
 					if (null == this.troopSelect) {
 						this.troopSelect = UIFactory.Creator<TroopSelect4DisPage> ("UI/TroopPackage/", "TroopSelect4InheritPage", true, true, false);
 						this.troopSelect.gameObject.transform.parent = base.gameObject.transform;
@@ -105,12 +105,12 @@ namespace CalriVex
 			int childCount = this.itemRoot.transform.childCount;
 			while (i < childCount) {
 				UISprite uISprite = null;
-				if (1 == (int)this.type) {
+				if (1 == this.type) {
 					this.itemRoot.transform.GetChild (i).Find ("troopIcon").gameObject.SetActive (false);
 					this.itemRoot.transform.GetChild (i).Find ("goodsIcon").gameObject.SetActive (true);
 					uISprite = this.itemRoot.transform.GetChild (i).Find ("goodsIcon").GetComponent<UISprite> ();
 				} else {
-					if (2 == (int)this.type) {
+					if (2 == this.type) {
 						this.itemRoot.transform.GetChild (i).Find ("troopIcon").gameObject.SetActive (true);
 						this.itemRoot.transform.GetChild (i).Find ("goodsIcon").gameObject.SetActive (false);
 						uISprite = this.itemRoot.transform.GetChild (i).Find ("troopIcon").GetComponent<UISprite> ();
@@ -136,10 +136,10 @@ namespace CalriVex
 		private void UpdateDicIcon (int index)
 		{
 			Guid empty = Guid.Empty;
-			if (1 == (int)this.type) {
+			if (1 == this.type) {
 				empty = this.goodsList [index].guid;
 			} else {
-				if (2 == (int)this.type) {
+				if (2 == this.type) {
 					empty = this.troopSelect.GetTagIndexTroop (index).guid;
 				}
 			}
@@ -172,7 +172,7 @@ namespace CalriVex
 				this.dicSelectState [list [i]] = false;
 				i++;
 			}
-			if (1 == (int)this.type && null != this.goodsSelect) {
+			if (1 == this.type && null != this.goodsSelect) {
 				int count2 = this.goodsList.Count;
 				if (count2 == 0) {
 					Game.GetInstance ().ShowTips (StringUtil.GetInstance ().GetString (11u, 51u), null, 0, true, 0.8f);
@@ -186,7 +186,7 @@ namespace CalriVex
 					j++;
 				}
 			} else {
-				if (2 == (int)this.type && null != this.troopSelect) {
+				if (2 == this.type && null != this.troopSelect) {
 					int k = 0;
 					int count3 = this.dicGuid.Count;
 					while (k < count3) {
@@ -217,7 +217,7 @@ namespace CalriVex
 				UISprite uISprite = null;
 				UISprite uISprite2 = null;
 				UILabel uILabel = null;
-				if (1 == (int)this.type) {
+				if (1 == this.type) {
 					uISprite2 = this.itemRoot.transform.GetChild (i).Find ("goodsIcon").GetComponent<UISprite> ();
 					tagGoods tagGoods = Game.GetInstance ().mainShape.FindGoods (this.dicGuid [i]);
 					if (tagGoods != null) {
@@ -226,7 +226,7 @@ namespace CalriVex
 						text2 = tagGoods.goods.strName;
 					}
 				}
-				if (2 == (int)this.type) {
+				if (2 == this.type) {
 					uISprite2 = this.itemRoot.transform.GetChild (i).Find ("troopIcon").GetComponent<UISprite> ();
 					TroopSelf troop = Game.GetInstance ().mainShape.GetTroop (this.dicGuid [i]);
 					if (troop != null) {
@@ -277,7 +277,7 @@ namespace CalriVex
 		{
 			List<Guid> list = new List<Guid> (this.dicGuid.Values);
 			foreach (Guid current in list) {
-				if (1 == (int)this.type) {
+				if (1 == this.type) {
 					tagGoods tagGoods = Game.GetInstance ().mainShape.FindGoods (current);
 					if (tagGoods != null) {
 						int lValue = (int)tagGoods.goods.GetAttrEx (BaseDef.GOODS_ADDON_PROPERTIES.GAP_QUALITY).lValue1;
@@ -287,7 +287,7 @@ namespace CalriVex
 						}
 					}
 				} else {
-					if (2 == (int)this.type) {
+					if (2 == this.type) {
 						TroopSelf troop = Game.GetInstance ().mainShape.GetTroop (current);
 						if (troop != null) {
 							int xD = troop.armyData.XD;
@@ -324,13 +324,13 @@ namespace CalriVex
 		private void TalkingDataItemDisappearStatistics (Guid tagGuid)
 		{
 			if (PlatformType.PT_RK == Platform.GetInstance ().pType) {
-				if (1 == (int)this.type) {
+				if (1 == this.type) {
 					tagGoods tagGoods = Game.GetInstance ().mainShape.FindGoods (tagGuid);
 					if (tagGoods != null) {
 						TDGAItem.OnUse (tagGoods.goods.strName, 1);
 					}
 				} else {
-					if (2 == (int)this.type) {
+					if (2 == this.type) {
 						TroopSelf troop = Game.GetInstance ().mainShape.GetTroop (tagGuid);
 						if (troop != null) {
 							TDGAItem.OnUse (troop.armyData.strName, 1);
@@ -342,11 +342,11 @@ namespace CalriVex
 		private void OnItemClick (GameObject go)
 		{
 			if (!this.waitRefresh) {
-				if (1 == (int)this.type && null != this.goodsSelect) {
+				if (1 == this.type && null != this.goodsSelect) {
 					this.goodsSelect.gameObject.SetActive (true);
 					this.goodsSelect.Refresh ();
 				} else {
-					if (2 == (int)this.type && null != this.troopSelect) {
+					if (2 == this.type && null != this.troopSelect) {
 						this.troopSelect.gameObject.SetActive (true);
 						this.troopSelect.Refresh ();
 					}
@@ -394,11 +394,11 @@ namespace CalriVex
 				this.type = value;
 				this.CreatSubPage();
 				this.SetIconSprites();
-				if (1 == (int)this.type) {
+				if (1 == this.type) {
 					this.Confirm2Dis = new DisintegrateMechinePage.OnConfirm (NetManager.getInstance ().SendDecompseGoodsMsg);
 					this.RefreshData = new DisintegrateMechinePage.SubRefresh (this.goodsSelect.UpdateGoodsList);
 				} else {
-					if (2 == (int)this.type) {
+					if (2 == this.type) {
 						this.Confirm2Dis = new DisintegrateMechinePage.OnConfirm (NetManager.getInstance ().SendTroopDecomposeMsg);
 						this.RefreshData = new DisintegrateMechinePage.SubRefresh (this.troopSelect.RefreshTroop);
 					}
