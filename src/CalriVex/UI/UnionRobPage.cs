@@ -146,6 +146,12 @@ namespace CalriVex
             sbar.value = 0f;
         }
 
+        // 防务高于保护值且不在攻击冷却中的军团才能突袭、骚扰
+        private bool CanAttack(UnionData data)
+        {
+            return data.unionDefence > Singleton<GlobalConfig>.GetInstance().unionProtectDefence && Singleton<UnionDataReader>.GetInstance().CanInteractWithTagUnion(data.unionGuid);
+        }
+
         private void FillSingleLine(GameObject line, UnionData data)
         {
             line.transform.Find("UnionName").GetComponent<UILabel>().text = data.unionName;
@@ -153,7 +159,7 @@ namespace CalriVex
             string hatredStr = Singleton<UnionDataReader>.GetInstance().GetTagHatredText(data.hatred);
             line.transform.Find("Hatred").GetComponent<UILabel>().text = hatredStr;
             line.transform.Find("UnionIcon").GetComponent<UISprite>().spriteName = data.unionIcon.ToString();
-            if (data.unionDefence > Singleton<GlobalConfig>.GetInstance().unionProtectDefence && Singleton<UnionDataReader>.GetInstance().CanInteractWithTagUnion(data.unionGuid)) // 这里要判断天团之间的距离
+            if (CanAttack(data)) // 这里要判断天团之间的距离
             {
                 line.transform.Find("Protected").gameObject.SetActive(false);
                 UIEventListener.Get(line.transform.Find("Rob").gameObject).onClick = OnClick;
@@ -305,7 +311,7 @@ namespace CalriVex
                     grid.transform.GetChild(i).Find("Rob/Label").GetComponent<UILabel>().text = StringUtil.GetInstance().GetString(14, 928); // "发动突袭";
                     grid.transform.GetChild(i).Find("Harass/Label").GetComponent<UILabel>().text = StringUtil.GetInstance().GetString(14, 927); // "骚扰"
                     //等时间更新结束后，恢复鼠标点击事件
-                    if (ud.unionDefence > Singleton<GlobalConfig>.GetInstance().unionProtectDefence && Singleton<UnionDataReader>.GetInstance().CanInteractWithTagUnion(ud.unionGuid))
+                    if (CanAttack(ud))
                     {
                         UIEventListener.Get(grid.transform.GetChild(i).Find("Rob").gameObject).onClick = OnClick;
                         UIEventListener.Get(grid.transform.GetChild(i).Find("Harass").gameObject).onClick = OnClick;
