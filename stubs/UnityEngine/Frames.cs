@@ -146,8 +146,13 @@ namespace UnityEngine
             s_LateDestroys.Add(new KeyValuePair<Object, double>(obj, s_Time + t));
         }
 
+        // The engine refuses a schedule made before the component has its object: in its constructor
         internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
         {
+            if (owner.m_GameObject == null)
+            {
+                throw new UnityException("Invoke is not allowed to be called from a MonoBehaviour constructor, call it in Awake or Start instead.");
+            }
             s_Invokes.Add(new Invocation { owner = owner, method = method, time = s_Time + time, repeat = repeat });
         }
 

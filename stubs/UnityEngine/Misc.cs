@@ -1,4 +1,4 @@
-// Stands in for Unity's small services: Time, Debug, Input, Application, SystemInfo, Screen, PlayerPrefs, LayerMask, Android bridge.
+// Stands in for Unity's small services: Time, UnityException, Debug, Input, Application, SystemInfo, Screen, PlayerPrefs, LayerMask, Android bridge.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,6 +15,13 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
         public static int frameCount { get; internal set; }
+    }
+
+    public class UnityException : Exception
+    {
+        public UnityException(string message) : base(message)
+        {
+        }
     }
 
     public static class Debug

@@ -54,7 +54,7 @@ public class EngineTests
         Assert.Equal(1f, MusicController.GetInstance().audio.volume);
     }
 
-    // Invokes set in a constructor, run on a hidden object, not before their time; Destroy makes == null
+    // Invokes set in Awake, run on a hidden object, not before their time; Destroy makes == null
     [Fact]
     public void OpeningShowsAfterASecondAndHandsOverToItsSecondPart()
     {

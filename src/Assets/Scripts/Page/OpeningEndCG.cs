@@ -4,7 +4,7 @@ namespace CalriVex
 {
     public class OpeningEndCG : UIPage
     {
-        public OpeningEndCG()
+        void Awake()
         {
             Invoke("Stop", 8.5f);
         }

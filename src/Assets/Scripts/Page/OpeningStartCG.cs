@@ -7,7 +7,7 @@ namespace CalriVex
 
         public GameObject black;
 
-        public OpeningStartCG()
+        void Awake()
         {
             Invoke("DelyActive", 1f);
             Invoke("Stop", 10.25f);
