@@ -340,6 +340,34 @@ public class DatafilesTests
         Assert.Equal(50001u, exchanges[1].outResID);
     }
 
+    // The rank tables as an editor on Windows saves them: CRLF line ends, a blank line, a comment set in
+    [Fact]
+    public void RankTablesWithWindowsLineEndsAndABlankLineLoadTheSame()
+    {
+        TestWorld.Start();
+        string root = Resources.root;
+        string dir = Directory.CreateTempSubdirectory("CalriVex").FullName;
+        Directory.CreateDirectory(Path.Combine(dir, "Data"));
+        foreach (string name in new[] { "RankTypeDetail.txt", "rewardrank.txt" })
+        {
+            string text = File.ReadAllText(Path.Combine(root, "Data", name)).Replace("\n", "\r\n");
+            File.WriteAllText(Path.Combine(dir, "Data", name), text.Insert(text.IndexOf('\n') + 1, "\r\n  # note\r\n"));
+        }
+        RankRewardDataReader rank = Singleton<RankRewardDataReader>.GetInstance();
+        try
+        {
+            Resources.root = dir;
+            rank.Load();
+            Assert.Equal("排名", rank.GetTarRankTypeData("RT_GATE").row0Text);
+            Assert.Equal("第1名", rank.GetRewardItemList(eRankType.RT_GATE, 0)[0].rankArea);
+        }
+        finally
+        {
+            Resources.root = root;
+            rank.Load();
+        }
+    }
+
     [Fact]
     public void PagesTables()
     {

@@ -81,9 +81,9 @@ public class UnionDataReader: Singleton<UnionDataReader>
 
         for (int i = 0; i < strs.Length; i++)
         {
+            strs[i] = strs[i].Trim();
             if (!string.IsNullOrEmpty(strs[i]) && !strs[i].StartsWith("#"))
             {
-                strs[i] = strs[i].Trim();
                 string[] values = Regex.Split(strs[i], "\\s+");
                 UnionLvData data = new UnionLvData();
 
@@ -122,9 +122,9 @@ public class UnionDataReader: Singleton<UnionDataReader>
 
         for (int i = 0; i < strs.Length; i++)
         {
+            strs[i] = strs[i].Trim();
             if (!string.IsNullOrEmpty(strs[i]) && !strs[i].StartsWith("#"))
             {
-                strs[i] = strs[i].Trim();
                 string[] values = Regex.Split(strs[i], "\\s+");
 
                 UnionShopData data = new UnionShopData();
@@ -155,9 +155,9 @@ public class UnionDataReader: Singleton<UnionDataReader>
 
         for (int i = 0; i < strs.Length; i++)
         {
+            strs[i] = strs[i].Trim();
             if (!string.IsNullOrEmpty(strs[i]) && !strs[i].StartsWith("#"))
             {
-                strs[i] = strs[i].Trim();
                 string[] values = Regex.Split(strs[i], "\\s+");
 
                 UnionDonateData data = new UnionDonateData();
@@ -186,9 +186,9 @@ public class UnionDataReader: Singleton<UnionDataReader>
 
         for (int i = 0; i < strs.Length; i++)
         {
+            strs[i] = strs[i].Trim();
             if (!string.IsNullOrEmpty(strs[i]) && !strs[i].StartsWith("#"))
             {
-                strs[i] = strs[i].Trim();
                 string[] values = Regex.Split(strs[i], "\\s+");
 
                 byte index = byte.Parse(values[0]);
@@ -230,10 +230,10 @@ public class UnionDataReader: Singleton<UnionDataReader>
 
         for (int i = 0; i < strs.Length; i++)
         {
+            strs[i] = strs[i].Trim();
             if (!string.IsNullOrEmpty(strs[i]) && !strs[i].StartsWith("#"))
             {
                 List<BaseDef.tagDropGoods> list = new List<BaseDef.tagDropGoods>();
-                strs[i] = strs[i].Trim();
                 string[] values = Regex.Split(strs[i], "\\s+");
 
                 byte index = byte.Parse(values[0]);
@@ -267,9 +267,9 @@ public class UnionDataReader: Singleton<UnionDataReader>
         List<uwBossReward> failList = new List<uwBossReward>();
         for (int i = 0; i < strs.Length; i++)
         {
+            strs[i] = strs[i].Trim();
             if (!string.IsNullOrEmpty(strs[i]) && !strs[i].StartsWith("#"))
             {
-                strs[i] = strs[i].Trim();
                 string[] values = Regex.Split(strs[i], "\\s+");
 
                 byte index = byte.Parse(values[0]);
@@ -314,9 +314,9 @@ public class UnionDataReader: Singleton<UnionDataReader>
 
         for (int i = 0; i < strs.Length; i++)
         {
+            strs[i] = strs[i].Trim();
             if (!string.IsNullOrEmpty(strs[i]) && !strs[i].StartsWith("#"))
             {
-                strs[i] = strs[i].Trim();
                 string[] values = Regex.Split(strs[i], "\\s+");
                 
                 BossBuffData data = new BossBuffData();
@@ -346,9 +346,9 @@ public class UnionDataReader: Singleton<UnionDataReader>
 
         for (int i = 0; i < strs.Length; i++)
         {
+            strs[i] = strs[i].Trim();
             if (!string.IsNullOrEmpty(strs[i]) && !strs[i].StartsWith("#"))
             {
-                strs[i] = strs[i].Trim();
                 string[] values = Regex.Split(strs[i], "\\s+");
                 
                 UnionHatredTextData data = new UnionHatredTextData();
@@ -372,10 +372,10 @@ public class UnionDataReader: Singleton<UnionDataReader>
 
         for (int i = 0; i < strs.Length; i++)
         {
+            strs[i] = strs[i].Trim();
             if (!string.IsNullOrEmpty(strs[i]) && !strs[i].StartsWith("#"))
             {
                 List<BaseDef.tagDropGoods> list = new List<BaseDef.tagDropGoods>();
-                strs[i] = strs[i].Trim();
                 string[] values = Regex.Split(strs[i], "\\s+");
 
                 ushort bossID = ushort.Parse(values[0]);
@@ -407,9 +407,9 @@ public class UnionDataReader: Singleton<UnionDataReader>
 
         for (int i = 0; i < strs.Length; i++)
         {
+            strs[i] = strs[i].Trim();
             if (!string.IsNullOrEmpty(strs[i]) && !strs[i].StartsWith("#"))
             {
-                strs[i] = strs[i].Trim();
                 string[] values = Regex.Split(strs[i], "\\s+");
 
                 UnionDefMendData data = new UnionDefMendData();

@@ -65,9 +65,9 @@ namespace CalriVex
 
             for (int i = 0; i < str.Length; i++)
             {
+                str[i] = str[i].Trim();
                 if (!string.IsNullOrEmpty(str[i]))
                 {
-                    str[i] = str[i].Trim();
                     string[] tempData = Regex.Split(str[i], "\\s+");
 
                     DungeonData tempZhangJieData = new DungeonData();
@@ -121,9 +121,9 @@ namespace CalriVex
 
             for (int i = 0; i < str.Length; i++)
             {
+                str[i] = str[i].Trim();
                 if((!string.IsNullOrEmpty(str[i])) && (!str[i].StartsWith("#")))
                 {
-                    str[i] = str[i].Trim();
                     string[] tempData = Regex.Split(str[i], "\\s+");
 
                     ushort time = ushort.Parse(tempData[0]);
@@ -143,9 +143,9 @@ namespace CalriVex
 
             for (int i = 0; i < str.Length; i++)
             {
+                str[i] = str[i].Trim();
                 if ((!string.IsNullOrEmpty(str[i])) && (!str[i].StartsWith("#")))
                 {
-                    str[i] = str[i].Trim();
                     string[] tempData = Regex.Split(str[i], "\\s+");
 
                     int nID = int.Parse(tempData[0]);

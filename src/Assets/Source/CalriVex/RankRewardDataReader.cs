@@ -28,12 +28,12 @@ public class RankRewardDataReader : Singleton<RankRewardDataReader>
         string[] lines = xmlAsset.text.Split('\n');
         for (int i = 0; i < lines.Length; i++)
         {
+            lines[i] = lines[i].Trim();
             if (string.IsNullOrEmpty(lines[i])
                 || lines[i].StartsWith("#"))
             {
                 continue;
             }
-            lines[i] = lines[i].Trim();
             string[] fileds = Regex.Split(lines[i], "\\s+");
             RankTypeData typeData;
             typeData.type = fileds[0];
@@ -55,9 +55,9 @@ public class RankRewardDataReader : Singleton<RankRewardDataReader>
         lines = xmlAsset.text.Split('\n');
         for(int i = 0; i < lines.Length; i++)
         {
+            lines[i] = lines[i].Trim();
             if (!string.IsNullOrEmpty(lines[i]) && !lines[i].StartsWith("#"))
             {
-                lines[i] = lines[i].Trim();
                 string[] fileds = Regex.Split(lines[i], "\\s+");
                 RankRewardData data = new RankRewardData();
                 data.rankType = (BaseDef.eRankType)int.Parse(fileds[0]);
