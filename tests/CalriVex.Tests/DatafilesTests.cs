@@ -340,7 +340,7 @@ public class DatafilesTests
         Assert.Equal(50001u, exchanges[1].outResID);
     }
 
-    // The rank tables as an editor on Windows saves them: CRLF line ends, a blank line, a comment set in
+    // The rank tables as an editor on Windows saves them: CRLF line ends, a blank line, an indented comment
     [Fact]
     public void RankTablesWithWindowsLineEndsAndABlankLineLoadTheSame()
     {
